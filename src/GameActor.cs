@@ -1,0 +1,10 @@
+using UnityEngine;
+
+/// <summary>
+/// Currently adds nothing to GameObject2D.
+/// </summary>
+public class GameActor : GameObject2D
+{
+
+	
+}

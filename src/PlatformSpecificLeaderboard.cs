@@ -1,0 +1,7 @@
+/// <summary>
+/// Holds no members; it only gives the type a name.
+/// </summary>
+public class PlatformSpecificLeaderboard
+{
+
+}
