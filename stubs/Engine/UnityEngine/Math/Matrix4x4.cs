@@ -1,0 +1,276 @@
+// Stand-in for the Unity engine's Matrix4x4 (outside code): real 4x4 transform matrices (column vectors, mRowCol fields).
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public struct Matrix4x4 : IEquatable<Matrix4x4>
+    {
+        public float m00, m10, m20, m30;
+        public float m01, m11, m21, m31;
+        public float m02, m12, m22, m32;
+        public float m03, m13, m23, m33;
+
+        public static Matrix4x4 zero { get { return new Matrix4x4(); } }
+
+        public static Matrix4x4 identity
+        {
+            get
+            {
+                Matrix4x4 m = new Matrix4x4();
+                m.m00 = 1f;
+                m.m11 = 1f;
+                m.m22 = 1f;
+                m.m33 = 1f;
+                return m;
+            }
+        }
+
+        public float this[int row, int column]
+        {
+            get { return this[row + column * 4]; }
+            set { this[row + column * 4] = value; }
+        }
+
+        // Column-major index, as Unity's.
+        public float this[int index]
+        {
+            get
+            {
+                switch (index)
+                {
+                    case 0: return m00;
+                    case 1: return m10;
+                    case 2: return m20;
+                    case 3: return m30;
+                    case 4: return m01;
+                    case 5: return m11;
+                    case 6: return m21;
+                    case 7: return m31;
+                    case 8: return m02;
+                    case 9: return m12;
+                    case 10: return m22;
+                    case 11: return m32;
+                    case 12: return m03;
+                    case 13: return m13;
+                    case 14: return m23;
+                    case 15: return m33;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+            set
+            {
+                switch (index)
+                {
+                    case 0: m00 = value; break;
+                    case 1: m10 = value; break;
+                    case 2: m20 = value; break;
+                    case 3: m30 = value; break;
+                    case 4: m01 = value; break;
+                    case 5: m11 = value; break;
+                    case 6: m21 = value; break;
+                    case 7: m31 = value; break;
+                    case 8: m02 = value; break;
+                    case 9: m12 = value; break;
+                    case 10: m22 = value; break;
+                    case 11: m32 = value; break;
+                    case 12: m03 = value; break;
+                    case 13: m13 = value; break;
+                    case 14: m23 = value; break;
+                    case 15: m33 = value; break;
+                    default: throw new IndexOutOfRangeException("Invalid matrix index!");
+                }
+            }
+        }
+
+        public static Matrix4x4 TRS(Vector3 pos, Quaternion q, Vector3 s)
+        {
+            Vector3 right = q * new Vector3(s.x, 0f, 0f);
+            Vector3 up = q * new Vector3(0f, s.y, 0f);
+            Vector3 forward = q * new Vector3(0f, 0f, s.z);
+            Matrix4x4 m = new Matrix4x4();
+            m.m00 = right.x;
+            m.m10 = right.y;
+            m.m20 = right.z;
+            m.m01 = up.x;
+            m.m11 = up.y;
+            m.m21 = up.z;
+            m.m02 = forward.x;
+            m.m12 = forward.y;
+            m.m22 = forward.z;
+            m.m03 = pos.x;
+            m.m13 = pos.y;
+            m.m23 = pos.z;
+            m.m33 = 1f;
+            return m;
+        }
+
+        public Matrix4x4 inverse
+        {
+            get
+            {
+                double[] a = new double[16];
+                for (int i = 0; i < 16; i++)
+                {
+                    a[i] = this[i / 4, i % 4];
+                }
+                // Gauss-Jordan with partial pivoting on a row-major copy.
+                double[] inv = new double[16];
+                for (int i = 0; i < 4; i++)
+                {
+                    inv[i * 4 + i] = 1.0;
+                }
+                for (int col = 0; col < 4; col++)
+                {
+                    int pivot = col;
+                    for (int r = col + 1; r < 4; r++)
+                    {
+                        if (Math.Abs(a[r * 4 + col]) > Math.Abs(a[pivot * 4 + col]))
+                        {
+                            pivot = r;
+                        }
+                    }
+                    if (Math.Abs(a[pivot * 4 + col]) < 1e-30)
+                    {
+                        return zero;
+                    }
+                    if (pivot != col)
+                    {
+                        for (int c = 0; c < 4; c++)
+                        {
+                            double t = a[col * 4 + c];
+                            a[col * 4 + c] = a[pivot * 4 + c];
+                            a[pivot * 4 + c] = t;
+                            t = inv[col * 4 + c];
+                            inv[col * 4 + c] = inv[pivot * 4 + c];
+                            inv[pivot * 4 + c] = t;
+                        }
+                    }
+                    double p = a[col * 4 + col];
+                    for (int c = 0; c < 4; c++)
+                    {
+                        a[col * 4 + c] /= p;
+                        inv[col * 4 + c] /= p;
+                    }
+                    for (int r = 0; r < 4; r++)
+                    {
+                        if (r == col)
+                        {
+                            continue;
+                        }
+                        double f = a[r * 4 + col];
+                        if (f == 0.0)
+                        {
+                            continue;
+                        }
+                        for (int c = 0; c < 4; c++)
+                        {
+                            a[r * 4 + c] -= f * a[col * 4 + c];
+                            inv[r * 4 + c] -= f * inv[col * 4 + c];
+                        }
+                    }
+                }
+                Matrix4x4 m = new Matrix4x4();
+                for (int i = 0; i < 16; i++)
+                {
+                    m[i / 4, i % 4] = (float)inv[i];
+                }
+                return m;
+            }
+        }
+
+        public Vector3 MultiplyPoint(Vector3 p)
+        {
+            float x = m00 * p.x + m01 * p.y + m02 * p.z + m03;
+            float y = m10 * p.x + m11 * p.y + m12 * p.z + m13;
+            float z = m20 * p.x + m21 * p.y + m22 * p.z + m23;
+            float w = m30 * p.x + m31 * p.y + m32 * p.z + m33;
+            w = 1f / w;
+            return new Vector3(x * w, y * w, z * w);
+        }
+
+        public Vector3 MultiplyPoint3x4(Vector3 p)
+        {
+            return new Vector3(
+                m00 * p.x + m01 * p.y + m02 * p.z + m03,
+                m10 * p.x + m11 * p.y + m12 * p.z + m13,
+                m20 * p.x + m21 * p.y + m22 * p.z + m23);
+        }
+
+        public Vector3 MultiplyVector(Vector3 v)
+        {
+            return new Vector3(
+                m00 * v.x + m01 * v.y + m02 * v.z,
+                m10 * v.x + m11 * v.y + m12 * v.z,
+                m20 * v.x + m21 * v.y + m22 * v.z);
+        }
+
+        public static Matrix4x4 operator *(Matrix4x4 lhs, Matrix4x4 rhs)
+        {
+            Matrix4x4 m = new Matrix4x4();
+            for (int r = 0; r < 4; r++)
+            {
+                for (int c = 0; c < 4; c++)
+                {
+                    m[r, c] = lhs[r, 0] * rhs[0, c] + lhs[r, 1] * rhs[1, c] + lhs[r, 2] * rhs[2, c] + lhs[r, 3] * rhs[3, c];
+                }
+            }
+            return m;
+        }
+
+        public static Vector4 operator *(Matrix4x4 lhs, Vector4 v)
+        {
+            return new Vector4(
+                lhs.m00 * v.x + lhs.m01 * v.y + lhs.m02 * v.z + lhs.m03 * v.w,
+                lhs.m10 * v.x + lhs.m11 * v.y + lhs.m12 * v.z + lhs.m13 * v.w,
+                lhs.m20 * v.x + lhs.m21 * v.y + lhs.m22 * v.z + lhs.m23 * v.w,
+                lhs.m30 * v.x + lhs.m31 * v.y + lhs.m32 * v.z + lhs.m33 * v.w);
+        }
+
+        public Vector4 GetColumn(int index)
+        {
+            return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
+        }
+
+        // Column by column, with Vector4's tolerance, as Unity.
+        public static bool operator ==(Matrix4x4 lhs, Matrix4x4 rhs)
+        {
+            return lhs.GetColumn(0) == rhs.GetColumn(0) && lhs.GetColumn(1) == rhs.GetColumn(1)
+                && lhs.GetColumn(2) == rhs.GetColumn(2) && lhs.GetColumn(3) == rhs.GetColumn(3);
+        }
+
+        public static bool operator !=(Matrix4x4 lhs, Matrix4x4 rhs)
+        {
+            return !(lhs == rhs);
+        }
+
+        public bool Equals(Matrix4x4 other)
+        {
+            for (int i = 0; i < 16; i++)
+            {
+                if (!this[i].Equals(other[i]))
+                {
+                    return false;
+                }
+            }
+            return true;
+        }
+
+        public override bool Equals(object other)
+        {
+            return other is Matrix4x4 && Equals((Matrix4x4)other);
+        }
+
+        public override int GetHashCode()
+        {
+            return GetColumn(0).GetHashCode() ^ (GetColumn(1).GetHashCode() << 2) ^ (GetColumn(2).GetHashCode() >> 2) ^ (GetColumn(3).GetHashCode() >> 1);
+        }
+
+        public override string ToString()
+        {
+            return String.Format(CultureInfo.InvariantCulture,
+                "{0:F5}\t{1:F5}\t{2:F5}\t{3:F5}\n{4:F5}\t{5:F5}\t{6:F5}\t{7:F5}\n{8:F5}\t{9:F5}\t{10:F5}\t{11:F5}\n{12:F5}\t{13:F5}\t{14:F5}\t{15:F5}\n",
+                m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33);
+        }
+    }
+}
