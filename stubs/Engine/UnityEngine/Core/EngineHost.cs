@@ -141,7 +141,9 @@ namespace UnityEngine
         static partial void InputFrameEnd();
         static partial void PhysicsFixedStep();
         static partial void PhysicsFrameStep();
-        static partial void ResetSubsystems();
+        static partial void ResetInput();
+        static partial void ResetPhysics();
+        static partial void ResetPlayerPrefs();
 
         static void RunStarts()
         {
@@ -214,7 +216,9 @@ namespace UnityEngine
             HasQuit = false;
             ExceptionCount = 0;
             Time.Reset();
-            ResetSubsystems();
+            ResetInput();
+            ResetPhysics();
+            ResetPlayerPrefs();
         }
 
         // ---- scenes ----
