@@ -1,0 +1,31 @@
+// Stand-in for the Unity engine's RaycastHit (outside code): where a 3D ray met a collider.
+namespace UnityEngine
+{
+    public struct RaycastHit
+    {
+        internal Vector3 m_Point;
+        internal Vector3 m_Normal;
+        internal float m_Distance;
+        internal Collider m_Collider;
+
+        public Vector3 point
+        {
+            get { return m_Point; }
+        }
+
+        public Vector3 normal
+        {
+            get { return m_Normal; }
+        }
+
+        public float distance
+        {
+            get { return m_Distance; }
+        }
+
+        public Collider collider
+        {
+            get { return m_Collider; }
+        }
+    }
+}
