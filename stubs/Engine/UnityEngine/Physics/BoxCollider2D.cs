@@ -9,10 +9,14 @@ namespace UnityEngine
         public Vector2 size
         {
             get { return m_Size; }
-            set { m_Size = value; }
+            set
+            {
+                m_Size = value;
+                ShapeChanged();
+            }
         }
 
-        internal override Shape2D WorldShape()
+        internal override Shape2D BuildWorldShape()
         {
             Matrix4x4 m = transform.localToWorldMatrix;
             Vector2 h = m_Size * 0.5f;

@@ -9,10 +9,14 @@ namespace UnityEngine
         public float radius
         {
             get { return m_Radius; }
-            set { m_Radius = value; }
+            set
+            {
+                m_Radius = value;
+                ShapeChanged();
+            }
         }
 
-        internal override Shape2D WorldShape()
+        internal override Shape2D BuildWorldShape()
         {
             return Shape2D.Circle(this, ToWorld(transform.localToWorldMatrix, offset), m_Radius * WorldScale());
         }

@@ -47,7 +47,7 @@ namespace UnityEngine
 
         internal bool IsLive
         {
-            get { return m_Enabled && !m_Destroyed && m_GameObject != null && m_GameObject.activeInHierarchy; }
+            get { return m_Enabled && !m_Destroyed && !ReferenceEquals(m_GameObject, null) && TransformSnapshot.ActiveInHierarchy(m_GameObject); }
         }
 
         internal abstract Shape3D WorldShape();

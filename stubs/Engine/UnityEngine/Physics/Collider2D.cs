@@ -10,6 +10,8 @@ namespace UnityEngine
         bool m_IsTrigger;
         Vector2 m_Offset;
         PhysicsMaterial2D m_SharedMaterial;
+        [NonSerialized] Shape2D m_Shape;
+        [NonSerialized] TransformSnapshot m_ShapePlacement;
 
         protected Collider2D()
         {
@@ -25,7 +27,11 @@ namespace UnityEngine
         public Vector2 offset
         {
             get { return m_Offset; }
-            set { m_Offset = value; }
+            set
+            {
+                m_Offset = value;
+                ShapeChanged();
+            }
         }
 
         public PhysicsMaterial2D sharedMaterial
@@ -53,7 +59,7 @@ namespace UnityEngine
 
         internal bool IsLive
         {
-            get { return m_Enabled && !m_Destroyed && m_GameObject != null && m_GameObject.activeInHierarchy; }
+            get { return m_Enabled && !m_Destroyed && !ReferenceEquals(m_GameObject, null) && TransformSnapshot.ActiveInHierarchy(m_GameObject); }
         }
 
         // The Rigidbody2D the collider moves with: on its own object or the nearest parent.
@@ -73,7 +79,25 @@ namespace UnityEngine
             }
         }
 
-        internal abstract Shape2D WorldShape();
+        // The world shape, rebuilt when the collider's data changed or its Transform or a parent moved.
+        internal Shape2D WorldShape()
+        {
+            Transform t = m_GameObject.transform;
+            if (m_Shape == null || !m_ShapePlacement.Matches(t))
+            {
+                m_Shape = BuildWorldShape();
+                m_ShapePlacement = m_ShapePlacement ?? new TransformSnapshot();
+                m_ShapePlacement.Take(t);
+            }
+            return m_Shape;
+        }
+
+        internal void ShapeChanged()
+        {
+            m_Shape = null;
+        }
+
+        internal abstract Shape2D BuildWorldShape();
 
         internal Vector2 ToWorld(Matrix4x4 localToWorld, Vector2 local)
         {

@@ -17,10 +17,11 @@ namespace UnityEngine
                     return;
                 }
                 m_Points = (Vector2[])value.Clone();
+                ShapeChanged();
             }
         }
 
-        internal override Shape2D WorldShape()
+        internal override Shape2D BuildWorldShape()
         {
             Matrix4x4 m = transform.localToWorldMatrix;
             var world = new Vector2[m_Points.Length];

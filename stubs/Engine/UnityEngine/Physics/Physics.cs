@@ -8,9 +8,8 @@ namespace UnityEngine
 {
     public static class Physics
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
+        // Every layer but Ignore Raycast.
+        public const int DefaultRaycastLayers = ~(1 << 2);
 
         // All the hits along the ray, nearest first.
         public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)

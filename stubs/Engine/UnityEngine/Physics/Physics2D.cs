@@ -10,9 +10,8 @@ namespace UnityEngine
 {
     public static class Physics2D
     {
-        public const int IgnoreRaycastLayer = 1 << 2;
-        public const int DefaultRaycastLayers = ~IgnoreRaycastLayer;
-        public const int AllLayers = ~0;
+        // Every layer but Ignore Raycast.
+        public const int DefaultRaycastLayers = ~(1 << 2);
 
         public static Vector2 gravity { get; set; } = new Vector2(0f, -9.81f);
 

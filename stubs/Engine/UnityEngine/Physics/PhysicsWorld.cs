@@ -70,31 +70,31 @@ namespace UnityEngine
             s_Bodies2D.Add(body);
         }
 
-        static bool OnLayers(Component c, int layerMask)
+        // The colliders of the queries: enabled, on an active object, on the layers of the mask.
+        public static List<Collider2D> Colliders2D(int layerMask)
         {
-            return (layerMask & (1 << c.m_GameObject.layer)) != 0;
-        }
-
-        public static IEnumerable<Collider2D> Colliders2D(int layerMask)
-        {
-            foreach (Collider2D c in s_Colliders2D.ToArray())
+            var result = new List<Collider2D>();
+            foreach (Collider2D c in s_Colliders2D)
             {
-                if (c.IsLive && OnLayers(c, layerMask))
+                if (!c.m_Destroyed && (layerMask & (1 << c.m_GameObject.layer)) != 0 && c.IsLive)
                 {
-                    yield return c;
+                    result.Add(c);
                 }
             }
+            return result;
         }
 
-        public static IEnumerable<Collider> Colliders3D(int layerMask)
+        public static List<Collider> Colliders3D(int layerMask)
         {
-            foreach (Collider c in s_Colliders3D.ToArray())
+            var result = new List<Collider>();
+            foreach (Collider c in s_Colliders3D)
             {
-                if (c.IsLive && OnLayers(c, layerMask))
+                if (!c.m_Destroyed && (layerMask & (1 << c.m_GameObject.layer)) != 0 && c.IsLive)
                 {
-                    yield return c;
+                    result.Add(c);
                 }
             }
+            return result;
         }
 
         public static void Reset()
