@@ -18,6 +18,12 @@ namespace UnityEngine
             get { return m_GameObject.transform; }
         }
 
+        // Unity 4's shortcut to the renderer on the same object.
+        public Renderer renderer
+        {
+            get { return m_GameObject.GetComponent<Renderer>(); }
+        }
+
         public override string name
         {
             get { return m_GameObject != null ? m_GameObject.name : base.name; }
