@@ -2,40 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 
-public enum InsectTypeData
-{
-    UNDEFINED,
-    GENERIC,
-    FLY,
-    BEETLE,
-    BEETLE_MALE,
-    BEETLE_FEMALE,
-    BEETLE_DARK,
-    BEETLE_LIGHT,
-    CATERPILLAR,
-    CATERPILLAR_CHRYSALIS,
-    DADDY_LONGLEG,
-    DRAGONFLY,
-    DRAGONFLY_MALE,
-    DRAGONFLY_FEMALE,
-    EARWIG,
-    FIREFLY,
-    FIREFLY_MALE,
-    FIREFLY_FEMALE,
-    IGNORE,
-    LADYBUG,
-    LOCUST,
-    LOCUST_SWARM,
-    LOCUST_SWARM_MALE,
-    LOCUST_SWARM_FEMALE,
-    MOSQUITO,
-    MOTH,
-    SPIDER,
-    WASP,
-    WORM,
-    ZOMBIE_SPIDER
-};
-
 public enum InsectPhysics : int
 {
     NO_PHYSICS = 0,
@@ -213,7 +179,7 @@ public class Insect : GameObject2D
         }
     }
 
-    InsectTypeData insect_type = InsectTypeData.UNDEFINED;
+    InsectTypeData insect_type = null;
 
     private const float default_insect_z = -0.2f;
 

@@ -339,7 +339,7 @@ public class UIHighScoresListTopScores : MonoBehaviour
 
 
         int level_id = level_id_to_load;
-        LevelData.Data level_data = GameEngine.Singleton.GetComponent<LevelList>().GetDataById( level_id );
+        LevelListData level_data = GameEngine.Singleton.GetComponent<LevelList>().GetDataById( level_id );
         string filename_levelStr = level_data.filename;
 
         this.playerScoresRoot.SetActive( false );
@@ -705,7 +705,7 @@ public class UIHighScoresListTopScores : MonoBehaviour
         lookupFailedRootGO.SetActive(false);
 
         int level_id = level_id_to_load;
-        LevelData.Data level_data = GameEngine.Singleton.GetComponent<LevelList>().GetDataById( level_id );
+        LevelListData level_data = GameEngine.Singleton.GetComponent<LevelList>().GetDataById( level_id );
         string filename_levelStr = level_data.filename;
 
         titleBar.GetComponent< tk2dTextMesh >().textKey = filename_levelStr;

@@ -1,0 +1,8 @@
+/// <summary>
+/// Weather a level is played in.
+/// </summary>
+public enum Condition_Weather
+{
+    CLEAR,
+    RAINY
+}
