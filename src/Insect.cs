@@ -2,6 +2,40 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 
+public enum InsectTypeID
+{
+    UNDEFINED,
+    GENERIC,
+    FLY,
+    BEETLE,
+    BEETLE_MALE,
+    BEETLE_FEMALE,
+    BEETLE_DARK,
+    BEETLE_LIGHT,
+    CATERPILLAR,
+    CATERPILLAR_CHRYSALIS,
+    DADDY_LONGLEG,
+    DRAGONFLY,
+    DRAGONFLY_MALE,
+    DRAGONFLY_FEMALE,
+    EARWIG,
+    FIREFLY,
+    FIREFLY_MALE,
+    FIREFLY_FEMALE,
+    IGNORE,
+    LADYBUG,
+    LOCUST,
+    LOCUST_SWARM,
+    LOCUST_SWARM_MALE,
+    LOCUST_SWARM_FEMALE,
+    MOSQUITO,
+    MOTH,
+    SPIDER,
+    WASP,
+    WORM,
+    ZOMBIE_SPIDER
+};
+
 public enum InsectPhysics : int
 {
     NO_PHYSICS = 0,
