@@ -586,7 +586,7 @@ public class SilkThread : GameObject2D
 			SpiderWeb web = m_ConnectedWebs[i];
 			if (web != null)
 			{
-				m_Owner.RemoveSpiderWeb(web);
+				m_Owner.RemoveSpiderWeb(web, false);
 				i--;
 			}
 		}
