@@ -861,7 +861,7 @@ public abstract class GameMode : MonoBehaviour
 		TrackSocietyRankStats();
 	}
 	
-	public virtual void GameOver(Spider.DamageType death_type = Spider.DamageType.DEFAULT_DEAD)
+	public virtual void GameOver(Spider.DamageType death_type = Spider.DamageType.DEFAULT)
 	{
 		// Guards against repeat calls; the spiders die and the timers are set only once per
 		// instance.

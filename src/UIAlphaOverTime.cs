@@ -1,0 +1,73 @@
+using UnityEngine;
+
+/// <summary>
+/// Fades the tk2d sprites and text meshes of this object and its children in when it is switched on,
+/// and out on "Dismiss", after which it switches the object off. Runs on UI time, so it also fades
+/// while the game is paused.
+/// </summary>
+public class UIAlphaOverTime : MonoBehaviour
+{
+    public float interpolation_time = 0.5f;
+    public float max_alpha = 1.0f;
+
+    private float m_Alpha;
+    private float m_TargetAlpha;
+
+    void OnEnable()
+    {
+        SetAlpha(0.0f);
+        m_TargetAlpha = max_alpha;
+    }
+
+    void Update()
+    {
+        float step = (interpolation_time > 0.0f) ? max_alpha * tk2dUITime.deltaTime / interpolation_time : max_alpha;
+        if (m_TargetAlpha > m_Alpha)
+            SetAlpha(Mathf.Min(m_Alpha + step, m_TargetAlpha));
+        else
+            SetAlpha(Mathf.Max(m_Alpha - step, m_TargetAlpha));
+
+        if (m_TargetAlpha == 0.0f && m_Alpha == 0.0f)
+        {
+            gameObject.SetActive(false);
+        }
+    }
+
+    public void SetAlphaToMax()
+    {
+        m_TargetAlpha = max_alpha;
+        SetAlpha(max_alpha);
+    }
+
+    void Dismiss()
+    {
+        // With its fade switched off it has nothing to wait for.
+        if (!enabled)
+        {
+            gameObject.SetActive(false);
+            return;
+        }
+
+        m_TargetAlpha = 0.0f;
+    }
+
+    private void SetAlpha(float alpha)
+    {
+        m_Alpha = alpha;
+
+        foreach (tk2dBaseSprite sprite in GetComponentsInChildren<tk2dBaseSprite>())
+        {
+            Color color = sprite.color;
+            color.a = alpha;
+            sprite.color = color;
+        }
+
+        foreach (tk2dTextMesh text_mesh in GetComponentsInChildren<tk2dTextMesh>())
+        {
+            Color color = text_mesh.color;
+            color.a = alpha;
+            text_mesh.color = color;
+            text_mesh.Commit();
+        }
+    }
+}
