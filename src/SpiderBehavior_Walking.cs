@@ -636,8 +636,8 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		float num2 = GameEngine.Singleton.MinSwipeMagnitudeToJump * Spider.CameraScaleFactor;
 		if (sqrMagnitude > Mathf.Pow(num2, 2f))
 		{
-			Vector2 vector = GetGamePlane().ScreenPointToGameLocation(spiderInput.m_FirstTouchLocationScreen, evenIfOffscreen: false);
-			Vector2 vector2 = GetGamePlane().ScreenPointToGameLocation(spiderInput.m_CurrentTouchLocationScreen, evenIfOffscreen: false);
+			Vector2 vector = GetGamePlane().ScreenPointToGameLocation(spiderInput.m_FirstTouchLocationScreen);
+			Vector2 vector2 = GetGamePlane().ScreenPointToGameLocation(spiderInput.m_CurrentTouchLocationScreen);
 			Vector2 position = GetSpider().Position2;
 			LineSegment lineSegment = new LineSegment(vector, vector2);
 			Vector2 closestPoint = lineSegment.GetClosestPoint(position);
@@ -896,10 +896,10 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		float range = 100f;
 		float max_distance = 2500f;
 		ClosestPointOnPathInfo pathInfo;
-		graph.GetClosestPointToPointInDirection(out pathInfo, currentGraphEdge, GetSpider().Position2, point, preferRight: false, max_distance, gamePlane, range);
+		graph.GetClosestPointToPointInDirection(out pathInfo, currentGraphEdge, GetSpider().Position2, point, dirStartToEnd: false, max_distance, gamePlane, range);
 		// The right-hand search is capped at the left result's path distance plus the range, and
 		// the side with the smaller remaining distance wins. Ties go right.
-		graph.GetClosestPointToPointInDirection(out var pathInfo2, currentGraphEdge, GetSpider().Position2, point, preferRight: true, pathInfo.pathDistance + range, gamePlane, range);
+		graph.GetClosestPointToPointInDirection(out var pathInfo2, currentGraphEdge, GetSpider().Position2, point, dirStartToEnd: true, pathInfo.pathDistance + range, gamePlane, range);
 		if (pathInfo.distance < pathInfo2.distance)
 		{
 			return RelativeMove.Left;
@@ -964,7 +964,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 					return;
 				}
 			}
-			Vector2 touchLocation = GetGamePlane().ScreenPointToGameLocation(m_PreviousTouchLocationScreen, evenIfOffscreen: false);
+			Vector2 touchLocation = GetGamePlane().ScreenPointToGameLocation(m_PreviousTouchLocationScreen);
 			m_DesiredMoveDir = GetBestDirectionToLocation(touchLocation);
 		}
 		// Walking starts only after the touch has been held for TouchTimeBeforeWalking. Until then
@@ -982,7 +982,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 			if (sqrMagnitude2 > Mathf.Pow(num3, 2f))
 			{
 				m_PreviousTouchLocationScreen = input_location;
-				Vector2 touchLocation2 = GetGamePlane().ScreenPointToGameLocation(m_PreviousTouchLocationScreen, evenIfOffscreen: false);
+				Vector2 touchLocation2 = GetGamePlane().ScreenPointToGameLocation(m_PreviousTouchLocationScreen);
 				m_DesiredMoveDir = GetBestDirectionToLocation(touchLocation2);
 			}
 		}

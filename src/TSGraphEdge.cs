@@ -184,9 +184,9 @@ public class TSGraphEdge : MonoBehaviour
 
     /// <summary>
     /// The end-to-start case is checked first, so on a self-loop edge a non-directional edge
-    /// returns the start node. bIgnoreTraversalFlags is accepted but not read here.
+    /// returns the start node. exclude_convex_corners is accepted but not read here.
     /// </summary>
-    public bool Traverse(TSGraphNode node, out TSGraphNode next, bool bIgnoreTraversalFlags = false)
+    public bool Traverse(TSGraphNode node, out TSGraphNode next, bool exclude_convex_corners = false)
     {
         if (node == GetEndNode() && CanTraverseFromEndToStart())
         {

@@ -396,6 +396,43 @@ public class Poly2D
         }
         return hit_initialized;
     }
+
+    // Finds the closest point on any edge; true when it lies within maxDist. The edge keeps the
+    // vertex order, so RotateVector(B - A, 90) is its outward normal.
+    public bool GetNearestPointOnPolyEdge(Vector2 point, float maxDist, out Vector2 nearestPoint, out LineSegment nearestEdge)
+    {
+        return GetNearestPointOnAlignedPolyEdge(point, Vector2.zero, float.NegativeInfinity, maxDist, out nearestPoint, out nearestEdge);
+    }
+
+    // Same, but only over edges whose outward normal faces dir with a dot product of at least validAngleDot.
+    public bool GetNearestPointOnAlignedPolyEdge(Vector2 pos, Vector2 dir, float validAngleDot, float maxDist, out Vector2 point, out LineSegment edge)
+    {
+        point = pos;
+        edge = new LineSegment(pos, pos);
+        float closest_sq = maxDist * maxDist;
+        bool found = false;
+        int c = NumVerts;
+        for (int i = 0; i < c; i++)
+        {
+            LineSegment LS = new LineSegment(m_Verts[i], m_Verts[(i + 1) % c]);
+            Vector2 normal = TSMath.RotateVector((LS.B - LS.A).normalized, 90f);
+            if (Vector2.Dot(normal, dir) < validAngleDot)
+            {
+                continue;
+            }
+
+            Vector2 closest = LS.GetClosestPoint(pos);
+            float dist_sq = (closest - pos).sqrMagnitude;
+            if (dist_sq <= closest_sq)
+            {
+                found = true;
+                closest_sq = dist_sq;
+                point = closest;
+                edge = LS;
+            }
+        }
+        return found;
+    }
 }
  
 public static class TSMath
