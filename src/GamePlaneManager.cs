@@ -35,9 +35,10 @@ public class GamePlaneManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Runs before the level's Start calls. Spiders register themselves in Init; every other
-    /// GameObject2D is placed here. The plane holding the spider (else the first plane) becomes
-    /// current and all others are hidden.
+    /// Runs before the level's Start calls. The plane holding the spider (else the first plane)
+    /// becomes current. Spiders register themselves in Init; every other GameObject2D is placed
+    /// here, before the other planes are hidden so that their objects are still found and hide
+    /// with them.
     /// </summary>
     void SetupLevel()
     {
@@ -47,25 +48,24 @@ public class GamePlaneManager : MonoBehaviour
         if (m_GamePlanes.Count == 0)
             return;
 
-        foreach (GameObject2D go2D in FindObjectsOfType<GameObject2D>())
-        {
-            if (!(go2D is Spider))
-                RegisterGameObject2DWithGamePlane(go2D, false);
-        }
-
         GamePlane start_plane = null;
         GameObject spider = GameObject.FindGameObjectWithTag("Spider");
         if (spider != null)
             start_plane = GetPlaneByWorldTransform(spider.transform);
         if (start_plane == null)
             start_plane = m_GamePlanes[0];
+        SetCurrentGamePlane(start_plane, false);
 
+        foreach (GameObject2D go2D in FindObjectsOfType<GameObject2D>())
+        {
+            if (!(go2D is Spider))
+                RegisterGameObject2DWithGamePlane(go2D, false);
+        }
         foreach (GamePlane plane in m_GamePlanes)
         {
             if (plane != start_plane)
                 plane.NotifyIsCurrent(false);
         }
-        SetCurrentGamePlane(start_plane, false);
     }
 
     /// <summary>
