@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using UnityEngine;
 using System;
 
-public enum InsectTypeData
+public enum InsectTypeID
 {
     UNDEFINED,
     GENERIC,
@@ -213,7 +213,7 @@ public class Insect : GameObject2D
         }
     }
 
-    InsectTypeData insect_type = InsectTypeData.UNDEFINED;
+    InsectTypeData insect_type = null;
 
     private const float default_insect_z = -0.2f;
 
