@@ -1,0 +1,9 @@
+/// <summary>
+/// Rendering quality tiers a platform can run at.
+/// </summary>
+public enum PlatformQuality
+{
+	Low,
+	Medium,
+	High
+}
