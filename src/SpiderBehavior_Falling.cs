@@ -156,7 +156,7 @@ public class SpiderBehavior_Falling : SpiderBehavior
                 GetSpider().transform.position = hit_point;
                 GetSpider().SetOrientationByNormal(hit_info.edgeNormal);
                 GetSpider().CurrentGraphEdge = hit_info.edge;
-                GetSpider().EnterWalkingBehavior();
+                GetSpider().EnterWalkingBehavior(false);
             }
             else
             {

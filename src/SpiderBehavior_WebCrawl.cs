@@ -1021,7 +1021,7 @@ public class SpiderBehavior_WebCrawl : SpiderBehavior {
         // web where it started.
         m_PreviousOnWebLocation = web.GameToLocalPosition(loc);
 
-        spider.SetAnchored(true);
+        spider.SetAnchored(true, true);
         m_DesiredMoveSpeed = 0;
 
         spider.AnchoredSpiderWeb = web;
@@ -1033,7 +1033,7 @@ public class SpiderBehavior_WebCrawl : SpiderBehavior {
   /////////////////////////////////////////////////////////////////////////
   private void DeAnchor() {
     Spider spider = GetSpider();
-    spider.SetAnchored(false);
+    spider.SetAnchored(false, true);
 
     // sucks to be off this collision for 1 frame -- makes you fall a bit unintentionally.
 
