@@ -19,7 +19,8 @@ public class DynamicSpiderPath : MonoBehaviour
 	public InternalSilkThreadType allowedInternalSilkThreadType = InternalSilkThreadType.ALLOW_WHEN_NOT_MOVING;
 	public GameObject m_MeshesRoot;
 
-	// Where a spider crushed by this path is sent; the lower priority wins between two paths.
+	// A spider crushed by this path loses m_LoseSilkThreadOnCrush silk and is sent to this
+	// teleporter; between two paths the lower m_TeleporterPriority wins.
 	public TeleportSpiderTrigger m_TeleportSpiderWhenNotDead;
 	public int m_TeleporterPriority = 0;
 	public int m_LoseSilkThreadOnCrush = 1;

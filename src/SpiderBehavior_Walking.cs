@@ -924,7 +924,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		{
 			if (DoesTouchCancelFreeLook(deltaTime))
 			{
-				m_CameraManager.CancelFreeLook(immediate: false);
+				m_CameraManager.CancelFreeLook(bImmediate: false);
 			}
 			else
 			{
@@ -1112,7 +1112,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		// The bounce goes along the given normal, scaled by SlipperySurfaceBounceScalar, and
 		// starts a slipping fall.
 		Vector2 fallingVelocity = normal_vector * slipperySurfaceBounceScalar;
-		GetSpider().InitFall(isSlipping: true, fallingVelocity);
+		GetSpider().InitFall(bIsSlipping: true, fallingVelocity);
 		return true;
 	}
 

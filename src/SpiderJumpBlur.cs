@@ -20,8 +20,11 @@ public class SpiderJumpBlur : MonoBehaviour
 
 	void Update()
 	{
-		if( m_Alpha != m_TargetAlpha )
-			SetAlpha( Mathf.MoveTowards( m_Alpha, m_TargetAlpha, Time.deltaTime / FadeTime ) );
+		float step = Time.deltaTime / FadeTime;
+		if( m_TargetAlpha > m_Alpha )
+			SetAlpha( Mathf.Min( m_Alpha + step, m_TargetAlpha ) );
+		else if( m_TargetAlpha < m_Alpha )
+			SetAlpha( Mathf.Max( m_Alpha - step, m_TargetAlpha ) );
 	}
 
 	public void TurnOnBlur()

@@ -5,7 +5,7 @@ using UnityEngine;
 /// and out on "Dismiss", after which it switches the object off. Runs on UI time, so it also fades
 /// while the game is paused.
 /// </summary>
-public class UIAlphaOverTime : MonoBehaviour
+public class UIAlphaOverTime : UIInterpolator
 {
     public float interpolation_time = 0.5f;
     public float max_alpha = 1.0f;
