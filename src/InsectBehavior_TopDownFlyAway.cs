@@ -187,7 +187,7 @@ public class InsectBehavior_TopDownFlyAway : InsectBehavior
 		case FlyState.FLYING:
 			// if close to destination, change states
 
-			if (FlyToPoint(deltaTime, flight_destination, fly_speed, rot_per_second))
+			if (FlyToPoint(deltaTime, flight_destination, fly_speed, rot_per_second, 10f))
 			{
 				SetFlyState(FlyState.LANDING);
 				return;
