@@ -5,13 +5,7 @@ using Xunit;
 
 public class GameStatisticTests : IDisposable
 {
-    readonly string m_DataPath = Path.Combine(Path.GetTempPath(), "game-tests-" + Guid.NewGuid().ToString("N"));
-
-    public GameStatisticTests()
-    {
-        Application.persistentDataPath = m_DataPath;
-        EngineHost.Reset();
-    }
+    readonly string m_DataPath = GameRun.NewDataFolder();
 
     public void Dispose()
     {

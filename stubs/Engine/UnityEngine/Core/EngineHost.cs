@@ -196,9 +196,15 @@ namespace UnityEngine
             }
         }
 
-        // Clears the world between tests: every object, queue and clock; the registries stay.
+        // Clears the world between tests: every object (destroyed without messages), queue and clock; the registries
+        // stay.
         public static void Reset()
         {
+            foreach (GameObject go in s_GameObjects.Concat(s_Assets))
+            {
+                go.m_Destroyed = true;
+                go.m_Components.ForEach(c => c.m_Destroyed = true);
+            }
             s_GameObjects.Clear();
             s_Behaviours.Clear();
             s_StartQueue.Clear();

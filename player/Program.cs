@@ -1,0 +1,106 @@
+// The start: does what Unity's player does for these scripts. It registers the scene and prefab builders, loads the
+// first scene, runs the frame loop, feeds the input commands (standard input or a file) and prints the log and the
+// screen text, and at the end of the input quits as Unity does.
+using System;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+public static class Program
+{
+    public static int Main(string[] args)
+    {
+        string data = "player-data";
+        TextReader input = Console.In;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if (args[i] == "--data" && i + 1 < args.Length)
+            {
+                data = args[++i];
+            }
+            else
+            {
+                input = File.OpenText(args[i]);
+            }
+        }
+        Application.persistentDataPath = Path.GetFullPath(data);
+        Directory.CreateDirectory(Application.persistentDataPath);
+        tk2dTextMesh.TextChanged += mesh => Console.WriteLine("[screen] " + mesh.name + ": " + mesh.text);
+        Boot();
+        string line;
+        while (!EngineHost.HasQuit && (line = input.ReadLine()) != null)
+        {
+            Run(line.Trim());
+        }
+        EngineHost.Quit();
+        return 0;
+    }
+
+    // Registers every scene and prefab and loads the first scene, as the player does when it starts.
+    public static void Boot()
+    {
+        tk2dTextMesh.Localize = LocalizationHelper.Lookup;
+        Scenes.Register();
+        EngineHost.LoadSceneNow(Scenes.First);
+    }
+
+    public static void Run(string command)
+    {
+        string[] words = command.Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+        if (words.Length == 0 || words[0].StartsWith("#"))
+        {
+            return;
+        }
+        switch (words[0])
+        {
+            case "wait":
+                EngineHost.RunFrames(int.Parse(words[1]));
+                break;
+            case "touch":
+                Input.TouchDown(new Vector2(float.Parse(words[1]), float.Parse(words[2])));
+                break;
+            case "move":
+                Input.TouchMove(new Vector2(float.Parse(words[1]), float.Parse(words[2])));
+                break;
+            case "release":
+                Input.TouchRelease();
+                break;
+            case "key":
+                Input.PressKey(Key(words[1]));
+                Input.ReleaseKey(Key(words[1]));
+                break;
+            case "keydown":
+                Input.PressKey(Key(words[1]));
+                break;
+            case "keyup":
+                Input.ReleaseKey(Key(words[1]));
+                break;
+            case "click":
+                Click(string.Join(" ", words.Skip(1)));
+                break;
+            case "quit":
+                EngineHost.Quit();
+                break;
+            default:
+                Console.WriteLine("[player] unknown command: " + command);
+                break;
+        }
+    }
+
+    static KeyCode Key(string name)
+    {
+        return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
+    // Clicks the tk2d UI item on the active object of that name.
+    public static bool Click(string name)
+    {
+        tk2dUIItem item = UnityEngine.Object.FindObjectsOfType<tk2dUIItem>().FirstOrDefault(i => i.name == name);
+        if (item == null || !item.SimulateClick())
+        {
+            Console.WriteLine("[player] nothing to click: " + name);
+            return false;
+        }
+        return true;
+    }
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public static class HudPrefab
+{
+    public static Object Build()
+    {
+        return null;
+    }
+}

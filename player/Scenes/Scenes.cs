@@ -1,0 +1,21 @@
+// The scenes and prefabs of the game, built in code (Unity would load them from scene files): each builder makes the
+// objects its scene holds, with the tags, layers, inspector values and prefab references that its jobs need.
+using UnityEngine;
+
+public static class Scenes
+{
+    public const string First = "00_Boot";
+
+    public static void Register()
+    {
+        EngineHost.RegisterScene(First, BootScene.Build);
+        EngineHost.RegisterScene("01_LOAD_MemoryMaster", MasterScenes.MemoryMaster);
+        EngineHost.RegisterScene("01_LOAD_Settings", MasterScenes.Settings);
+        EngineHost.RegisterScene("01_LOAD_UIMaster", MasterScenes.UIMaster);
+        EngineHost.RegisterScene("01_LOAD_InputMaster", MasterScenes.InputMaster);
+        EngineHost.RegisterScene("01_LOAD_GameEngine", MasterScenes.GameEngine);
+        EngineHost.RegisterScene("XX_WORLDMAP", LevelScenes.WorldMap);
+        EngineHost.RegisterScene("CarriageHouse", LevelScenes.CarriageHouse);
+        EngineHost.RegisterResource("InGameUIMaster", HudPrefab.Build);
+    }
+}
