@@ -158,6 +158,7 @@ public class SaveManager : MonoBehaviour
 			        float v_level_percentage = PreviewLabs.PlayerPrefs.GetFloat(key_nickname + "_LEVEL_PERCENTAGE_EATEN", 0);
 			        int v_num_eaten = PreviewLabs.PlayerPrefs.GetInt(key_nickname + "_NUM_EATEN", 0);
 			        int v_socrank = PreviewLabs.PlayerPrefs.GetInt(key_nickname + "_SOCRANK", 1);
+			        int v_session_id = PreviewLabs.PlayerPrefs.GetInt(key_nickname + "_SESHID", 0);
 			        bool v_submitted = PreviewLabs.PlayerPrefs.GetBool(key_nickname + "_SUBMITTED_SCORE", false);
 
 			        // v_score may be -1 if never submitted...
@@ -171,6 +172,7 @@ public class SaveManager : MonoBehaviour
 				        c_score.time = v_level_time;
 				        c_score.percentage_bugs_eaten = v_level_percentage;
 				        c_score.num_bugs_eaten = v_num_eaten;
+				        c_score.session_id = v_session_id;
 
 				        // Maps the old combined code to weather and time, for example 3 becomes
 				        // RAINY at NIGHT. Any other code leaves the default values on c_score.

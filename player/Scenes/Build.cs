@@ -16,4 +16,32 @@ public static class Build
         }
         return go;
     }
+
+    // An object that starts switched off.
+    public static GameObject Off(string name, GameObject parent = null)
+    {
+        GameObject go = Obj(name, parent);
+        go.SetActive(false);
+        return go;
+    }
+
+    // A text mesh showing text.
+    public static tk2dTextMesh Text(string name, GameObject parent, string text = "")
+    {
+        tk2dTextMesh mesh = Obj(name, parent).AddComponent<tk2dTextMesh>();
+        mesh.text = text;
+        return mesh;
+    }
+
+    // A tk2d button with its label: a click broadcasts message to target, or switches activate on or off.
+    public static MenuButton Button(string name, GameObject parent, string label, GameObject target, string message, GameObject activate = null)
+    {
+        tk2dTextMesh mesh = Text(name, parent, label);
+        mesh.gameObject.AddComponent<tk2dUIItem>();
+        MenuButton button = mesh.gameObject.AddComponent<MenuButton>();
+        button.message_target = target;
+        button.message_id = message ?? string.Empty;
+        button.activation_target = activate;
+        return button;
+    }
 }

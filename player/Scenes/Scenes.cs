@@ -17,5 +17,7 @@ public static class Scenes
         EngineHost.RegisterScene("XX_WORLDMAP", LevelScenes.WorldMap);
         EngineHost.RegisterScene("CarriageHouse", LevelScenes.CarriageHouse);
         EngineHost.RegisterResource("InGameUIMaster", HudPrefab.Build);
+        EngineHost.RegisterResource(MasterScenes.SkeletonSide, () => MasterScenes.Skeleton("Spider_Side"));
+        EngineHost.RegisterResource(MasterScenes.SkeletonTop, () => MasterScenes.Skeleton("Spider_Top"));
     }
 }

@@ -27,6 +27,10 @@ public static class GameRun
             Application.persistentDataPath = dataFolder;
             EngineHost.Reset();
         }
+        // A new player process starts with the engine's flags and the input asset unset.
+        GameEngine.s_bAppShuttingDown = false;
+        GameEngine.s_bLevelLoading = false;
+        InControl.InputManager.Reset();
         Program.Boot();
     }
 

@@ -1,14 +1,15 @@
 // Stand-in for 2D Toolkit's tk2dTextMesh (outside code), with the additions of the game's own copy of tk2d
 // (textKey, capsStyle, maxNumLines, desiredFontSize, fontSize, sizeToFit, justChangedTextSize, UpdateDropShadow).
 // A data holder: no glyph mesh is built. Setting textKey shows the key's localised string. TextChanged tells the
-// player what the screen shows.
+// player what the screen shows: a new text of a mesh on screen, and the text of a mesh that comes on screen.
 using System;
 using UnityEngine;
 
 [RequireComponent(typeof(MeshRenderer), typeof(MeshFilter))]
 public class tk2dTextMesh : MonoBehaviour
 {
-    // Raised when a text mesh (not one in a prefab asset) gets a new text.
+    // Raised when a text mesh that is on screen (active and enabled, not in a prefab asset) gets a new text, and when
+    // a text mesh with a text comes on screen.
     public static event Action<tk2dTextMesh> TextChanged;
 
     // Turns a textKey into the string shown; set by whoever provides the game's localisation. Unset, the key
@@ -92,6 +93,14 @@ public class tk2dTextMesh : MonoBehaviour
         ShowTextKey();
     }
 
+    void OnEnable()
+    {
+        if (m_Text.Length > 0)
+        {
+            TextChanged?.Invoke(this);
+        }
+    }
+
     // Nothing to rebuild: the stand-in draws no mesh.
     public void Commit()
     {
@@ -119,7 +128,7 @@ public class tk2dTextMesh : MonoBehaviour
             return;
         }
         m_Text = value;
-        if (!gameObject.m_IsAsset)
+        if (m_EnableCalled)
         {
             TextChanged?.Invoke(this);
         }
