@@ -39,8 +39,7 @@ public class SpiderSkinDatabase : MonoBehaviour
 
   public void Load()
   {
-    // Load runs only once. Later calls return at once, including the calls made from
-    // GetSpiderSkinForPlayer.
+    // Load runs only once. Later calls return at once.
     if (bLoaded)
     {
       return;
@@ -120,14 +119,14 @@ public class SpiderSkinDatabase : MonoBehaviour
   
   
   /// <summary>
-  /// Loads first if player 1 has no skin yet. Returns null and logs for a player other than 1 or 2,
-  /// or for an ID missing from the array.
+  /// Assigns the skins first if player 1 has none yet (a slot new since Load). Returns null and
+  /// logs for a player other than 1 or 2, or for an ID missing from the array.
   /// </summary>
   public SpiderSkinInfo GetSpiderSkinForPlayer(int player)
   {
     if (SaveManager.Singleton.CurrentSession.SkinID_Player1 == SpiderSkinID.UNDEFINED)
     {
-      Load();
+      ResetSkinData();
     }
     
     if(player == 1)

@@ -102,7 +102,7 @@ public static class MasterScenes
         {
             SkinDatabase(),
             Prefab<TSLocationService>("TSLocationService"),
-            Prefab<InsectLibrary>("InsectLibrary"),
+            InsectLibraryPrefab(),
             Prefab<LocalNotificationManager>("LocalNotificationManager"),
             SaveManagerPrefab(),
         });
@@ -179,6 +179,17 @@ public static class MasterScenes
     {
         GameObject go = Obj(tag, null, tag);
         go.AddComponent<T>();
+        return go;
+    }
+
+    // The insect kinds the levels and the code name.
+    static GameObject InsectLibraryPrefab()
+    {
+        GameObject go = Prefab<InsectLibrary>("InsectLibrary");
+        foreach (string id in new[] { "INSECT_ANT", "INSECT_CLUSTERFLY", "INSECT_DRAGONFLY", "INSECT_GNAT", "INSECT_HORNET_ANGRY", "INSECT_MARSHFLY", "INSECT_SNAKEFLY" })
+        {
+            go.GetComponent<InsectLibrary>().insect_types.Add(new InsectTypeData { name_string_id = id });
+        }
         return go;
     }
 

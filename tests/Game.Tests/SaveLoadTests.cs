@@ -44,6 +44,19 @@ public class SaveLoadTests : IDisposable
             GameEngine.Singleton.GetComponent<GameConditions>().ConditionIDIndex);
     }
 
+    [Fact]
+    public void ASlotThatNeverHadSkinsGetsTheUnlockedOnesWhenItsSpiderAsks()
+    {
+        GameRun.Start(m_DataPath);
+        BootTests.UntilBooted();
+        SaveManager.Singleton.GlobalData.current_session_index = 1;
+
+        SpiderSkinInfo skin = SpiderSkinDatabase.Singleton.GetSpiderSkinForPlayer(1);
+
+        Assert.Equal(SpiderSkinID.HABN, skin.skin_id);
+        Assert.NotEqual(SpiderSkinID.UNDEFINED, SaveManager.Singleton.CurrentSession.SkinID_Player2);
+    }
+
     // Version 1 moved the slots' local scores into the shared table, version 2 only deletes them; both had one skin
     // for all slots.
     [Theory]
