@@ -156,10 +156,11 @@ public static class MasterScenes
         return dialog;
     }
 
-    // A save slot button: its click reaches MainMenuManager.OnSessionSlotButtonPressed with the item.
+    // A save slot button, named and labelled from 1: its click reaches MainMenuManager.OnSessionSlotButtonPressed with
+    // the item.
     static void SessionSlot(int index, GameObject parent, GameObject menu)
     {
-        string name = "Slot" + index;
+        string name = "Slot" + (index + 1);
         GameObject go = Obj(name, parent);
         tk2dUIItem item = go.AddComponent<tk2dUIItem>();
         item.sendMessageTarget = menu;
