@@ -73,7 +73,7 @@ public static class HudPrefab
         hud.m_GamePlaneCompass.direction_icons = new GameObject[System.Enum.GetValues(typeof(CompassDirection)).Length];
         for (int i = 0; i < hud.m_GamePlaneCompass.direction_icons.Length; i++)
         {
-            hud.m_GamePlaneCompass.direction_icons[i] = Off("Compass" + (CompassDirection)i, hud.m_GamePlaneCompass.gameObject);
+            hud.m_GamePlaneCompass.direction_icons[i] = Group("Compass" + (CompassDirection)i, hud.m_GamePlaneCompass.gameObject);
         }
 
         hud.SFX_TackleMultiplier_2x = new AudioGroup();
@@ -90,7 +90,7 @@ public static class HudPrefab
         return root;
     }
 
-    // A group the HUD states switch: off until summoned, fading out on "Dismiss".
+    // An object the HUD switches: off until summoned, fading out on "Dismiss".
     static GameObject Group(string name, GameObject parent)
     {
         GameObject group = Off(name, parent);
