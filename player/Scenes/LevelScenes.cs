@@ -28,12 +28,15 @@ public static class LevelScenes
         chunk.camera_target = Build.Obj("CameraTarget", chunk_object).transform;
         chunk.camera_target.position = new Vector3(RoomWidth * 0.5f, RoomHeight * 0.5f, 0f);
 
-        GameObject button_object = Build.Obj("Button_CarriageHouse", chunk_object);
+        // The map's buttons sit under the root that the menus switch off while a dialog is over the map.
+        GameObject map_ui = Build.Obj("MapUI");
+        GameObject button_object = Build.Obj("Button_CarriageHouse", map_ui);
         button_object.AddComponent<tk2dUIItem>();
         WorldMapButton button = button_object.AddComponent<WorldMapButton>();
         button.level_filename = "CarriageHouse";
 
         WorldMapManager manager = Build.Obj("WorldMapManager", null, "WorldMapManager").AddComponent<WorldMapManager>();
+        manager.SettingsScreenUIRoot = map_ui.AddComponent<UIRoot>();
         manager.level_select_camera = select;
         manager.chunks = new[] { chunk };
         manager.level_buttons = new[] { new WorldMapManager.LevelButton { button = button, level = "CarriageHouse" } };
