@@ -8,6 +8,8 @@ public static class LevelScenes
     // Room size in world units; each room's lower left corner is its plane's position.
     public const float RoomWidth = 1600f;
     public const float RoomHeight = 900f;
+    // The loft is low: a thread (at most SilkMaxPerThread long) reaches its ceiling from its floor.
+    public const float LoftHeight = 360f;
 
     public static void WorldMap()
     {
@@ -42,8 +44,8 @@ public static class LevelScenes
         manager.level_buttons = new[] { new WorldMapManager.LevelButton { button = button, level = "CarriageHouse" } };
     }
 
-    // Two rooms joined by a teleport at the right end of the first room's floor and the left end of the second's.
-    // The spider starts on the first room's floor, an ant crawls on it.
+    // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's. The
+    // spider starts on the garage floor, an ant crawls on it.
     public static void CarriageHouse()
     {
         GameObject level = Build.Obj("LevelData", null, "GameLevel");
@@ -51,9 +53,9 @@ public static class LevelScenes
         level.AddComponent<GameMode_Adventure>();
         Build.Obj("InsectMarkup", null, "InsectMarkupContainer").AddComponent<InsectMarkupContainer>();
 
-        GamePlane garage = Room("Garage", Vector2.zero);
+        GamePlane garage = Room("Garage", Vector2.zero, RoomHeight);
         garage.compass_direction = CompassDirection.EAST;
-        GamePlane loft = Room("Loft", new Vector2(RoomWidth + 800f, 0f));
+        GamePlane loft = Room("Loft", new Vector2(RoomWidth + 800f, 0f), LoftHeight);
         loft.compass_direction = CompassDirection.WEST;
 
         TeleportSpiderTrigger to_loft = Teleport("ToLoft", garage, new Vector2(RoomWidth - 60f, 60f), TransitionDirection.RIGHT);
@@ -73,11 +75,11 @@ public static class LevelScenes
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the
     // edge normals face into the room).
-    static GamePlane Room(string name, Vector2 origin)
+    static GamePlane Room(string name, Vector2 origin, float height)
     {
-        GamePlane plane = Plane(name, origin, new Vector2(RoomWidth, RoomHeight));
+        GamePlane plane = Plane(name, origin, new Vector2(RoomWidth, height));
         plane.m_SpiderPaths.Add(Graph("Spider Path 0", plane, new[] {
-            origin, origin + new Vector2(RoomWidth, 0f), origin + new Vector2(RoomWidth, RoomHeight), origin + new Vector2(0f, RoomHeight) }));
+            origin, origin + new Vector2(RoomWidth, 0f), origin + new Vector2(RoomWidth, height), origin + new Vector2(0f, height) }));
         return plane;
     }
 
