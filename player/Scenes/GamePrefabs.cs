@@ -202,7 +202,7 @@ public static class GamePrefabs
             {
                 bool serialized = f.IsPublic || f.IsDefined(typeof(SerializeField), false);
                 Type ft = f.FieldType;
-                if (serialized && !f.IsNotSerialized && f.GetValue(component) == null && ft.IsClass
+                if (serialized && !f.IsDefined(typeof(NonSerializedAttribute), false) && f.GetValue(component) == null && ft.IsClass
                     && !typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.IsDefined(typeof(SerializableAttribute), false)
                     && ft.GetConstructor(Type.EmptyTypes) != null)
                 {
