@@ -13,7 +13,9 @@ public class Leaderboard {
 	public delegate void WWWCallDelegate(WWW receivedData);
 	
 	private const string HOST_URL = "http://leaderboard.example/controller.php";
-	private const string INSERT_URL = HOST_URL + "?action=insert_score";
+	// The server's address: LEADERBOARD_URL from the environment (e.g. the server stand-in on this machine), else HOST_URL.
+	private static string HostURL { get { return Environment.GetEnvironmentVariable("LEADERBOARD_URL") ?? HOST_URL; } }
+	private static string INSERT_URL { get { return HostURL + "?action=insert_score"; } }
 	
 	private const string SECURE_SALT = "SECURE_SALT_PLACEHOLDER";
 	private const string VERSION = "1.0";
@@ -22,8 +24,8 @@ public class Leaderboard {
 
 	// Where we can fetch from
 
-	private const string FETCH_URL = HOST_URL + "?action=fetch_scores";
-	private const string FETCH_PLAYER_URL = HOST_URL + "?action=fetch_player_score";
+	private static string FETCH_URL { get { return HostURL + "?action=fetch_scores"; } }
+	private static string FETCH_PLAYER_URL { get { return HostURL + "?action=fetch_player_score"; } }
 
 	private const string FETCH_PLAYER_PLATFORM_FRIENDS_URL = HOST_URL + "?action=fetch_scores";
 	
@@ -79,7 +81,7 @@ public class Leaderboard {
 		form.AddField("platformSpecificUserID", GameEngine.Singleton.CurrentSocialPlatform.GetCurrentPlayerID());
 		form.AddField("uniqueID", GetUniqueDeviceID());
 		form.AddField("gamemode_id", gamemode_id);
-		form.AddField(" max_rows", 1);
+		form.AddField("max_rows", 1);
 		form.AddField("level_id", level_id);
 		if(SaveManager.Singleton != null && SaveManager.Singleton.CurrentSession != null) {
 			form.AddField("sessionID", SaveManager.Singleton.CurrentSession.SessionIndex);
@@ -258,7 +260,7 @@ public class Leaderboard {
 
 	// PHP is sending back the leaderboard as lines of: playername|uniqueID|rank|score|time|weather|societyrank
 	private static LeaderboardScoreData[] ParseFetchData(string data) {
-		string[] lines = data.Split(new string[]{"<br/>", "\\n"}, System.StringSplitOptions.RemoveEmptyEntries);
+		string[] lines = data.Split(new string[]{"<br/>", "\n"}, System.StringSplitOptions.RemoveEmptyEntries);
 		if(lines.Length == 0 || lines[0] == "ERROR") {
 			Debug.LogWarning("Parse fetch data invalid " + data);
 			return new LeaderboardScoreData[0];

@@ -1,7 +1,7 @@
 // Plain stand-in for the platform sign-in services (Steam, Google Play, Sony), which this machine can't
 // reach: every platform answers as a service that is not signed in. The player's id is this device's
-// leaderboard id and the name is the current save slot's; there are no friends, no platform
-// achievements UI and no platform banner, so the game shows its own.
+// leaderboard id and the name is the current save slot's; there are no friends, so the friends board holds
+// the player's own scores; no platform achievements UI and no platform banner, so the game shows its own.
 using UnityEngine;
 
 /// <summary>
@@ -50,7 +50,7 @@ public abstract class SocialPlatformManager
 
     public bool AreFriendsLeaderboardsSupported()
     {
-        return false;
+        return true;
     }
 
     public void ShowPlatformAchievementsUI()

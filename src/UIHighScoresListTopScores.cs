@@ -208,24 +208,6 @@ public class UIHighScoresListTopScores : MonoBehaviour
         
         level_id_to_load = localScore.level_id;
         
-        if( localPlayerHighScoreData_LocalScoreIndex == -1 )
-        {
-            LocalPlayerScore score_attempt = new LocalPlayerScore( 
-                localPlayerHighScoreData.player_name, 
-                localPlayerHighScoreData.score,
-                localPlayerHighScoreData.society_rank,
-                localPlayerHighScoreData.condition_weather, 
-                localPlayerHighScoreData.condition_time, 
-                localPlayerHighScoreData.level_id, 
-                localPlayerHighScoreData.time, 
-                localPlayerHighScoreData.percentage_bugs_eaten,
-                localPlayerHighScoreData.num_bugs_eaten, //num_bugs_eaten
-                localPlayerHighScoreData.session_id,
-                false);      
-            scoresToSubmit.Add( score_attempt );
-        }
-
-        // Queued entries may be replaced when the chosen tab reloads and re-queues.
         SetCurrentViewBySaveOrDefault();
 
         //We need to re-load the local player's score.
@@ -244,6 +226,23 @@ public class UIHighScoresListTopScores : MonoBehaviour
         case View.GLOBAL:
             LoadAndShowScores_Global();
             break;
+        }
+
+        if( localPlayerHighScoreData_LocalScoreIndex == -1 )
+        {
+            LocalPlayerScore score_attempt = new LocalPlayerScore( 
+                localPlayerHighScoreData.player_name, 
+                localPlayerHighScoreData.score,
+                localPlayerHighScoreData.society_rank,
+                localPlayerHighScoreData.condition_weather, 
+                localPlayerHighScoreData.condition_time, 
+                localPlayerHighScoreData.level_id, 
+                localPlayerHighScoreData.time, 
+                localPlayerHighScoreData.percentage_bugs_eaten,
+                localPlayerHighScoreData.num_bugs_eaten, //num_bugs_eaten
+                localPlayerHighScoreData.session_id,
+                false);      
+            scoresToSubmit.Add( score_attempt );
         }
     }
 

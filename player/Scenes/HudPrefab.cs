@@ -166,9 +166,10 @@ public static class HudPrefab
         UILevelCompleteWindow window = Off("LevelCompleteWindow", parent).AddComponent<UILevelCompleteWindow>();
         window.m_CameraPreviewRoot = Obj("LevelReview", window.gameObject);
         Button("ReviewDoneButton", window.m_CameraPreviewRoot, "Results", window.gameObject, "EndCameraPreview");
-        window.m_ResultsRoot = Obj("LevelResults", window.gameObject);
+        window.m_ResultsRoot = Off("LevelResults", window.gameObject);
         window.m_FinalScoreText = Text("FinalScoreText", window.m_ResultsRoot);
         Button("ContinueButton", window.m_ResultsRoot, "Continue", window.gameObject, "ContinueButtonClicked");
+        window.m_HighScoresList = HighScoresList.Make(window.m_ResultsRoot);
         return window;
     }
 }

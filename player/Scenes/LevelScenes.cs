@@ -44,8 +44,8 @@ public static class LevelScenes
         manager.level_buttons = new[] { new WorldMapManager.LevelButton { button = button, level = "CarriageHouse" } };
     }
 
-    // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's. The
-    // spider starts on the garage floor, an ant crawls on it.
+    // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's; the exit
+    // portal is at the left end of the garage's floor. The spider starts on the garage floor, an ant crawls on it.
     public static void CarriageHouse()
     {
         GameObject level = Build.Obj("LevelData", null, "GameLevel");
@@ -62,10 +62,12 @@ public static class LevelScenes
         TeleportSpiderTrigger to_garage = Teleport("ToGarage", loft, new Vector2(60f, 60f), TransitionDirection.LEFT);
         to_loft.m_DestinationTrigger = to_garage;
         to_garage.m_DestinationTrigger = to_loft;
+        ExitPortal(garage, new Vector2(60f, 60f));
 
         CameraManager camera = MainCamera();
         CameraBehavior_FollowSpider follow = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
         camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        camera.gameObject.AddComponent<CameraBehavior_ShowEntireRoom>().enabled = false;
         camera.gameObject.AddComponent<CoopCameraManager>();
         camera.initial_behavior = follow;
 
@@ -151,6 +153,17 @@ public static class LevelScenes
         trigger.m_AssociatedPlane = plane;
         trigger.m_TransitionDirection = direction;
         return trigger;
+    }
+
+    // The level's exit: a 2D trigger box low over the floor; the spider walking in completes the level.
+    static void ExitPortal(GamePlane plane, Vector2 local_position)
+    {
+        GameObject go = Build.Obj("ExitPortal", plane.gameObject);
+        go.transform.localPosition = local_position;
+        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(120f, 120f);
+        go.AddComponent<Portal>();
     }
 
     // The main camera: perspective, looking along +z at the z = 0 plane of the game.

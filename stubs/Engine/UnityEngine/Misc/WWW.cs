@@ -3,8 +3,7 @@
 // length for it, so a loopback answer arrives within a frame or two, as in a real player). A form is sent as a
 // form-urlencoded POST; file:// URLs read the file. error is null on success, else Unity's kind of message (an
 // HTTP error gives e.g. "404 Not Found"). This machine reaches no network: only loopback hosts are contacted, any
-// other host fails with "Cannot resolve destination host"; the player and the tests point a host the game names
-// at a loopback server through HostMap.
+// other host fails with "Cannot resolve destination host".
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -17,9 +16,6 @@ namespace UnityEngine
 {
     public class WWW : YieldInstruction
     {
-        // Host named in a URL -> "host:port" to contact instead (e.g. "leaderboard.example" -> "127.0.0.1:8080").
-        public static readonly Dictionary<string, string> HostMap = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
-
         static readonly HttpClient s_Client = new HttpClient { Timeout = TimeSpan.FromSeconds(30) };
 
         readonly string m_Url;
@@ -99,11 +95,6 @@ namespace UnityEngine
                 {
                     m_Bytes = File.ReadAllBytes(uri.LocalPath);
                     return;
-                }
-                string authority;
-                if (HostMap.TryGetValue(uri.Host, out authority))
-                {
-                    uri = new Uri(uri.Scheme + "://" + authority + uri.PathAndQuery);
                 }
                 IPAddress address;
                 bool loopback = uri.IsLoopback || (IPAddress.TryParse(uri.Host.Trim('[', ']'), out address) && IPAddress.IsLoopback(address));
