@@ -34,6 +34,7 @@ public class LeaderboardTests : IDisposable
     [Fact]
     public void ALevelScoreEntersItsLocalTopTenAndTheLocalTabListsIt()
     {
+        Start();
         UIHighScoresListTopScores list = FinishLevel(300);
         Assert.True(Program.Click("LocalTab"));
 
@@ -49,6 +50,7 @@ public class LeaderboardTests : IDisposable
     [Fact]
     public void TheLevelScoreAndTheSessionTotalAreSubmittedSigned()
     {
+        Start();
         UIHighScoresListTopScores list = FinishLevel(300);
         Assert.True(GameRun.RunUntil(() => list.playerScoresRoot.activeSelf, 120));
 
@@ -65,6 +67,7 @@ public class LeaderboardTests : IDisposable
     {
         Seed("Bob", 900);
         Seed("Cid", 100);
+        Start();
         UIHighScoresListTopScores list = FinishLevel(300);
         Assert.True(GameRun.RunUntil(() => list.playerScoresRoot.activeSelf, 120));
         Assert.True(list.friendsSelected.activeSelf);
@@ -81,12 +84,12 @@ public class LeaderboardTests : IDisposable
     [Fact]
     public void TheListOpensOnTheTabLastViewed()
     {
+        Start();
         FinishLevel(300);
         Assert.True(Program.Click("GlobalTab"));
         EngineHost.Quit();
 
-        GameRun.Start(m_DataPath);
-        BootTests.UntilBooted();
+        Start();
         UIHighScoresListTopScores list = FinishLevel(200, true);
         Assert.True(list.globalSelected.activeSelf);
         Assert.False(list.friendsSelected.activeSelf);
@@ -97,13 +100,12 @@ public class LeaderboardTests : IDisposable
     [Fact]
     public void AScoreThatMissesTheLocalTopTenIsStillSubmitted()
     {
-        GameRun.Start(m_DataPath);
-        BootTests.UntilBooted();
+        Start();
         for (int i = 0; i < GlobalSaveData.kNumLocalHighScores; i++)
         {
             SaveManager.Singleton.GlobalData.SubmitLocalHighScore(new UIHighScoreData { player_name = "Old", score = 1000, level_id = 0 }, true);
         }
-        UIHighScoresListTopScores list = FinishLevel(50, false, false);
+        UIHighScoresListTopScores list = FinishLevel(50);
         Assert.True(GameRun.RunUntil(() => list.playerScoresRoot.activeSelf, 120));
 
         Assert.DoesNotContain(SaveManager.Singleton.GlobalData.LevelLocalHighScores["CarriageHouse"], s => s.score == 50);
@@ -115,8 +117,7 @@ public class LeaderboardTests : IDisposable
     [Fact]
     public void TheLocalTableKeepsTheTenBestInOrder()
     {
-        GameRun.Start(m_DataPath);
-        BootTests.UntilBooted();
+        Start();
         GlobalSaveData data = SaveManager.Singleton.GlobalData;
         for (int i = 0; i < GlobalSaveData.kNumLocalHighScores; i++)
         {
@@ -134,6 +135,7 @@ public class LeaderboardTests : IDisposable
     public void WithTheServerOutOfReachTheListSaysSoAndTheNextTabLoadSubmits()
     {
         Environment.SetEnvironmentVariable("LEADERBOARD_URL", null);
+        Start();
         UIHighScoresListTopScores list = FinishLevel(300);
         Assert.True(GameRun.RunUntil(() => list.lookupFailedRootGO.activeSelf, 120));
         Assert.False(list.playerScoresRoot.activeSelf);
@@ -147,15 +149,16 @@ public class LeaderboardTests : IDisposable
         Assert.Equal(new[] { "1st Ann 300 <- you" }, Rows(list));
     }
 
+    void Start()
+    {
+        GameRun.Start(m_DataPath);
+        BootTests.UntilBooted();
+    }
+
     // Plays the carriage house from the first screen (the world map's button for a returning player) to its results,
     // with the score given: the spider walks left into the exit portal. The slot's player is Ann.
-    UIHighScoresListTopScores FinishLevel(int score, bool returning = false, bool start = true)
+    static UIHighScoresListTopScores FinishLevel(int score, bool returning = false)
     {
-        if (start && !returning)
-        {
-            GameRun.Start(m_DataPath);
-            BootTests.UntilBooted();
-        }
         SaveManager.Singleton.CurrentSession.PlayerName = "Ann";
         Assert.True(Program.Click("PlayButton"));
         if (returning)
