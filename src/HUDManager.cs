@@ -949,6 +949,12 @@ public class HUDManager : MonoBehaviour
 		msg.useCustomColor = true;
 		msg.customColor = customColor;
 		msg.when = when;
+
+		if (when == StatusMessagePlaytime.FORCE_NOW)
+		{
+			TryPlayStatusMessage(msg);
+			return;
+		}
 		
 		QueueStatusMessage(msg);
 	}

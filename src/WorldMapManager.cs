@@ -27,6 +27,8 @@ public class WorldMapManager : MonoBehaviour
 
     void Start()
     {
+        HUDManager.Singleton.SetHUDState(HUDState.HUD_WorldMap);
+
         if (chunks.Length > 0)
         {
             level_select_camera.NotifyMapChunkSelected(chunks[0]);

@@ -87,6 +87,7 @@ public static class HudPrefab
         hud.SFX_WebMultiplier_4x = new AudioGroup();
         hud.SFX_WebMultiplier_5x = new AudioGroup();
         hud.SFX_WebMultiplierEnds = new AudioGroup();
+        HudShowTimes.Set(hud);
         return root;
     }
 

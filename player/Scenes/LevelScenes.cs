@@ -36,6 +36,7 @@ public static class LevelScenes
         button_object.AddComponent<tk2dUIItem>();
         WorldMapButton button = button_object.AddComponent<WorldMapButton>();
         button.level_filename = "CarriageHouse";
+        LevelRules.MapButtons(map_ui);
 
         WorldMapManager manager = Build.Obj("WorldMapManager", null, "WorldMapManager").AddComponent<WorldMapManager>();
         manager.SettingsScreenUIRoot = map_ui.AddComponent<UIRoot>();
@@ -77,7 +78,7 @@ public static class LevelScenes
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the
     // edge normals face into the room).
-    static GamePlane Room(string name, Vector2 origin, float height)
+    public static GamePlane Room(string name, Vector2 origin, float height)
     {
         GamePlane plane = Plane(name, origin, new Vector2(RoomWidth, height));
         plane.m_SpiderPaths.Add(Graph("Spider Path 0", plane, new[] {
@@ -167,7 +168,7 @@ public static class LevelScenes
     }
 
     // The main camera: perspective, looking along +z at the z = 0 plane of the game.
-    static CameraManager MainCamera()
+    public static CameraManager MainCamera()
     {
         GameObject go = Build.Obj("Main Camera", null, "MainCamera");
         go.transform.position = new Vector3(RoomWidth * 0.5f, RoomHeight * 0.5f, -1000f);

@@ -92,6 +92,7 @@ public static class MasterScenes
         GameObject go = Obj("GameEngine", null, "GameEngine");
         global::GameEngine engine = go.AddComponent<global::GameEngine>();
         LevelList levels = go.AddComponent<LevelList>();
+        LevelRules.AddToLevelList(levels);
         levels.levelListData.Add(new LevelListData { filename = "CarriageHouse", id = 0 });
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
         go.AddComponent<GameConditions>();

@@ -15,6 +15,7 @@ public static class Scenes
         EngineHost.RegisterScene("01_LOAD_InputMaster", MasterScenes.InputMaster);
         EngineHost.RegisterScene("01_LOAD_GameEngine", MasterScenes.GameEngine);
         EngineHost.RegisterScene("XX_WORLDMAP", LevelScenes.WorldMap);
+        LevelRules.Register();
         EngineHost.RegisterScene("CarriageHouse", LevelScenes.CarriageHouse);
         EngineHost.RegisterResource("InGameUIMaster", HudPrefab.Build);
         EngineHost.RegisterResource(MasterScenes.SkeletonSide, () => MasterScenes.Skeleton("Spider_Side"));
