@@ -168,6 +168,7 @@ public class RulesTests : IDisposable
             m_Screen.Where(line => line.StartsWith("Message(Clone): ") && line != "Message(Clone): Out of silk!").Select(line => line.Substring(16)));
         Assert.True(GameRun.RunUntil(() => spider == null && HUDManager.Singleton.IsInStandardPlayMode(), 600));
         Assert.Equal(LevelRules.Hungry, Application.loadedLevelName);
+        Assert.Equal(1f, Time.timeScale);
         Assert.False(Metrics.GetSessionStatFlag("level_clear"));
     }
 
@@ -244,5 +245,36 @@ public class RulesTests : IDisposable
         {
             EngineHost.LogWritten -= log;
         }
+    }
+
+    // Eating ends the hunger: the spider has silk again, is no longer close to death, the warning goes, and the
+    // countdown stops (no more time-left messages, no death).
+    [Fact]
+    public void EatingEndsTheHungerCountdown()
+    {
+        PlayLarder(LevelRules.Hungry);
+        GameMode_Adventure mode = (GameMode_Adventure)Mode();
+        WalkRightUntil(() => Spider().RemainingSilkThreads > 0);
+
+        Assert.False(mode.IsCloseToDeath());
+        Assert.False(Hud().m_MustFeedSilkWarning.activeSelf);
+        m_Screen.Clear();
+        EngineHost.RunFrames(3700);
+        Assert.False(Spider().IsDead());
+        Assert.DoesNotContain(m_Screen, line => line.EndsWith("seconds left!"));
+    }
+
+    // The tackle multiplier's timer only runs in standard play: walked on into the portal before it runs out, the
+    // multiplier stays through the level-complete window.
+    [Fact]
+    public void TheTackleMultiplierWaitsOutsideStandardPlay()
+    {
+        PlayLarder(LevelRules.Name);
+        WalkRightUntil(() => HUDManager.Singleton.IsInLevelCompleteMode());
+        int multiplier = Mode().GetCurrentTackleMultiplier(Spider());
+        Assert.True(multiplier > 1);
+
+        EngineHost.RunFrames(900);
+        Assert.Equal(multiplier, Mode().GetCurrentTackleMultiplier(Spider()));
     }
 }
