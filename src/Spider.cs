@@ -1577,6 +1577,8 @@ public class Spider : GameObject2D
 		
 		if( death_type != DamageType.OLDAGE )
 			UnityEngine.GameObject.Instantiate( DeathThemePrefab );
+		
+		GameEngine.Singleton.CurrentLevelData.CurrentGameMode.GameOver( death_type );
 	}
 	
 	public void StartAnim( AnimInfo anim_info )
@@ -2315,7 +2317,7 @@ public class Spider : GameObject2D
 		Vector2 vect2 = new Vector2(vect.x, vect.y);
 		vect2.Normalize();
 		
-		FallingVelocity = vect * kSpeed;
+		FallingVelocity = vect2 * kSpeed;
 		
 		InitFall( true, FallingVelocity );
 	}
@@ -2505,6 +2507,8 @@ public class Spider : GameObject2D
 			{
 				CheckForSideViewTackle( insect );
 			}
+			
+			insect.NotifySpiderCollision( this );
 		}
 	}
 	

@@ -114,13 +114,31 @@ public class SpiderInput : MonoBehaviour
         if (m_InputDevice == null)
             return;
 
-        UpdateTouchInput();
+        if (m_InputType == InputType.TOUCH)
+        {
+            UpdateTouchInput();
+            return;
+        }
+
+        UpdateKeyInput();
+
+        if (m_InputType == InputType.MOUSE_KEYBOARD)
+        {
+            UpdateMouseInput();
+            SpoofTouchOnPC(Input.mousePosition);
+        }
     }
 
 	private void UpdateActiveDevice()
 	{		
-		// Always forces touch input type each frame.
-		m_InputType = InputType.TOUCH;
+		// The input type follows the device in use: a finger on the screen or the touch device, a gamepad, else the
+		// mouse and keyboard.
+		if (Input.touchCount > 0 || SpiderInputManager.Singleton.IsActiveDeviceTouchScreen())
+			m_InputType = InputType.TOUCH;
+		else if (SpiderInputManager.Singleton.IsDeviceGamepad(m_InputDevice))
+			m_InputType = InputType.GAMEPAD;
+		else
+			m_InputType = InputType.MOUSE_KEYBOARD;
 	}
 
     void LateUpdate()

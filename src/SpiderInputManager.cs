@@ -62,7 +62,6 @@ public class SpiderInputManager : MonoBehaviour
 		InputManager.OnDeviceDetached += NotifyDeviceDetached;
 		InputManager.OnActiveDeviceChanged += NotifyActiveDeviceChanged;
 
-		// The context argument is ignored; this call only attaches the touch screen device once.
 		SetKeyInputContext(KeyInputContext.IN_METAGAME);
 	}
 
@@ -479,7 +478,7 @@ public class SpiderInputManager : MonoBehaviour
 
 	public bool IsActiveDeviceTouchScreen()
 	{
-		return m_bTouchDeviceAttached;
+		return InputManager.ActiveDevice == m_TouchScreenInputDevice;
 	}
 
 	public bool IsDeviceGamepad( InputDevice my_device )
@@ -500,13 +499,16 @@ public class SpiderInputManager : MonoBehaviour
 	public KeyInputContext GetKeyInputContext(){ return m_KeyContext; }
 	public void SetKeyInputContext( KeyInputContext context )
 	{
-		// Only the first call does anything: it attaches the touch device, and after that
-		// IsActiveDeviceTouchScreen always returns true.
+		// The touch screen device is attached once; the keyboard device of the context replaces the other one.
 		if(m_bTouchDeviceAttached == false)
 		{
 			InputManager.AttachDevice(m_TouchScreenInputDevice);
 			m_bTouchDeviceAttached = true;
 		}
+
+		m_KeyContext = context;
+		InputManager.DetachDevice(context == KeyInputContext.IN_GAME ? m_MetaGameKeyboardInputDevice : m_InGameKeyboardInputDevice);
+		InputManager.AttachDevice(context == KeyInputContext.IN_GAME ? m_InGameKeyboardInputDevice : m_MetaGameKeyboardInputDevice);
 	}
 
 	/// <summary>

@@ -73,7 +73,9 @@ public static class GamePrefabs
         crawl.WebAnchorAnim = Anim(side, "web_anchor", false);
         crawl.LookAroundAnim = Anim(side, "look_around", true);
         Behaviour<SpiderBehavior_Death>(go).DeathAnimation = Anim(side, "death", false);
-        Behaviour<SpiderBehavior_PlayCinematicAnim>(go).AnimToPlay = Anim(side, "emerge", false);
+        SpiderBehavior_PlayCinematicAnim cinematic = Behaviour<SpiderBehavior_PlayCinematicAnim>(go);
+        cinematic.AnimToPlay = Anim(side, "emerge", false);
+        cinematic.BehaviorTime = 1f;
         SpiderBehavior_TopDownCrawl top_crawl = Behaviour<SpiderBehavior_TopDownCrawl>(go);
         top_crawl.IdleAnim = Anim(top, "idle", true);
         top_crawl.CrawlCycleAnim = Anim(top, "walk", true);

@@ -71,6 +71,7 @@ public static class LevelScenes
 
         GamePrefabs.Spider(new Vector3(400f, 200f, 0f));
         GamePrefabs.CrawlingInsect("INSECT_ANT", new Vector3(1000f, 100f, 0f));
+        LevelSpider.Den(loft);
     }
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the
@@ -84,7 +85,7 @@ public static class LevelScenes
     }
 
     // A plane whose camera keeps inside it.
-    static GamePlane Plane(string name, Vector2 origin, Vector2 size)
+    public static GamePlane Plane(string name, Vector2 origin, Vector2 size)
     {
         GameObject go = Build.Obj(name);
         go.transform.position = origin;
@@ -100,7 +101,7 @@ public static class LevelScenes
 
     // A closed surface graph as the editor saves it: nodes and edges numbered, each edge placed at its middle and
     // turned to its normal, with its collision data and its edge collider on LevelGeometry.
-    static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
+    public static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
     {
         TSGraph graph = Build.Obj(name, plane.gameObject).AddComponent<TSGraph>();
         var nodes = new TSGraphNode[points.Length];
@@ -140,7 +141,7 @@ public static class LevelScenes
     }
 
     // One end of a teleport: a 3D trigger box in the room, low over the floor.
-    static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
+    public static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
     {
         GameObject go = Build.Obj(name, plane.gameObject);
         go.transform.localPosition = local_position;

@@ -200,7 +200,7 @@ public static class MasterScenes
         go.GetComponent<SpiderSkinDatabase>().spider_skins = new[]
         {
             Skin(SpiderSkinID.HABN, true),
-            Skin(SpiderSkinID.SASS, false),
+            Skin(SpiderSkinID.SASS, true),
             Skin(SpiderSkinID.PHID, false),
             Skin(SpiderSkinID.MYST, false),
         };
