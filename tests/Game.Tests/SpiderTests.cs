@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using InControl;
 using UnityEngine;
@@ -134,7 +135,7 @@ public class SpiderTests : IDisposable
     public void TheAntsBiteCostsSilkAndKnocksTheSpiderUpThenItStarvesDiesAndTheLevelStartsAgain()
     {
         Spider spider = StartInDen();
-        var log = new System.Collections.Generic.List<string>();
+        var log = new List<string>();
         Action<LogType, string> listen = (type, text) => log.Add(text);
         EngineHost.LogWritten += listen;
         try
