@@ -174,7 +174,7 @@ public class RulesTests : IDisposable
 
     // Level clear and complete: the last ant devoured clears the level (its banner, its stat); the exit portal completes
     // it: the window shows the final score, the session keeps the level's high score for the day's conditions and its
-    // best rank, and the save holds them for the next start.
+    // best rank, and the level's end saves them: a new start (without the quit's save) reads them back.
     [Fact]
     public void TheLastInsectClearsTheLevelAndThePortalCompletesItWithItsScoreAndRankSaved()
     {
@@ -186,7 +186,6 @@ public class RulesTests : IDisposable
         Assert.True(Program.Click("ReviewDoneButton"));
         Assert.True(Shown("FinalScoreText: 1000"));
         int condition = GameEngine.Singleton.GetComponent<GameConditions>().ConditionIDIndex;
-        EngineHost.Quit();
 
         GameRun.Start(m_DataPath);
         BootTests.UntilBooted();
