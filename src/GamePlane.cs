@@ -133,9 +133,8 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
     }
 
     /// <summary>
-    /// Shows this plane when bIsCurrent is true and hides it otherwise. World map planes keep
-    /// everything untouched, but the visit metric is sent on every call, whether the plane is
-    /// entering or leaving.
+    /// Shows this plane when bIsCurrent is true and hides it otherwise; world map planes keep
+    /// everything untouched. A plane that becomes current sends the visit metric.
     /// </summary>
     public void NotifyIsCurrent(bool bIsCurrent)
     {
@@ -188,7 +187,8 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
             gameObject.SetActive(bIsCurrent);
         }
 
-        Metrics.SendEvent("GamePlaneVisited:" + GetLevelQualifiedPlaneName());
+        if (bIsCurrent)
+            Metrics.SendEvent("GamePlaneVisited:" + GetLevelQualifiedPlaneName());
     }
 
     /// <summary>

@@ -49,11 +49,15 @@ public class PriorityQueue<P, V>
     /// <summary>
     /// oldPriority must be the exact priority the value was queued under, or the lookup throws.
     /// </summary>
-    public void Replace(V value, P oldPriority, P newPriority)
+    public void Replace(V value, P oldPriority, V newValue, P newPriority)
     {
         LinkedList<V> vertices = list[oldPriority];
         vertices.Remove(value);
-        Enqueue(value, newPriority);
+        if (vertices.Count == 0)
+        {
+            list.Remove(oldPriority);
+        }
+        Enqueue(newValue, newPriority);
     }
 
     public bool IsEmpty

@@ -99,16 +99,16 @@ public class ShortestPathGraphSearch<State, Action>
                 {
                     var searchNode = CreateSearchNode(node, action, child, toState);
                     priorityQueue.Enqueue(searchNode, searchNode.f);
-                    // Marking the child explored as soon as it is queued keeps it from being
-                    // queued again through another parent.
-                    explored.Add(child);
+                    beenThere.Add(child, searchNode);
                 }
                 else if (beenBefore)
                 {
                     var searchNode = CreateSearchNode(node, action, child, toState);
                     if (been.f > searchNode.f)
                     {
-                        priorityQueue.Replace(been, been.f, searchNode.f);
+                        // A cheaper route to a queued state takes the place of the dearer one.
+                        priorityQueue.Replace(been, been.f, searchNode, searchNode.f);
+                        beenThere[child] = searchNode;
                     }
                 }
             }

@@ -1267,7 +1267,7 @@ public class Spider : GameObject2D
 			if( info.edge == ignore_edge )
 				continue;
 			
-			return hitInfos[0].point;
+			return info.point;
 		}
 		
 		return end;

@@ -150,6 +150,9 @@ public class TSGraph : MonoBehaviour
     {
         List<TSGraphEdge> path = TSPathfinding.GetShortestPath(startNode, endNode);
         List<TSGraphNode> nodes = TSPathfinding.GetNodeListFromPath(path);
+        // A route of one edge comes in the edge's own order, which may run to the start node.
+        if (nodes.Count > 0 && nodes[0] != startNode)
+            nodes.Reverse();
         return nodes;
     }
 
@@ -310,6 +313,7 @@ public class TSGraph : MonoBehaviour
             if(!bFoundNextConnection)
             {
                 moveAmountLeftToTravel = 0f;
+                moveAmountToNode = distanceToNode;
             }
         }
 

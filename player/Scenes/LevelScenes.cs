@@ -62,6 +62,7 @@ public static class LevelScenes
         TeleportSpiderTrigger to_garage = Teleport("ToGarage", loft, new Vector2(60f, 60f), TransitionDirection.LEFT);
         to_loft.m_DestinationTrigger = to_garage;
         to_garage.m_DestinationTrigger = to_loft;
+        LevelRooms.CarriageHouse(loft, to_loft, to_garage);
 
         CameraManager camera = MainCamera();
         CameraBehavior_FollowSpider follow = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
@@ -75,7 +76,7 @@ public static class LevelScenes
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the
     // edge normals face into the room).
-    static GamePlane Room(string name, Vector2 origin, float height)
+    internal static GamePlane Room(string name, Vector2 origin, float height)
     {
         GamePlane plane = Plane(name, origin, new Vector2(RoomWidth, height));
         plane.m_SpiderPaths.Add(Graph("Spider Path 0", plane, new[] {
@@ -84,7 +85,7 @@ public static class LevelScenes
     }
 
     // A plane whose camera keeps inside it.
-    static GamePlane Plane(string name, Vector2 origin, Vector2 size)
+    internal static GamePlane Plane(string name, Vector2 origin, Vector2 size)
     {
         GameObject go = Build.Obj(name);
         go.transform.position = origin;
@@ -98,9 +99,10 @@ public static class LevelScenes
         return plane;
     }
 
-    // A closed surface graph as the editor saves it: nodes and edges numbered, each edge placed at its middle and
-    // turned to its normal, with its collision data and its edge collider on LevelGeometry.
-    static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
+    // A closed surface graph (or an open one, from the first point to the last) as the editor saves it: nodes and
+    // edges numbered, each edge placed at its middle and turned to its normal, with its collision data and its edge
+    // collider on LevelGeometry.
+    internal static TSGraph Graph(string name, GamePlane plane, Vector2[] points, bool closed = true)
     {
         TSGraph graph = Build.Obj(name, plane.gameObject).AddComponent<TSGraph>();
         var nodes = new TSGraphNode[points.Length];
@@ -112,7 +114,7 @@ public static class LevelScenes
             nodes[i].FixToPlane = true;
             nodes[i].AssociatedPlane = plane;
         }
-        for (int i = 0; i < points.Length; i++)
+        for (int i = 0; i < (closed ? points.Length : points.Length - 1); i++)
         {
             TSGraphNode start = nodes[i];
             TSGraphNode end = nodes[(i + 1) % points.Length];
@@ -140,7 +142,7 @@ public static class LevelScenes
     }
 
     // One end of a teleport: a 3D trigger box in the room, low over the floor.
-    static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
+    internal static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
     {
         GameObject go = Build.Obj(name, plane.gameObject);
         go.transform.localPosition = local_position;
