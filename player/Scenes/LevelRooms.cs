@@ -1,20 +1,21 @@
-// What the rooms and surfaces of the carriage house need beyond its two rooms: the arrows that point the way through
-// each teleport, and a third room, the attic, through a teleport at the right end of the loft's floor. Its ceiling
-// slopes down to the right; the spider arrives on a beam (a surface with two dead ends) that lights a lamp at its
-// right end; a low press (a surface graph that can move) crushes a spider that walks under it and sends it to a
-// respawn point, from which it falls through a trigger that slows jumps; the floor's left corner simplifies
-// movement.
+// What the rooms and surfaces of the carriage house need beyond its garage and loft: the arrows that point the way
+// through each teleport, and another room, the attic, through a teleport high on the garage's right wall (a spider back
+// from the loft stands in the corner below it and can walk up the wall; no jump or thread from the floor reaches it).
+// The attic's ceiling slopes down to the right; the spider arrives on a beam (a surface with two dead ends) that lights
+// a lamp at its right end; a low press (a surface graph that can move) crushes a spider that walks under it and sends
+// it to a respawn point, from which it falls through a trigger that slows jumps; the floor's left corner simplifies
+// movement. The way back from the beam leads to the middle of the garage's floor.
 using UnityEngine;
 
 public static class LevelRooms
 {
-    public static void CarriageHouse(GamePlane loft, TeleportSpiderTrigger to_loft, TeleportSpiderTrigger to_garage)
+    public static void CarriageHouse(GamePlane garage, TeleportSpiderTrigger to_loft, TeleportSpiderTrigger to_garage)
     {
         Arrow(to_loft);
         Arrow(to_garage);
 
         float width = LevelScenes.RoomWidth;
-        Vector2 origin = new Vector2(2f * (width + 800f), 0f);
+        Vector2 origin = new Vector2(width * 4.5f, 0f);
         GamePlane attic = LevelScenes.Plane("Attic", origin, new Vector2(width, LevelScenes.RoomHeight));
         attic.compass_direction = CompassDirection.NORTH;
         attic.m_SpiderPaths.Add(LevelScenes.Graph("Spider Path 0", attic, new[] {
@@ -23,12 +24,12 @@ public static class LevelRooms
         attic.m_SpiderPaths.Add(LevelScenes.Graph("Spider Path 1", attic, new[] {
             origin + new Vector2(100f, 300f), origin + new Vector2(700f, 300f) }, false));
 
-        TeleportSpiderTrigger to_attic = LevelScenes.Teleport("ToAttic", loft, new Vector2(width - 60f, 60f),
-            TransitionDirection.RIGHT);
+        TeleportSpiderTrigger to_attic = LevelScenes.Teleport("ToAttic", garage, new Vector2(width - 60f, 780f),
+            TransitionDirection.UP);
         TeleportSpiderTrigger from_attic = LevelScenes.Teleport("FromAttic", attic, new Vector2(200f, 400f),
             TransitionDirection.LEFT);
         to_attic.m_DestinationTrigger = from_attic;
-        from_attic.m_DestinationTrigger = to_attic;
+        from_attic.m_DestinationTrigger = Point("FromAtticLanding", garage, new Vector2(1200f, 60f));
         Arrow(to_attic);
         Arrow(from_attic);
 
@@ -45,9 +46,7 @@ public static class LevelRooms
         corner_box.size = new Vector3(200f, 120f, 200f);
         corner.AddComponent<SimplifyMovementVolume>();
 
-        TeleportSpiderTrigger respawn = Build.Obj("Respawn", attic.gameObject).AddComponent<TeleportSpiderTrigger>();
-        respawn.transform.localPosition = new Vector2(900f, 600f);
-        respawn.m_AssociatedPlane = attic;
+        TeleportSpiderTrigger respawn = Point("Respawn", attic, new Vector2(900f, 600f));
         Box2D("SlowFall", attic, new Vector2(900f, 300f), new Vector2(200f, 100f))
             .gameObject.AddComponent<SlowSpiderJumpTrigger>();
 
@@ -67,6 +66,15 @@ public static class LevelRooms
         GameObject region = Build.Obj("ArrowRegion", arrow.gameObject);
         region.AddComponent<BoxCollider2D>().isTrigger = true;
         region.AddComponent<LevelTransitionArrowAnimationTrigger2D>().parent = arrow;
+    }
+
+    // A teleport's arrival point without a volume: nothing is sent on from it.
+    static TeleportSpiderTrigger Point(string name, GamePlane plane, Vector2 local_position)
+    {
+        TeleportSpiderTrigger point = Build.Obj(name, plane.gameObject).AddComponent<TeleportSpiderTrigger>();
+        point.transform.localPosition = local_position;
+        point.m_AssociatedPlane = plane;
+        return point;
     }
 
     // A 2D trigger box in the room.

@@ -44,8 +44,8 @@ public static class LevelScenes
         manager.level_buttons = new[] { new WorldMapManager.LevelButton { button = button, level = "CarriageHouse" } };
     }
 
-    // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's. The
-    // spider starts on the garage floor, an ant crawls on it.
+    // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's; the exit
+    // portal is at the left end of the garage's floor. The spider starts on the garage floor, an ant crawls on it.
     public static void CarriageHouse()
     {
         GameObject level = Build.Obj("LevelData", null, "GameLevel");
@@ -62,21 +62,24 @@ public static class LevelScenes
         TeleportSpiderTrigger to_garage = Teleport("ToGarage", loft, new Vector2(60f, 60f), TransitionDirection.LEFT);
         to_loft.m_DestinationTrigger = to_garage;
         to_garage.m_DestinationTrigger = to_loft;
-        LevelRooms.CarriageHouse(loft, to_loft, to_garage);
+        ExitPortal(garage, new Vector2(60f, 60f));
+        LevelRooms.CarriageHouse(garage, to_loft, to_garage);
 
         CameraManager camera = MainCamera();
         CameraBehavior_FollowSpider follow = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
         camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        camera.gameObject.AddComponent<CameraBehavior_ShowEntireRoom>().enabled = false;
         camera.gameObject.AddComponent<CoopCameraManager>();
         camera.initial_behavior = follow;
 
         GamePrefabs.Spider(new Vector3(400f, 200f, 0f));
         GamePrefabs.CrawlingInsect("INSECT_ANT", new Vector3(1000f, 100f, 0f));
+        LevelSpider.Den(loft);
     }
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the
     // edge normals face into the room).
-    internal static GamePlane Room(string name, Vector2 origin, float height)
+    static GamePlane Room(string name, Vector2 origin, float height)
     {
         GamePlane plane = Plane(name, origin, new Vector2(RoomWidth, height));
         plane.m_SpiderPaths.Add(Graph("Spider Path 0", plane, new[] {
@@ -85,7 +88,7 @@ public static class LevelScenes
     }
 
     // A plane whose camera keeps inside it.
-    internal static GamePlane Plane(string name, Vector2 origin, Vector2 size)
+    public static GamePlane Plane(string name, Vector2 origin, Vector2 size)
     {
         GameObject go = Build.Obj(name);
         go.transform.position = origin;
@@ -102,7 +105,7 @@ public static class LevelScenes
     // A closed surface graph (or an open one, from the first point to the last) as the editor saves it: nodes and
     // edges numbered, each edge placed at its middle and turned to its normal, with its collision data and its edge
     // collider on LevelGeometry.
-    internal static TSGraph Graph(string name, GamePlane plane, Vector2[] points, bool closed = true)
+    public static TSGraph Graph(string name, GamePlane plane, Vector2[] points, bool closed = true)
     {
         TSGraph graph = Build.Obj(name, plane.gameObject).AddComponent<TSGraph>();
         var nodes = new TSGraphNode[points.Length];
@@ -142,7 +145,7 @@ public static class LevelScenes
     }
 
     // One end of a teleport: a 3D trigger box in the room, low over the floor.
-    internal static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
+    public static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
     {
         GameObject go = Build.Obj(name, plane.gameObject);
         go.transform.localPosition = local_position;
@@ -153,6 +156,17 @@ public static class LevelScenes
         trigger.m_AssociatedPlane = plane;
         trigger.m_TransitionDirection = direction;
         return trigger;
+    }
+
+    // The level's exit: a 2D trigger box low over the floor; the spider walking in completes the level.
+    static void ExitPortal(GamePlane plane, Vector2 local_position)
+    {
+        GameObject go = Build.Obj("ExitPortal", plane.gameObject);
+        go.transform.localPosition = local_position;
+        BoxCollider2D box = go.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(120f, 120f);
+        go.AddComponent<Portal>();
     }
 
     // The main camera: perspective, looking along +z at the z = 0 plane of the game.

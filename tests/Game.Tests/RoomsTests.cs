@@ -39,10 +39,16 @@ public class RoomsTests : IDisposable
         return Planes.GamePlanes.First(plane => plane.name == name);
     }
 
-    // Holds a finger level with the spider at screen x until the condition holds, then lifts it.
-    static void Walk(Spider spider, float screenX, Func<bool> until)
+    // The point of the screen at x level with the spider.
+    static Vector2 Beside(Spider spider, float screenX)
     {
-        Input.TouchDown(new Vector2(screenX, Camera.main.WorldToScreenPoint(spider.transform.position).y));
+        return new Vector2(screenX, Camera.main.WorldToScreenPoint(spider.transform.position).y);
+    }
+
+    // Holds a finger on the screen until the condition holds, then lifts it.
+    static void Walk(Vector2 touch, Func<bool> until)
+    {
+        Input.TouchDown(touch);
         Assert.True(GameRun.RunUntil(until, 1200));
         Input.TouchRelease();
         EngineHost.RunFrames(30);
@@ -61,12 +67,11 @@ public class RoomsTests : IDisposable
         Input.TouchRelease();
     }
 
-    // The spider goes up through the loft's teleport at once (as a crushed spider is sent to its teleporter) and
-    // stands on the attic's beam.
+    // The spider goes through the garage's teleport to the attic at once (as a crushed spider is sent to its
+    // teleporter) and stands on the attic's beam.
     static GamePlane ToAttic(Spider spider)
     {
-        TeleportSpiderTrigger[] teleports = Plane("Loft").GetComponentsInChildren<TeleportSpiderTrigger>(true);
-        teleports.First(teleport => teleport.name == "ToAttic").TriggerTeleport(false);
+        GameObject.Find("ToAttic").GetComponent<TeleportSpiderTrigger>().TriggerTeleport(false);
         EngineHost.RunFrames(30);
         return Plane("Attic");
     }
@@ -159,7 +164,7 @@ public class RoomsTests : IDisposable
         Assert.True(garage.bHasShownNameOnUI);
         Assert.Same(garage.camera_properties, camera.GetDefaultCameraProperties());
 
-        Walk(spider, 1200f, () => Planes.CurrentGamePlane == loft);
+        Walk(Beside(spider, 1200f), () => Planes.CurrentGamePlane == loft);
         Assert.False(garage.gameObject.activeSelf);
         Assert.True(loft.gameObject.activeSelf);
         Assert.True(loft.m_SpiderPaths[0].gameObject.activeSelf);
@@ -193,8 +198,8 @@ public class RoomsTests : IDisposable
         Assert.Same(loft.m_SpiderPaths[0].GetEdgeForIndex(0, null), spider.CurrentGraphEdge);
         Assert.False(spider.IsTeleporting);
 
-        Walk(spider, 1000f, () => spider.Position2.x > loft.transform.position.x + 200f);
-        Walk(spider, 100f, () => spider.CurrentGamePlane == garage);
+        Walk(Beside(spider, 1000f), () => spider.Position2.x > loft.transform.position.x + 200f);
+        Walk(Beside(spider, 100f), () => spider.CurrentGamePlane == garage);
         Near(to_loft.transform.position.x * Vector2.right + spider.Radius * Vector2.up, spider.Position2);
         Assert.Same(garage, Planes.CurrentGamePlane);
         Assert.Equal(0, EngineHost.ExceptionCount);
@@ -207,14 +212,12 @@ public class RoomsTests : IDisposable
     public void TheSpiderTriggersActWhenTheSpiderEntersThem()
     {
         Spider spider = StartLevel();
-        Walk(spider, 1200f, () => spider.CurrentGamePlane == Plane("Loft"));
-        Walk(spider, 1200f, () => spider.CurrentGamePlane == Plane("Attic"));
-        Vector2 attic = Plane("Attic").transform.position;
+        Vector2 attic = ToAttic(spider).transform.position;
         GameObject lamp = GameObject.Find("LampSwitch").GetComponent<SpiderActivateTrigger>().ToActivate[0];
         Assert.False(lamp.activeSelf);
-        Walk(spider, 1200f, () => lamp.activeSelf);
+        Walk(Beside(spider, 1200f), () => lamp.activeSelf);
 
-        Walk(spider, 1200f, () => spider.Position2.x >= attic.x + 700f);
+        Walk(Beside(spider, 1200f), () => spider.Position2.x >= attic.x + 700f);
         Swipe(spider, new Vector2(60f, -50f));
         Assert.True(GameRun.RunUntil(() => spider.GetCurrentBehavior() is SpiderBehavior_Walking && spider.Position2.y < 50f));
         Assert.Equal(20, spider.RemainingSilkThreads);
@@ -233,9 +236,9 @@ public class RoomsTests : IDisposable
         Assert.Single(Enumerable.Range(1, speeds.Count - 2), i => speeds[i] < speeds[i - 1]);
         Near(attic + new Vector2(900f, spider.Radius), spider.Position2);
 
-        Walk(spider, 100f, () => spider.SimplifyMovement);
+        Walk(Beside(spider, 100f), () => spider.SimplifyMovement);
         Assert.True(spider.Position2.x < attic.x + 200f + spider.Radius);
-        Walk(spider, 1000f, () => !spider.SimplifyMovement);
+        Walk(Beside(spider, 1000f), () => !spider.SimplifyMovement);
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
