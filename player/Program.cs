@@ -78,6 +78,13 @@ public static class Program
             case "click":
                 Click(string.Join(" ", words.Skip(1)));
                 break;
+            case "location":
+                Input.SetLocationEnabled(words[1] != "off");
+                if (words[1] != "off")
+                {
+                    Input.SetLocation(float.Parse(words[1]), float.Parse(words[2]));
+                }
+                break;
             case "quit":
                 EngineHost.Quit();
                 break;

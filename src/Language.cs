@@ -33,6 +33,8 @@ public static class Language
         { "HUD_WEATHER_CLEAR_NIGHT", "Clear night" },
         { "HUD_WEATHER_RAIN_DAY", "Rainy day" },
         { "HUD_WEATHER_RAIN_NIGHT", "Rainy night" },
+        { "WORLDMAP_USE_TIME_MACHINE", "Turn day into night, or night into day, for {TIMECOST} silk?" },
+        { "WORLDMAP_USE_WEATHER_DEVICE", "Bring the rain, or clear the sky, for {WEATHERCOST} silk?" },
         { "SCOREBOARD_FIRST_PLACE", "1st" },
         { "SCOREBOARD_SECOND_PLACE", "2nd" },
         { "SCOREBOARD_THIRD_PLACE", "3rd" },

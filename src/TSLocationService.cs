@@ -49,7 +49,7 @@ public class TSLocationService : MonoBehaviour
         InitTimeAndMoon_RespectTimeMachine(true);
 
         // The weather device holds the weather just as the time machine holds the time.
-        if (!SaveManager.Singleton.CurrentSession.IsAnyParadoxMachineActive())
+        if (!SaveManager.Singleton.CurrentSession.WeatherDeviceActive)
         {
             TSWeather weather = TSWeather.GetDefaultWeather();
             GetGameConditions().CurrentWeather = weather.Rain ? Condition_Weather.RAINY : Condition_Weather.CLEAR;
@@ -58,14 +58,14 @@ public class TSLocationService : MonoBehaviour
 
     /// <summary>
     /// Day while the sun is up at the current location, night otherwise. With bRespectTimeMachine,
-    /// a session whose paradox machine is active keeps its time of day.
+    /// a session whose time machine is active keeps its time of day.
     /// </summary>
     public void InitTimeAndMoon_RespectTimeMachine(bool bRespectTimeMachine)
     {
         DateTime now = GameEngine.GetCurrentDateAndTime();
         m_CurrentMoonPhase = DateTimeToMoonPhase(now);
 
-        if (bRespectTimeMachine && SaveManager.Singleton.CurrentSession.IsAnyParadoxMachineActive())
+        if (bRespectTimeMachine && SaveManager.Singleton.CurrentSession.TimeMachineActive)
         {
             return;
         }

@@ -2,26 +2,20 @@ using UnityEngine;
 
 /// <summary>
 /// The world map: its state (the settings screen, or a dialog over it), the map chunks the level
-/// select camera looks at, which are hidden while the credits roll, and the buttons that load levels.
+/// select camera looks at, which are hidden while the credits roll, and the time machine and the
+/// weather device with their confirmation. Its WorldMapButtons load the levels.
 /// </summary>
 public class WorldMapManager : MonoBehaviour
 {
-    [System.Serializable]
-    public class LevelButton
-    {
-        public WorldMapButton button;
-        public string level;
-    }
-
     public WorldMapState MapState = WorldMapState.SETTINGS;
     public UIRoot SettingsScreenUIRoot;
 
     // Which device the machine confirmation dialog asks about: the weather device, or the time machine.
     public bool isMachineConfirmWeather;
+    public GameObject MachineConfirmRoot;
 
     public CameraBehavior_WorldMapLevelSelect level_select_camera;
     public WorldMapChunk[] chunks;
-    public LevelButton[] level_buttons;
 
     private bool m_bChunksHiddenForCredits = false;
 
@@ -30,12 +24,6 @@ public class WorldMapManager : MonoBehaviour
         if (chunks.Length > 0)
         {
             level_select_camera.NotifyMapChunkSelected(chunks[0]);
-        }
-
-        foreach (LevelButton level_button in level_buttons)
-        {
-            string level = level_button.level;
-            level_button.button.GetComponent<tk2dUIItem>().OnClick += () => OnLevelButtonClicked(level);
         }
     }
 
@@ -72,14 +60,61 @@ public class WorldMapManager : MonoBehaviour
         }
     }
 
-    private void OnLevelButtonClicked(string level)
+    // The machine buttons: the confirmation asks about the time machine or the weather device.
+    public void ShowTimeMachineConfirm()
     {
-        // Levels load only from the map itself, not while a dialog is over it.
-        if (MapState != WorldMapState.SETTINGS)
-        {
-            return;
-        }
+        ShowMachineConfirm(false);
+    }
 
-        HUDManager.Singleton.TransitionAndLoadLevel(level);
+    public void ShowWeatherDeviceConfirm()
+    {
+        ShowMachineConfirm(true);
+    }
+
+    public void HideMachineConfirm()
+    {
+        MachineConfirmRoot.SetActive(false);
+        SettingsScreenUIRoot.EnableUIElements();
+        SetState_Settings();
+    }
+
+    /// <summary>
+    /// Confirmed: the machine switches the time of day or the weather and holds it for this save
+    /// slot (a paradox); used again, it lets the real conditions back.
+    /// </summary>
+    public void UseMachine()
+    {
+        SessionSaveData session = SaveManager.Singleton.CurrentSession;
+        GameConditions conditions = GameEngine.Singleton.GetComponent<GameConditions>();
+        bool bActive;
+        if (isMachineConfirmWeather)
+        {
+            bActive = session.WeatherDeviceActive = !session.WeatherDeviceActive;
+            if (bActive)
+            {
+                conditions.CurrentWeather = (conditions.CurrentWeather == Condition_Weather.CLEAR) ? Condition_Weather.RAINY : Condition_Weather.CLEAR;
+            }
+        }
+        else
+        {
+            bActive = session.TimeMachineActive = !session.TimeMachineActive;
+            if (bActive)
+            {
+                conditions.CurrentTime = (conditions.CurrentTime == Condition_Time.DAY) ? Condition_Time.NIGHT : Condition_Time.DAY;
+            }
+        }
+        if (!bActive)
+        {
+            TSLocationService.Singleton.RefreshConditionData();
+        }
+        HideMachineConfirm();
+    }
+
+    private void ShowMachineConfirm(bool bWeather)
+    {
+        isMachineConfirmWeather = bWeather;
+        SettingsScreenUIRoot.DisableUIElements();
+        SetWorldMapState(WorldMapState.ADVANCED_SETTINGS);
+        MachineConfirmRoot.SetActive(true);
     }
 }

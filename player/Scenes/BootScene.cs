@@ -10,6 +10,7 @@ public static class BootScene
     {
         GameObject root = Obj("LoadScreen");
         LoadScreenLoader loader = root.AddComponent<LoadScreenLoader>();
+        Obj("LocationQuery", root).AddComponent<StartLocationQuery>();
 
         loader.ActivateWhenUIMasterOnline = Off("UIMasterOnline", root);
         loader.ActivateWhenUIMasterOnline.AddComponent<UIAlphaOverTime>();

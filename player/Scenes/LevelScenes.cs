@@ -41,7 +41,7 @@ public static class LevelScenes
         manager.SettingsScreenUIRoot = map_ui.AddComponent<UIRoot>();
         manager.level_select_camera = select;
         manager.chunks = new[] { chunk };
-        manager.level_buttons = new[] { new WorldMapManager.LevelButton { button = button, level = "CarriageHouse" } };
+        WorldMapScreen.Build(manager);
     }
 
     // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's. The
@@ -75,7 +75,7 @@ public static class LevelScenes
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the
     // edge normals face into the room).
-    static GamePlane Room(string name, Vector2 origin, float height)
+    public static GamePlane Room(string name, Vector2 origin, float height)
     {
         GamePlane plane = Plane(name, origin, new Vector2(RoomWidth, height));
         plane.m_SpiderPaths.Add(Graph("Spider Path 0", plane, new[] {
@@ -84,7 +84,7 @@ public static class LevelScenes
     }
 
     // A plane whose camera keeps inside it.
-    static GamePlane Plane(string name, Vector2 origin, Vector2 size)
+    public static GamePlane Plane(string name, Vector2 origin, Vector2 size)
     {
         GameObject go = Build.Obj(name);
         go.transform.position = origin;
@@ -100,7 +100,7 @@ public static class LevelScenes
 
     // A closed surface graph as the editor saves it: nodes and edges numbered, each edge placed at its middle and
     // turned to its normal, with its collision data and its edge collider on LevelGeometry.
-    static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
+    public static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
     {
         TSGraph graph = Build.Obj(name, plane.gameObject).AddComponent<TSGraph>();
         var nodes = new TSGraphNode[points.Length];
@@ -154,7 +154,7 @@ public static class LevelScenes
     }
 
     // The main camera: perspective, looking along +z at the z = 0 plane of the game.
-    static CameraManager MainCamera()
+    public static CameraManager MainCamera()
     {
         GameObject go = Build.Obj("Main Camera", null, "MainCamera");
         go.transform.position = new Vector3(RoomWidth * 0.5f, RoomHeight * 0.5f, -1000f);

@@ -77,6 +77,7 @@ public static class MasterScenes
         Button("LoadSlotButton", menu.SlotOptionsRoot, "Load", root, "LoadSaveSession");
         Button("SlotOptionsBackButton", menu.SlotOptionsRoot, "Back", root, "DismissCurrentSlotOptionsDialog");
 
+        menu.CreditsPrefab = WorldMapScreen.Credits(root);
         menu.ConfirmationDialogRoot = Dialog("Confirmation", root, null);
         UIConfirmationDialog confirmation = menu.ConfirmationDialogRoot.AddComponent<UIConfirmationDialog>();
         confirmation.quitMessage = Text("QuitMessage", menu.ConfirmationDialogRoot, "Press back again to quit.").gameObject;
@@ -94,9 +95,10 @@ public static class MasterScenes
         LevelList levels = go.AddComponent<LevelList>();
         levels.levelListData.Add(new LevelListData { filename = "CarriageHouse", id = 0 });
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
+        levels.levelListData.Add(new LevelListData { filename = LevelCourtyard.Name, id = 2 });
         go.AddComponent<GameConditions>();
         go.AddComponent<GamePlaneManager>();
-        go.AddComponent<ObjectPoolManager>();
+        go.AddComponent<ObjectPoolManager>().m_Pools = LevelCourtyard.Pools();
 
         engine.persistent_prefabs = EngineHost.Asset(() => new[]
         {

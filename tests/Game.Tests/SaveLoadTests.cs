@@ -23,6 +23,7 @@ public class SaveLoadTests : IDisposable
         SessionSaveData session = SaveManager.Singleton.CurrentSession;
         session.PlayerName = "Weaver";
         session.TimeMachineActive = true;
+        session.WeatherDeviceActive = true;
         GameConditions conditions = GameEngine.Singleton.GetComponent<GameConditions>();
         conditions.CurrentWeather = Condition_Weather.RAINY;
         conditions.CurrentTime = Condition_Time.NIGHT;
