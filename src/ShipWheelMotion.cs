@@ -289,6 +289,7 @@ public class ShipWheelMotion : DynamicSpiderPath
             Debug.Log("Opening portal...");
             activateOnSolved.SetActive(true);
         }
+        QuestFlags.SetUnlocked(QuestFlag.PUZZLE_SHIPS_WHEEL_SOLVED, true);
     }
 
     public void SpinWheel()

@@ -17,6 +17,7 @@ public static class Scenes
         EngineHost.RegisterScene("XX_WORLDMAP", LevelScenes.WorldMap);
         EngineHost.RegisterScene("CarriageHouse", LevelScenes.CarriageHouse);
         EngineHost.RegisterScene(LevelCourtyard.Name, LevelCourtyard.Build);
+        EngineHost.RegisterScene(LevelHold.Name, LevelHold.Build);
         EngineHost.RegisterResource("InGameUIMaster", HudPrefab.Build);
         EngineHost.RegisterResource(MasterScenes.SkeletonSide, () => MasterScenes.Skeleton("Spider_Side"));
         EngineHost.RegisterResource(MasterScenes.SkeletonTop, () => MasterScenes.Skeleton("Spider_Top"));

@@ -1,4 +1,4 @@
-// The world map's screen around its level buttons: the button of the courtyard, the label that tells whether the conditions changed since the last
+// The world map's screen around its level buttons: the buttons of the courtyard and the hold, the label that tells whether the conditions changed since the last
 // visit, the location notice, the conditions box (overview, place, weather, or location services off), the time
 // machine and the weather device with their confirmation, the settings and credits buttons, the well, the rain over
 // the map, and the refresh of the conditions on each visit. Also the credits prefab the main menu rolls.
@@ -13,9 +13,8 @@ public static class WorldMapScreen
         GameObject ui_master = GameObject.FindWithTag("UIMaster");
         Obj("RefreshLocationServices").AddComponent<RefreshLocationServices>();
 
-        GameObject courtyard = Text("Button_Courtyard", map_ui, "Courtyard").gameObject;
-        courtyard.AddComponent<tk2dUIItem>();
-        courtyard.AddComponent<WorldMapButton>().level_filename = LevelCourtyard.Name;
+        LevelButton(map_ui, LevelCourtyard.Name);
+        LevelButton(map_ui, LevelHold.Name);
 
         ConditionsHaveChanged changed = Obj("ConditionsLabel", map_ui).AddComponent<ConditionsHaveChanged>();
         changed.newConditions = Label("NewConditions", changed.gameObject, "New conditions today.");
@@ -81,6 +80,13 @@ public static class WorldMapScreen
             Button("SkipCreditsButton", go, "Skip", ui_master, "DismissCredits");
             return go;
         });
+    }
+
+    static void LevelButton(GameObject map_ui, string level)
+    {
+        GameObject go = Text("Button_" + level, map_ui, level).gameObject;
+        go.AddComponent<tk2dUIItem>();
+        go.AddComponent<WorldMapButton>().level_filename = level;
     }
 
     // A text that starts switched off, as the one entry of a label list.
