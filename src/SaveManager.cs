@@ -279,13 +279,13 @@ public class SaveManager : MonoBehaviour
     GameEngine.NotifyLevelAborted();
 
     GlobalData.current_session_index = session_slot_index;
-
-    // The location service is told after the index changes, so it sees the new slot.
-    TSLocationService.Singleton.NotifySessionChanged();
     Singleton.GlobalData.ResetTrainingData();
 
     // Wipes the chosen slot. Any existing progress in that slot is lost.
     CurrentSession.ResetData();
+
+    // The location service is told once the new slot is wiped, so no machine of the old game holds its conditions.
+    TSLocationService.Singleton.NotifySessionChanged();
     HUDManager.Singleton.TransitionAndLoadLevel("CarriageHouse");
   }
 

@@ -153,6 +153,19 @@ public class ConditionsTests : IDisposable
         Assert.Equal(Condition_Time.NIGHT, Conditions.CurrentTime);
     }
 
+    // A new game in a slot whose old game had the time machine on is played in the real time of day.
+    [Fact]
+    public void ANewGameIsNotHeldByTheOldGamesMachine()
+    {
+        MakeTrainedSave(m_DataPath);
+        StartOnWorldMap(m_DataPath, Place(true));
+        SaveManager.Singleton.GetSessionForIndex(1).TimeMachineActive = true;
+        PreviewLabs.PlayerPrefs.SetInt("S1_LOCATION_SERVICE_CONDITIONS_ID", GameConditions.GetIDFromConditions(Condition_Weather.CLEAR, Condition_Time.NIGHT));
+
+        SaveManager.Singleton.StartNewGame(1);
+        Assert.Equal(Condition_Time.DAY, Conditions.CurrentTime);
+    }
+
     // The condition index is weather first: clear day, clear night, rainy day, rainy night; an unknown index (a
     // leaderboard row of an unknown condition) reads as a clear day.
     [Fact]
