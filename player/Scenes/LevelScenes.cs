@@ -73,6 +73,7 @@ public static class LevelScenes
 
         GamePrefabs.Spider(new Vector3(400f, 200f, 0f));
         GamePrefabs.CrawlingInsect("INSECT_ANT", new Vector3(1000f, 100f, 0f));
+        LevelSpider.Den(loft);
     }
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the
@@ -142,7 +143,7 @@ public static class LevelScenes
     }
 
     // One end of a teleport: a 3D trigger box in the room, low over the floor.
-    static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
+    public static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
     {
         GameObject go = Build.Obj(name, plane.gameObject);
         go.transform.localPosition = local_position;
