@@ -183,6 +183,8 @@ public class GamePlaneManager : MonoBehaviour
         newPlane.NotifyIsCurrent(true);
 
         HUDManager.Singleton.NotifyGamePlaneChanged(newPlane);
+        if (GameEngine.GetCurrentSceneType() == SceneType.GAME_LEVEL)
+            HUDManager.Singleton.InGameHUD.m_GamePlaneCompass.SetCompassDirection(newPlane.compass_direction, false);
         foreach (CameraManager camera_manager in camera_managers)
             camera_manager.UpdatePropertiesForGamePlane();
     }

@@ -276,4 +276,24 @@ public class RulesTests : IDisposable
         EngineHost.RunFrames(900);
         Assert.Equal(multiplier, Mode().GetCurrentTackleMultiplier(Spider()));
     }
+
+    // The HUD follows the room: in the carriage house the compass shows the garage's face (east); walked through the
+    // teleport into the loft, it turns west and the loft's name banner shows, once.
+    [Fact]
+    public void TheCompassAndTheNameBannerFollowTheRoom()
+    {
+        GameRun.Start(m_DataPath);
+        BootTests.UntilBooted();
+        Program.Click("PlayButton");
+        Assert.True(GameRun.RunUntil(() => HUDManager.Singleton.IsInStandardPlayMode()));
+        GameObject[] icons = Hud().m_GamePlaneCompass.direction_icons;
+        Assert.Equal(new[] { "CompassEAST" }, icons.Where(icon => icon.activeSelf).Select(icon => icon.name));
+
+        GamePlane loft = GameEngine.Singleton.GetComponent<GamePlaneManager>().GamePlanes.First(plane => plane.name == "Loft");
+        Input.TouchDown(new Vector2(940f, 83f));
+        Assert.True(GameRun.RunUntil(() => Hud().m_pGamePlaneNameDisplayObject.activeSelf && loft.bHasShownNameOnUI, 600));
+        Input.TouchRelease();
+        EngineHost.RunFrames(60);
+        Assert.Equal(new[] { "CompassWEST" }, icons.Where(icon => icon.activeSelf).Select(icon => icon.name));
+    }
 }
