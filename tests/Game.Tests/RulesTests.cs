@@ -296,4 +296,22 @@ public class RulesTests : IDisposable
         EngineHost.RunFrames(60);
         Assert.Equal(new[] { "CompassWEST" }, icons.Where(icon => icon.activeSelf).Select(icon => icon.name));
     }
+
+    // Damage on the HUD: walked into the carriage house's den, the spider is bitten by its ant; the screen flashes, for
+    // a moment, and the silk it loses pops up as -20.
+    [Fact]
+    public void ABiteFlashesTheScreenAndPopsUpTheSilkLost()
+    {
+        GameRun.Start(m_DataPath);
+        BootTests.UntilBooted();
+        Program.Click("PlayButton");
+        Assert.True(GameRun.RunUntil(() => HUDManager.Singleton.IsInStandardPlayMode()));
+        Input.TouchDown(new Vector2(940f, 83f));
+        Assert.True(GameRun.RunUntil(() => Spider().RemainingSilkThreads < 20, 2400));
+        Input.TouchRelease();
+
+        Assert.True(Hud().m_DamageScreenFlash.activeSelf);
+        Assert.True(GameRun.RunUntil(() => Shown("SilkCountDelta(Clone): -20"), 60));
+        Assert.True(GameRun.RunUntil(() => !Hud().m_DamageScreenFlash.activeSelf, 120));
+    }
 }
