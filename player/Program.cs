@@ -57,13 +57,13 @@ public static class Program
                 EngineHost.RunFrames(int.Parse(words[1]));
                 break;
             case "touch":
-                Input.TouchDown(new Vector2(float.Parse(words[1]), float.Parse(words[2])));
+                Input.TouchDown(new Vector2(float.Parse(words[1]), float.Parse(words[2])), Finger(words, 3));
                 break;
             case "move":
-                Input.TouchMove(new Vector2(float.Parse(words[1]), float.Parse(words[2])));
+                Input.TouchMove(new Vector2(float.Parse(words[1]), float.Parse(words[2])), Finger(words, 3));
                 break;
             case "release":
-                Input.TouchRelease();
+                Input.TouchRelease(Finger(words, 1));
                 break;
             case "key":
                 Input.PressKey(Key(words[1]));
@@ -78,6 +78,10 @@ public static class Program
             case "click":
                 Click(string.Join(" ", words.Skip(1)));
                 break;
+            case "camera":
+                CameraManager camera = Camera.main.GetComponent<CameraManager>();
+                Console.WriteLine("[camera] " + camera.current_behavior.GetType().Name + " at " + camera.transform.position);
+                break;
             case "quit":
                 EngineHost.Quit();
                 break;
@@ -85,6 +89,12 @@ public static class Program
                 Console.WriteLine("[player] unknown command: " + command);
                 break;
         }
+    }
+
+    // The finger of a touch command: its last word when given, else the first finger.
+    static int Finger(string[] words, int index)
+    {
+        return words.Length > index ? int.Parse(words[index]) : 0;
     }
 
     static KeyCode Key(string name)

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Adds nothing to the base; the timer and letterbox handling come from CameraBehavior.
+/// Holds the shot until its timer runs out; the timer and letterbox handling come from CameraBehavior.
 /// </summary>
 [AddComponentMenu("Camera/Camera Behavior - Cinematic")]
 public class CameraBehavior_Cinematic : CameraBehavior
@@ -19,5 +19,13 @@ public class CameraBehavior_Cinematic : CameraBehavior
     public override void Update()
     {
         base.Update();
+    }
+
+    /// <summary>
+    /// Ends when a timer was set at enable and has run out.
+    /// </summary>
+    public override bool IsFinished()
+    {
+        return bIsTimerSet && HasTimerExpired();
     }
 }

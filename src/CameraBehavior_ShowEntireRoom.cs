@@ -72,7 +72,6 @@ public class CameraBehavior_ShowEntireRoom : CameraBehavior
 			Vector2 pos_b = screen_center + new Vector2(excess_width_half, 0f);
 			if (!this.interpolator_initialized || this.room_pan_interpolator.IsAtTarget())
 			{
-				this.interpolator_initialized = true;
 				// The direction flips each time a pass ends, judged by whether the last target was
 				// at the left end, within 1 unit.
 				if (!this.interpolator_initialized || this.room_pan_interpolator.Target.x <= pos_a.x + 1f)
@@ -83,6 +82,7 @@ public class CameraBehavior_ShowEntireRoom : CameraBehavior
 				{
 					this.room_pan_interpolator.Setup(pos_b, pos_a, pan_time, this.pan_interp_type, 0f);
 				}
+				this.interpolator_initialized = true;
 			}
 		}
 		else
@@ -96,7 +96,6 @@ public class CameraBehavior_ShowEntireRoom : CameraBehavior
 			Vector2 pos_b2 = screen_center + new Vector2(0f, excess_height_half);
 			if (!this.interpolator_initialized || this.room_pan_interpolator.IsAtTarget())
 			{
-				this.interpolator_initialized = true;
 				if (!this.interpolator_initialized || this.room_pan_interpolator.Target.y <= pos_a2.y + 0.1f)
 				{
 					this.room_pan_interpolator.Setup(pos_a2, pos_b2, pan_time, INTERP.Linear, 0f);
@@ -105,6 +104,7 @@ public class CameraBehavior_ShowEntireRoom : CameraBehavior
 				{
 					this.room_pan_interpolator.Setup(pos_b2, pos_a2, pan_time, INTERP.Linear, 0f);
 				}
+				this.interpolator_initialized = true;
 			}
 		}
 		this.room_pan_interpolator.Interpolate(tk2dUITime.deltaTime);

@@ -560,7 +560,7 @@ public class CameraManager : MonoBehaviour
 
     public CameraManager GetCameraManagerForSpider(Spider S)
     {
-        if (coop_camera_manager.enabled == false)
+        if (coop_camera_manager == null || coop_camera_manager.enabled == false)
             return this;  // The default case
 
         return coop_camera_manager.GetCameraManagerForSpider(S);

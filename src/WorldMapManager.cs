@@ -13,6 +13,15 @@ public class WorldMapManager : MonoBehaviour
         public string level;
     }
 
+    // A menu button on the map and the camera that frames its screen (achievements, leaderboards, settings, skins,
+    // puzzles, coop, insects, weather): a click switches the main camera to it.
+    [System.Serializable]
+    public class ScreenButton
+    {
+        public tk2dUIItem button;
+        public CameraBehavior screen_camera;
+    }
+
     public WorldMapState MapState = WorldMapState.SETTINGS;
     public UIRoot SettingsScreenUIRoot;
 
@@ -22,6 +31,7 @@ public class WorldMapManager : MonoBehaviour
     public CameraBehavior_WorldMapLevelSelect level_select_camera;
     public WorldMapChunk[] chunks;
     public LevelButton[] level_buttons;
+    public ScreenButton[] screen_buttons = new ScreenButton[0];
 
     private bool m_bChunksHiddenForCredits = false;
 
@@ -36,6 +46,12 @@ public class WorldMapManager : MonoBehaviour
         {
             string level = level_button.level;
             level_button.button.GetComponent<tk2dUIItem>().OnClick += () => OnLevelButtonClicked(level);
+        }
+
+        foreach (ScreenButton screen_button in screen_buttons)
+        {
+            CameraBehavior screen_camera = screen_button.screen_camera;
+            screen_button.button.OnClick += () => screen_camera.enabled = true;
         }
     }
 

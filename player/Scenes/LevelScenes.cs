@@ -42,6 +42,7 @@ public static class LevelScenes
         manager.level_select_camera = select;
         manager.chunks = new[] { chunk };
         manager.level_buttons = new[] { new WorldMapManager.LevelButton { button = button, level = "CarriageHouse" } };
+        CameraScenes.WorldMap(camera, map_ui, plane, manager);
     }
 
     // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's; the exit
@@ -77,7 +78,7 @@ public static class LevelScenes
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the
     // edge normals face into the room).
-    static GamePlane Room(string name, Vector2 origin, float height)
+    public static GamePlane Room(string name, Vector2 origin, float height)
     {
         GamePlane plane = Plane(name, origin, new Vector2(RoomWidth, height));
         plane.m_SpiderPaths.Add(Graph("Spider Path 0", plane, new[] {
@@ -86,7 +87,7 @@ public static class LevelScenes
     }
 
     // A plane whose camera keeps inside it.
-    static GamePlane Plane(string name, Vector2 origin, Vector2 size)
+    public static GamePlane Plane(string name, Vector2 origin, Vector2 size)
     {
         GameObject go = Build.Obj(name);
         go.transform.position = origin;
@@ -142,7 +143,7 @@ public static class LevelScenes
     }
 
     // One end of a teleport: a 3D trigger box in the room, low over the floor.
-    static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
+    public static TeleportSpiderTrigger Teleport(string name, GamePlane plane, Vector2 local_position, TransitionDirection direction)
     {
         GameObject go = Build.Obj(name, plane.gameObject);
         go.transform.localPosition = local_position;
@@ -167,7 +168,7 @@ public static class LevelScenes
     }
 
     // The main camera: perspective, looking along +z at the z = 0 plane of the game.
-    static CameraManager MainCamera()
+    public static CameraManager MainCamera()
     {
         GameObject go = Build.Obj("Main Camera", null, "MainCamera");
         go.transform.position = new Vector3(RoomWidth * 0.5f, RoomHeight * 0.5f, -1000f);

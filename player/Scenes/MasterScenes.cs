@@ -24,6 +24,7 @@ public static class MasterScenes
         GameObject go = Persistent("InputMaster");
         go.AddComponent<SpiderInputManager>();
         go.AddComponent<MultiPlayerManager>();
+        go.AddComponent<Gesture>();
     }
 
     // The object tagged UIMaster: the HUD, the main menu with its dialogs, the loading screens, and the UI camera.
@@ -94,6 +95,7 @@ public static class MasterScenes
         LevelList levels = go.AddComponent<LevelList>();
         levels.levelListData.Add(new LevelListData { filename = "CarriageHouse", id = 0 });
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
+        levels.levelListData.Add(new LevelListData { filename = "Cellar", id = 2 });
         go.AddComponent<GameConditions>();
         go.AddComponent<GamePlaneManager>();
         go.AddComponent<ObjectPoolManager>();

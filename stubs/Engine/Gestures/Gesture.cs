@@ -1,7 +1,7 @@
 // Stand-in for the touch-gesture asset's Gesture (outside code): the static pinch event the game subscribes to. As a
 // component in a scene it watches the Input stand-in's touches each frame and raises onPinchE while the same two
 // fingers are down and their distance changes. Pinch(magnitude) raises the event directly (for the player and the
-// tests).
+// tests). EngineHost.Reset forgets the subscribers and the fingers, as a restart of the player would.
 using UnityEngine;
 
 public class Gesture : MonoBehaviour
@@ -15,6 +15,13 @@ public class Gesture : MonoBehaviour
     static float s_LastDistance;
     static int s_FirstFinger;
     static int s_SecondFinger;
+
+    public static void Reset()
+    {
+        onPinchE = null;
+        s_LastFrame = -1;
+        s_HasDistance = false;
+    }
 
     public static void Pinch(float magnitude)
     {

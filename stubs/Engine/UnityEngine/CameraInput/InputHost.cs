@@ -17,6 +17,7 @@ namespace UnityEngine
         static partial void ResetInput()
         {
             Input.Reset();
+            global::Gesture.Reset();
             Screen.Reset();
             Camera.s_Current = null;
             Gizmos.color = Color.white;
