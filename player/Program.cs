@@ -82,6 +82,13 @@ public static class Program
                 CameraManager camera = Camera.main.GetComponent<CameraManager>();
                 Console.WriteLine("[camera] " + camera.current_behavior.GetType().Name + " at " + camera.transform.position);
                 break;
+            case "location":
+                Input.SetLocationEnabled(words[1] != "off");
+                if (words[1] != "off")
+                {
+                    Input.SetLocation(float.Parse(words[1]), float.Parse(words[2]));
+                }
+                break;
             case "quit":
                 EngineHost.Quit();
                 break;

@@ -136,7 +136,7 @@ public static class CameraScenes
     // entries zoom in on their insect.
     public static void WorldMap(CameraManager camera, GameObject map_ui, GamePlane plane, WorldMapManager manager)
     {
-        GameObject button_object = Obj("Button_Cellar", map_ui);
+        GameObject button_object = Text("Button_Cellar", map_ui, "Cellar").gameObject;
         button_object.AddComponent<tk2dUIItem>();
         button_object.AddComponent<WorldMapButton>().level_filename = "Cellar";
 
@@ -201,16 +201,16 @@ public static class CameraScenes
     {
         GameObject screen = Off(name + "Screen");
         screen.transform.position = position;
-        Text(name + "Title", screen, name);
+        Text(name + "ScreenTitle", screen, name);
         T screen_camera = camera.gameObject.AddComponent<T>();
         screen_camera.enabled = false;
         if (screen_camera is CameraBehavior_Fixed)
         {
             (screen_camera as CameraBehavior_Fixed).target_object = screen.transform;
         }
-        MenuButton open = Button(name + "Button", map_ui, name, null, null, screen);
+        MenuButton open = Button("Show" + name + "Button", map_ui, name, null, null, screen);
         buttons.Add(new WorldMapManager.ScreenButton { button = open.GetComponent<tk2dUIItem>(), screen_camera = screen_camera });
-        MenuButton back = Button(name + "BackButton", screen, "Back", null, null, screen);
+        MenuButton back = Button("Close" + name + "Button", screen, "Back", null, null, screen);
         buttons.Add(new WorldMapManager.ScreenButton { button = back.GetComponent<tk2dUIItem>(), screen_camera = manager.level_select_camera });
         return screen;
     }

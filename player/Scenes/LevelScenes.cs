@@ -41,7 +41,7 @@ public static class LevelScenes
         manager.SettingsScreenUIRoot = map_ui.AddComponent<UIRoot>();
         manager.level_select_camera = select;
         manager.chunks = new[] { chunk };
-        manager.level_buttons = new[] { new WorldMapManager.LevelButton { button = button, level = "CarriageHouse" } };
+        WorldMapScreen.Build(manager);
         CameraScenes.WorldMap(camera, map_ui, plane, manager);
     }
 
@@ -74,6 +74,7 @@ public static class LevelScenes
 
         GamePrefabs.Spider(new Vector3(400f, 200f, 0f));
         GamePrefabs.CrawlingInsect("INSECT_ANT", new Vector3(1000f, 100f, 0f));
+        LevelSpider.Den(loft);
     }
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the
@@ -103,7 +104,7 @@ public static class LevelScenes
 
     // A closed surface graph as the editor saves it: nodes and edges numbered, each edge placed at its middle and
     // turned to its normal, with its collision data and its edge collider on LevelGeometry.
-    static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
+    public static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
     {
         TSGraph graph = Build.Obj(name, plane.gameObject).AddComponent<TSGraph>();
         var nodes = new TSGraphNode[points.Length];

@@ -298,14 +298,14 @@ public class CameraTests : IDisposable
             Tuple.Create("Coop", typeof(CameraBehavior_CoopLauncher)) };
         foreach (var screen in screens)
         {
-            Assert.True(Program.Click(screen.Item1 + "Button"));
+            Assert.True(Program.Click("Show" + screen.Item1 + "Button"));
             Assert.Equal(screen.Item2, Manager().current_behavior.GetType());
             GameObject root = GameObject.Find(screen.Item1 + "Screen");
             EngineHost.RunFrames(300);
             Near(root.transform.position.x, CameraAt().x);
             Near(root.transform.position.y, CameraAt().y);
             Near(-13f * meters, CameraAt().z);
-            Assert.True(Program.Click(screen.Item1 + "BackButton"));
+            Assert.True(Program.Click("Close" + screen.Item1 + "Button"));
             Assert.False(root.activeSelf);
             Assert.IsType<CameraBehavior_WorldMapLevelSelect>(Manager().current_behavior);
         }
@@ -319,7 +319,7 @@ public class CameraTests : IDisposable
     public void TheSettingsCameraCentresOnTheSettingsContents()
     {
         ToWorldMap();
-        Assert.True(Program.Click("SettingsButton"));
+        Assert.True(Program.Click("ShowSettingsButton"));
         Assert.IsType<CameraBehavior_Settings>(Manager().current_behavior);
         EngineHost.RunFrames(300);
         Near(625f, CameraAt().x);
@@ -331,7 +331,7 @@ public class CameraTests : IDisposable
     public void TheWindowsillCameraFramesItsWideTargetInsideTheMap()
     {
         ToWorldMap();
-        Assert.True(Program.Click("WindowsillButton"));
+        Assert.True(Program.Click("ShowWindowsillButton"));
         Assert.IsType<CameraBehavior_WeatherWindowsill>(Manager().current_behavior);
         EngineHost.RunFrames(300);
         float distance = 2f * GameEngine.Singleton.MetersToWorldSpace;
@@ -347,7 +347,7 @@ public class CameraTests : IDisposable
     public void TheInsectBrowserZoomsInOnAnEntryAndOutOntoItAndADragPansTheWall()
     {
         ToWorldMap();
-        Assert.True(Program.Click("InsectsButton"));
+        Assert.True(Program.Click("ShowInsectsButton"));
         EngineHost.RunFrames(300);
         float meters = GameEngine.Singleton.MetersToWorldSpace;
         Near(3800f, CameraAt().x);
@@ -381,11 +381,11 @@ public class CameraTests : IDisposable
         Screen.SetResolution(1024, 768, true);
         float meters = GameEngine.Singleton.MetersToWorldSpace;
         float widen = (16f / 9f) / (4f / 3f);
-        Assert.True(Program.Click("AchievementsButton"));
+        Assert.True(Program.Click("ShowAchievementsButton"));
         EngineHost.RunFrames(300);
         Near(-11f * meters * widen, CameraAt().z, 2f);
-        Assert.True(Program.Click("AchievementsBackButton"));
-        Assert.True(Program.Click("WindowsillButton"));
+        Assert.True(Program.Click("CloseAchievementsButton"));
+        Assert.True(Program.Click("ShowWindowsillButton"));
         EngineHost.RunFrames(300);
         float distance = 1.5f * meters * widen;
         Near(GameObject.Find("Windowsill4x3").transform.position.x, CameraAt().x);
