@@ -46,6 +46,7 @@ public class CameraShakeProfile : MonoBehaviour
       ShakeDistanceMagnitude = other.ShakeDistanceMagnitude;
       ShakeDistanceTimeScalar = other.ShakeDistanceTimeScalar;
       ShakeResetInterpolatorTime = other.ShakeResetInterpolatorTime;
+      ShakeDistResetInterpolatorTime = other.ShakeDistResetInterpolatorTime;
       // Copies the enabled state too, which fires OnEnable or OnDisable on this component when it
       // changes.
       enabled = other.enabled;

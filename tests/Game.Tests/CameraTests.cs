@@ -117,9 +117,23 @@ public class CameraTests : IDisposable
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
-    // A finger held still in free look walks the spider again: free look leaves once its delay has passed.
+    // The zoom key (Z) switches to free look and back.
     [Fact]
-    public void AFingerHeldStillLeavesFreeLookAfterItsDelay()
+    public void TheZoomKeySwitchesToFreeLookAndBack()
+    {
+        ToCellar();
+        Program.Run("key Z");
+        EngineHost.RunFrames(2);
+        Assert.IsType<CameraBehavior_FreeLook>(Manager().current_behavior);
+        Program.Run("key Z");
+        EngineHost.RunFrames(2);
+        Assert.IsType<CameraBehavior_FollowSpider>(Manager().current_behavior);
+    }
+
+    // Free look ends when the spider walks again: a finger held still walks it once its delay has passed, a walk by
+    // the keyboard ends it at once.
+    [Fact]
+    public void FreeLookEndsWhenTheSpiderWalksAgain()
     {
         ToCellar();
         Pinch(80f, 160f);
@@ -128,6 +142,13 @@ public class CameraTests : IDisposable
         Assert.IsType<CameraBehavior_FreeLook>(Manager().current_behavior);
         Assert.True(GameRun.RunUntil(() => Manager().current_behavior is CameraBehavior_FollowSpider, 40));
         Input.TouchRelease();
+        EngineHost.RunFrames(30);
+
+        Pinch(80f, 160f);
+        Assert.IsType<CameraBehavior_FreeLook>(Manager().current_behavior);
+        Program.Run("keydown D");
+        Assert.True(GameRun.RunUntil(() => Manager().current_behavior is CameraBehavior_FollowSpider, 30));
+        Program.Run("keyup D");
     }
 
     // Two fingers a distance apart, then spread or closed to another distance, then lifted.
@@ -391,5 +412,36 @@ public class CameraTests : IDisposable
         Near(GameObject.Find("Windowsill4x3").transform.position.x, CameraAt().x);
         Near(distance * Mathf.Tan(22.5f * Mathf.Deg2Rad), CameraAt().y);
         Near(-distance, CameraAt().z);
+    }
+
+    // A bite shakes the camera about where it follows, in place and in depth, until the shake dies down.
+    [Fact]
+    public void ABiteShakesTheCameraUntilTheShakeDiesDown()
+    {
+        Spider spider = ToCellar();
+        CameraShakeProfile shake = Manager().CameraShakeProfileRoot.GetComponent<CameraShakeProfile>();
+        Input.TouchDown(new Vector2(100f, 83f));
+        Assert.True(GameRun.RunUntil(() => shake.enabled, 300));
+        Input.TouchRelease();
+        Assert.True(spider.RemainingSilkThreads < 20);
+        EngineHost.RunFrames(10);
+        Assert.NotEqual(Manager().BasePosition, CameraAt());
+        Assert.True(GameRun.RunUntil(() => !shake.enabled, 90));
+        EngineHost.RunFrames(1);
+        Assert.True((Manager().BasePosition - CameraAt()).magnitude < 0.5f);
+    }
+
+    // Player two's camera gets copies of the shake profiles (CopyCameraStuffToCameraTwo): a copy keeps every tuning
+    // value of its profile.
+    [Fact]
+    public void ACopiedShakeProfileKeepsEveryTuningValue()
+    {
+        ToCellar();
+        CameraShakeProfile shake = Manager().CameraShakeProfileRoot.GetComponent<CameraShakeProfile>();
+        CameraShakeProfile copy = new GameObject("CameraShakeProfileRoot COPY").AddComponent<CameraShakeProfile>();
+        copy.CopyData(shake);
+        Assert.Equal(shake.ShakeDistResetInterpolatorTime, copy.ShakeDistResetInterpolatorTime);
+        Assert.Equal(shake.ShakeDistanceTimeScalar, copy.ShakeDistanceTimeScalar);
+        Assert.False(copy.enabled);
     }
 }
