@@ -1,6 +1,7 @@
 // The camera's scenes, built in code: the level "Cellar", whose triggers turn the camera in ways the carriage house
 // must not (its touches and threads rest on the follow camera), and the menu screens of the world map with the
 // cameras that frame them.
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using static Build;
@@ -11,9 +12,10 @@ public static class CameraScenes
     public const float CrawlspaceHeight = 450f;
 
     // Two rooms joined by a teleport, as in the carriage house. Left of the spider a biting ant; right of it, along the
-    // stairs' floor, the spider walks through a camera shift area, then into the lamp's trigger: a shot of the lamp, a held letterboxed shot, an idle shot that
-    // lights it, and a look back at the spider hand the camera back to following. The crawlspace has its own camera
-    // properties, a trigger that narrows its camera bounds and the portal that completes the level.
+    // stairs' floor, the spider walks through a camera shift area, then into the lamp's trigger: a shot of the lamp, a
+    // held letterboxed shot, an idle shot that lights it, and a look back at the spider hand the camera back to
+    // following. The crawlspace has its own camera properties, a trigger that narrows its camera bounds and the portal
+    // that completes the level.
     public static void Cellar()
     {
         GameObject level = Obj("LevelData", null, "GameLevel");
@@ -26,7 +28,8 @@ public static class CameraScenes
         GamePlane crawlspace = LevelScenes.Room("Crawlspace", new Vector2(LevelScenes.RoomWidth + 800f, 0f), CrawlspaceHeight);
         crawlspace.compass_direction = CompassDirection.WEST;
         SetField(crawlspace.camera_properties, "m_FollowDistance", 0.5f);
-        TeleportSpiderTrigger to_crawlspace = LevelScenes.Teleport("ToCrawlspace", stairs, new Vector2(LevelScenes.RoomWidth - 60f, 60f), TransitionDirection.RIGHT);
+        TeleportSpiderTrigger to_crawlspace = LevelScenes.Teleport("ToCrawlspace", stairs,
+            new Vector2(LevelScenes.RoomWidth - 60f, 60f), TransitionDirection.RIGHT);
         TeleportSpiderTrigger to_stairs = LevelScenes.Teleport("ToStairs", crawlspace, new Vector2(60f, 60f), TransitionDirection.LEFT);
         to_crawlspace.m_DestinationTrigger = to_stairs;
         to_stairs.m_DestinationTrigger = to_crawlspace;
@@ -126,7 +129,8 @@ public static class CameraScenes
         look.letterbox_behavior = LetterboxBehavior.SHOW_LETTERBOX;
         look.next_behavior = held;
 
-        SpiderActivateTrigger trigger = Trigger("LampTrigger", stairs, new Vector2(1250f, 60f), new Vector2(100f, 160f)).AddComponent<SpiderActivateTrigger>();
+        GameObject trigger_object = Trigger("LampTrigger", stairs, new Vector2(1250f, 60f), new Vector2(100f, 160f));
+        SpiderActivateTrigger trigger = trigger_object.AddComponent<SpiderActivateTrigger>();
         trigger.ToActivate = new[] { shot };
         trigger.ToActivateUIInterpolators = new GameObject[0];
     }
@@ -140,7 +144,7 @@ public static class CameraScenes
         button_object.AddComponent<tk2dUIItem>();
         button_object.AddComponent<WorldMapButton>().level_filename = "Cellar";
 
-        var buttons = new System.Collections.Generic.List<WorldMapManager.ScreenButton>();
+        var buttons = new List<WorldMapManager.ScreenButton>();
         Screen<CameraBehavior_Achievements>("Achievements", new Vector2(200f, 700f), camera, map_ui, manager, buttons);
         Screen<CameraBehavior_Leaderboards>("Leaderboards", new Vector2(600f, 700f), camera, map_ui, manager, buttons);
         Screen<CameraBehavior_SkinSelector>("Skins", new Vector2(1000f, 700f), camera, map_ui, manager, buttons);
@@ -183,21 +187,21 @@ public static class CameraScenes
             item.transform.position = new Vector2(3800f + 200f * i, 4000f);
             item.sendMessageTarget = camera.gameObject;
             item.SendMessageOnClickMethodName = "SetSelectedInsectItem";
-            buttons.Add(new WorldMapManager.ScreenButton { button = item, screen_camera = zoomed });
+            buttons.Add(Switch(item, zoomed));
             if (i == 0)
             {
                 browser.initial_transform = item.transform;
             }
         }
         MenuButton zoom_out = Button("ZoomOutButton", screen, "All insects", null, null);
-        buttons.Add(new WorldMapManager.ScreenButton { button = zoom_out.GetComponent<tk2dUIItem>(), screen_camera = browser });
+        buttons.Add(Switch(zoom_out, browser));
 
         manager.screen_buttons = buttons.ToArray();
     }
 
     // A menu screen of the map (off until its button shows it) and its camera on the main camera.
     static GameObject Screen<T>(string name, Vector2 position, CameraManager camera, GameObject map_ui, WorldMapManager manager,
-        System.Collections.Generic.List<WorldMapManager.ScreenButton> buttons) where T : CameraBehavior
+        List<WorldMapManager.ScreenButton> buttons) where T : CameraBehavior
     {
         GameObject screen = Off(name + "Screen");
         screen.transform.position = position;
@@ -209,10 +213,16 @@ public static class CameraScenes
             (screen_camera as CameraBehavior_Fixed).target_object = screen.transform;
         }
         MenuButton open = Button("Show" + name + "Button", map_ui, name, null, null, screen);
-        buttons.Add(new WorldMapManager.ScreenButton { button = open.GetComponent<tk2dUIItem>(), screen_camera = screen_camera });
+        buttons.Add(Switch(open, screen_camera));
         MenuButton back = Button("Close" + name + "Button", screen, "Back", null, null, screen);
-        buttons.Add(new WorldMapManager.ScreenButton { button = back.GetComponent<tk2dUIItem>(), screen_camera = manager.level_select_camera });
+        buttons.Add(Switch(back, manager.level_select_camera));
         return screen;
+    }
+
+    // A button of the map's manager that switches the main camera to screen_camera.
+    static WorldMapManager.ScreenButton Switch(Component button, CameraBehavior screen_camera)
+    {
+        return new WorldMapManager.ScreenButton { button = button.GetComponent<tk2dUIItem>(), screen_camera = screen_camera };
     }
 
     // A 3D trigger box low over a room's floor, which the spider's child sphere enters.

@@ -188,7 +188,8 @@ public class CameraTests : IDisposable
         Assert.True(GameRun.RunUntil(() => Manager().current_behavior is CameraBehavior_Cinematic, 60));
         Input.TouchRelease();
         Assert.Equal(x, spider.transform.position.x);
-        float distance = 0.5f * GameEngine.Singleton.MetersToWorldSpace * HUDManager.Singleton.m_Letterbox.target_aspect_ratio / Camera.main.aspect;
+        float letterbox = HUDManager.Singleton.m_Letterbox.target_aspect_ratio / Camera.main.aspect;
+        float distance = 0.5f * GameEngine.Singleton.MetersToWorldSpace * letterbox;
         Assert.Equal(new Vector3(1300f, 750f, -distance), CameraAt());
     }
 
@@ -314,8 +315,10 @@ public class CameraTests : IDisposable
         float meters = GameEngine.Singleton.MetersToWorldSpace;
         Near(-11f * meters, map.z);
         var screens = new[] {
-            Tuple.Create("Achievements", typeof(CameraBehavior_Achievements)), Tuple.Create("Leaderboards", typeof(CameraBehavior_Leaderboards)),
-            Tuple.Create("Skins", typeof(CameraBehavior_SkinSelector)), Tuple.Create("Puzzles", typeof(CameraBehavior_Puzzleboard)),
+            Tuple.Create("Achievements", typeof(CameraBehavior_Achievements)),
+            Tuple.Create("Leaderboards", typeof(CameraBehavior_Leaderboards)),
+            Tuple.Create("Skins", typeof(CameraBehavior_SkinSelector)),
+            Tuple.Create("Puzzles", typeof(CameraBehavior_Puzzleboard)),
             Tuple.Create("Coop", typeof(CameraBehavior_CoopLauncher)) };
         foreach (var screen in screens)
         {
