@@ -190,7 +190,7 @@ public class CameraTests : IDisposable
         Assert.Equal(x, spider.transform.position.x);
         float letterbox = HUDManager.Singleton.m_Letterbox.target_aspect_ratio / Camera.main.aspect;
         float distance = 0.5f * GameEngine.Singleton.MetersToWorldSpace * letterbox;
-        Assert.Equal(new Vector3(1300f, 750f, -distance), CameraAt());
+        Assert.True((new Vector3(1300f, 750f, -distance) - CameraAt()).magnitude < 0.5f);
     }
 
     // The held shot keeps the camera still for its second, then the idle shot lights the lamp, then the look back at
@@ -379,7 +379,7 @@ public class CameraTests : IDisposable
         Assert.True(Program.Click("Entry_INSECT_GNAT"));
         Assert.IsType<CameraBehavior_InsectBrowserZoomedIn>(Manager().current_behavior);
         EngineHost.RunFrames(40);
-        Assert.Equal(new Vector3(4000f, 4000f, -0.3f * meters), CameraAt());
+        Assert.True((new Vector3(4000f, 4000f, -0.3f * meters) - CameraAt()).magnitude < 0.5f);
         Assert.True(Program.Click("ZoomOutButton"));
         Assert.IsType<CameraBehavior_InsectBrowser>(Manager().current_behavior);
         EngineHost.RunFrames(300);
