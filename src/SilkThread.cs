@@ -87,6 +87,7 @@ public class SilkThread : GameObject2D
 	bool m_bIsVirtual;
 	bool m_bNeedsIntersectionsSorted;
 	bool m_bCompletedWithHornetTackle;
+	bool m_bBroken;
 
 	AnchorInfo m_AnchorInfo;
 	AnchorInfo m_TargetInfo;
@@ -563,11 +564,12 @@ public class SilkThread : GameObject2D
 	
 	public void BreakThread (bool breakImmediate = false)
 	{
-		// Unity's overloaded null check catches a component that has already been destroyed,
-		// because breaking virtual threads and webs can reach this thread a second time.
-		if (this == null || !gameObject){
+		// Breaking virtual threads and webs can reach this thread a second time, also within the
+		// frame it broke in, before Destroy takes effect.
+		if (this == null || !gameObject || m_bBroken){
 			return;
 		}
+		m_bBroken = true;
 		if (m_Owner)
 		{
 			m_Owner.RemoveSilkThread(this);

@@ -57,6 +57,7 @@ public static class LevelScenes
         garage.compass_direction = CompassDirection.EAST;
         GamePlane loft = Room("Loft", new Vector2(RoomWidth + 800f, 0f), LoftHeight);
         loft.compass_direction = CompassDirection.WEST;
+        LevelSilk.Loft(loft);
 
         TeleportSpiderTrigger to_loft = Teleport("ToLoft", garage, new Vector2(RoomWidth - 60f, 60f), TransitionDirection.RIGHT);
         TeleportSpiderTrigger to_garage = Teleport("ToGarage", loft, new Vector2(60f, 60f), TransitionDirection.LEFT);
