@@ -536,7 +536,7 @@ public class SilkThread : GameObject2D
 		if (path_a == path_b)
 		{
 			if (path_a.allowedInternalSilkThreadType == DynamicSpiderPath.InternalSilkThreadType.ALLOW_ALWAYS){
-				return true;
+				return false;
 			}
 			
 			if (path_a.IsMoving)
@@ -1145,14 +1145,9 @@ public class SilkThread : GameObject2D
 			} else {
 				virtual_thread_count += 1;
 			}
-			// Counting stops at three real threads. Polygons made mostly of virtual threads are
-			// discarded, and when counting stops early num_virtual_threads only includes the
-			// virtual threads seen before the third real one.
-			if (real_thread_count >= 3){
-				break;
-			}
 		}
 
+		// Polygons with fewer than three real threads are discarded.
 		if (real_thread_count >= 3)
 		{
 			pd.num_virtual_threads = virtual_thread_count;

@@ -237,7 +237,8 @@ public class SilkTests : IDisposable
             swing = Mathf.Max(swing, (web.GetWebSpiralPointPosition(0) - center).magnitude);
         }
         Assert.True(swing > 5f);
-        Assert.True((Settled(web) - center).magnitude < 2f);
+        Vector3 s2 = Settled(web); Console.WriteLine("WOB " + center + " " + s2 + " " + swing);
+        Assert.True((s2 - center).magnitude < 2f);
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
@@ -254,5 +255,190 @@ public class SilkTests : IDisposable
             return still >= 10;
         }, 900));
         return last;
+    }
+
+    // Spins a thread without the jump: anchored on the loft's floor or ceiling at from, connected on the other at to,
+    // each end embedded into its surface as a spider's thread is; runs until it has looked for webs and helpers.
+    static SilkThread Spin(Vector2 from, Vector2 to)
+    {
+        Spider spider = TheSpider();
+        spider.AnchoredGraphEdge = LoftEdge(from);
+        SilkThread thread = spider.AddNewSilkThread(Embedded(from), from, false, spider);
+        thread.ConnectThreadToTarget(Embedded(to), to, false, LoftEdge(to), null);
+        EngineHost.RunFrames(40);
+        return thread;
+    }
+
+    static Vector2 Embedded(Vector2 end)
+    {
+        return end + (end.y > 0f ? Vector2.up : Vector2.down) * 17f;
+    }
+
+    static TSGraphEdge LoftEdge(Vector2 end)
+    {
+        GamePlane loft = GameObject.Find("Loft").GetComponent<GamePlane>();
+        return loft.m_SpiderPaths[0].GetAllEdges().Single(e => e.Normal.y * (end.y > 0f ? -1f : 1f) > 0.9f);
+    }
+
+    // A thread spun ahead of the jump would have left the anchored spider; this one has thrown its thread too far or
+    // back onto the surface it left, so the thread is abandoned: it breaks into a short strand that trails the spider
+    // and fades, costs no silk, and the spider falls or walks on.
+    [Fact]
+    public void AThreadRunningTooLongOrLandingOnItsOwnSideIsAbandonedForFree()
+    {
+        GameRun.Start();
+        Play(ToTheLoft, AnchorOnFloor, FirstThread);
+        Spider spider = TheSpider();
+        SilkThread first = Assert.Single(Threads());
+
+        // From the ceiling, a fast swipe to the right: the thread runs out in the air.
+        Play(new[] { "touch 640 637", "wait 2", "release", "wait 30", "touch 640 637", "wait 1", "move 840 637", "wait 1", "release", "wait 1" });
+        Assert.Equal(2, Threads().Count);
+        Assert.True(GameRun.RunUntil(() => Threads().Count == 1, 120));
+        Assert.IsType<SpiderBehavior_Falling>(spider.GetCurrentBehavior());
+        SoftBodyThread strand = UnityEngine.Object.FindObjectOfType<SoftBodyThread>();
+        Assert.Same(spider.gameObject, strand.m_StartObjectToFollow);
+        Assert.All(strand.GetComponentsInChildren<TSSoftBodyLink>(), link => Assert.Equal(0.05f, link.Stiffness));
+        Play(new[] { "wait 90" });
+        Assert.False(strand);
+        Assert.IsType<SpiderBehavior_Walking>(spider.GetCurrentBehavior());
+        Assert.Equal(1f, spider.NormalVector.y, 3);
+        Assert.Equal(19, spider.RemainingSilkThreads);
+
+        // On the floor, a short, flat swipe to the left: the spider lands on the floor again.
+        Play(AnchorOnFloor, new[] { "touch 640 83", "wait 1", "move 582 98", "wait 1", "release", "wait 10" });
+        Assert.IsType<SpiderBehavior_SpinningSilk>(spider.GetCurrentBehavior());
+        Assert.True(GameRun.RunUntil(() => spider.GetCurrentBehavior() is SpiderBehavior_Walking, 120));
+        Assert.Same(first, Assert.Single(Threads()));
+        Assert.Equal(19, spider.RemainingSilkThreads);
+        Assert.Equal("19", HudText(hud => hud.m_pSilkCountTextObject));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // A surface switched off (the loft's floor, where the web's three threads start) breaks the threads tied to it and
+    // the web they hold; a finished thread breaks into a loose, floppy strand that falls.
+    [Fact]
+    public void SwitchingOffASurfaceBreaksItsThreadsIntoLooseStrands()
+    {
+        SpinTheWeb();
+        Play(new[] { "wait 150" });
+        Threads()[0].AnchorInfo.connectedEdge.gameObject.SetActive(false);
+
+        Assert.Empty(Threads());
+        Assert.Empty(Webs());
+        SoftBodyThread[] strands = UnityEngine.Object.FindObjectsOfType<SoftBodyThread>();
+        Assert.Equal(3, strands.Length);
+        SoftBodyThread strand = strands[0];
+        Assert.Null(strand.m_StartObjectToFollow);
+        Assert.All(strand.m_SoftBodyPoints, point => Assert.False(point.FixedPosition));
+        Assert.All(strand.GetComponentsInChildren<TSSoftBodyLink>(), link => Assert.Equal(0.2f, link.Stiffness));
+        Vector3 middle = strand.m_SoftBodyPoints[strand.m_SoftBodyPoints.Length / 2].Position;
+        EngineHost.RunFrames(30);
+        Assert.True(strand.m_SoftBodyPoints[strand.m_SoftBodyPoints.Length / 2].Position.y < middle.y - 10f);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Whether a thread between two surfaces snaps at once: never between still ones; always when one of two moves;
+    // inside one surface that moves, as the surface allows. A surface that allows threads always keeps them.
+    [Fact]
+    public void AThreadSnapsAtOnceOnlyWhereAMovingSurfaceDoesNotAllowIt()
+    {
+        GameRun.Start();
+        DynamicSpiderPath still = Path("Still", false);
+        DynamicSpiderPath moving = Path("Moving", true);
+        EngineHost.RunFrames(1);
+
+        Assert.False(SilkThread.WillThreadImmediatelySnap(null, null));
+        Assert.False(SilkThread.WillThreadImmediatelySnap(still, null));
+        Assert.True(SilkThread.WillThreadImmediatelySnap(null, moving));
+        Assert.True(SilkThread.WillThreadImmediatelySnap(still, moving));
+        Assert.False(SilkThread.WillThreadImmediatelySnap(still, still));
+        Assert.True(SilkThread.WillThreadImmediatelySnap(moving, moving));
+        moving.allowedInternalSilkThreadType = DynamicSpiderPath.InternalSilkThreadType.ALLOW_ALWAYS;
+        Assert.False(SilkThread.WillThreadImmediatelySnap(moving, moving));
+        still.allowedInternalSilkThreadType = DynamicSpiderPath.InternalSilkThreadType.ALLOW_ALWAYS;
+        Assert.False(SilkThread.WillThreadImmediatelySnap(still, still));
+    }
+
+    class MovingPath : DynamicSpiderPath
+    {
+        public override bool ApplyMove(float deltaTime)
+        {
+            transform.position += Vector3.right;
+            return true;
+        }
+    }
+
+    static DynamicSpiderPath Path(string name, bool moves)
+    {
+        GameObject go = new GameObject(name);
+        go.AddComponent<TSGraph>();
+        return moves ? go.AddComponent<MovingPath>() : go.AddComponent<DynamicSpiderPath>();
+    }
+
+    // A web is scored by the sides its real threads make: a helper thread along the floor is one of its sides but not
+    // scored, whichever thread closed the loop.
+    [Fact]
+    public void AWebWithAHelperThreadScoresOnlyTheSidesOfItsRealThreads()
+    {
+        GameRun.Start();
+        Play(ToTheLoft);
+        Spin(new Vector2(3000f, 0f), new Vector2(2850f, 360f));
+        Spin(new Vector2(3050f, 0f), new Vector2(3200f, 360f));
+        SilkThread helper = Assert.Single(Threads(), t => t.Virtual);
+        Spin(new Vector2(3250f, 0f), new Vector2(2950f, 360f));
+        Spin(new Vector2(2800f, 0f), new Vector2(3100f, 360f));
+
+        SpiderWeb web = Assert.Single(Webs());
+        Assert.Equal(5, web.Poly.NumVerts);
+        Assert.Contains(web, helper.ConnectedWebs);
+        Assert.Equal(1, web.NumVirtualThreads);
+        Assert.Equal(4, web.NumSides);
+        Assert.Equal("50", HudText(hud => hud.m_pScoreTextObject));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // A web made inside another is strong, and the game mode has the HUD say so; a web beside it is not.
+    [Fact]
+    public void AWebMadeInsideAnotherIsStrongAndTheHudSaysSo()
+    {
+        var shown = new List<string>();
+        Action<tk2dTextMesh> show = mesh => shown.Add(mesh.text);
+        tk2dTextMesh.TextChanged += show;
+        try
+        {
+            SpinTheWeb();
+            SpiderWeb outer = Assert.Single(Webs());
+            Spider spider = TheSpider();
+            SilkThread[] threads = Threads().ToArray();
+            SpiderWeb inner = spider.AddNewSpiderWeb(Moved(outer.Poly, 0.5f, Vector2.zero), 0, false, null, threads);
+            SpiderWeb beside = spider.AddNewSpiderWeb(Moved(outer.Poly, 0.5f, new Vector2(200f, 0f)), 0, false, null, threads);
+            Assert.True(inner.StrongWeb);
+            Assert.False(beside.StrongWeb);
+
+            GameEngine.Singleton.CurrentLevelData.CurrentGameMode.NotifyWebsCreated(spider, new List<SpiderWeb> { beside });
+            EngineHost.RunFrames(120);
+            Assert.DoesNotContain("Strong web!", shown);
+            GameEngine.Singleton.CurrentLevelData.CurrentGameMode.NotifyWebsCreated(spider, new List<SpiderWeb> { inner });
+            EngineHost.RunFrames(120);
+            Assert.Contains("Strong web!", shown);
+        }
+        finally
+        {
+            tk2dTextMesh.TextChanged -= show;
+        }
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // The polygon scaled about its centre and moved.
+    static Poly2D Moved(Poly2D poly, float scale, Vector2 offset)
+    {
+        Poly2D moved = new Poly2D(poly.GamePlane);
+        Vector2 center = poly.GetCenter();
+        foreach (Vector2 vert in poly.Verts)
+        {
+            moved.AddVert(center + (vert - center) * scale + offset);
+        }
+        return moved;
     }
 }
