@@ -237,8 +237,7 @@ public class SilkTests : IDisposable
             swing = Mathf.Max(swing, (web.GetWebSpiralPointPosition(0) - center).magnitude);
         }
         Assert.True(swing > 5f);
-        Vector3 s2 = Settled(web); Console.WriteLine("WOB " + center + " " + s2 + " " + swing);
-        Assert.True((s2 - center).magnitude < 2f);
+        Assert.True((Settled(web) - center).magnitude < 2f);
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
@@ -312,6 +311,68 @@ public class SilkTests : IDisposable
         Assert.Same(first, Assert.Single(Threads()));
         Assert.Equal(19, spider.RemainingSilkThreads);
         Assert.Equal("19", HudText(hud => hud.m_pSilkCountTextObject));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // A thread is abandoned for free where its straight line, from where the spider left to where it landed, would
+    // cross a surface its flight passed by: here a small box under the arc of a jump to the loft's left wall.
+    [Fact]
+    public void AThreadWhoseStraightLineWouldCrossASurfaceIsAbandoned()
+    {
+        GameRun.Start();
+        Play(ToTheLoft);
+        GamePlane loft = GameObject.Find("Loft").GetComponent<GamePlane>();
+        Vector2 box = new Vector2(2556f, 141.5f);
+        loft.m_SpiderPaths.Add(LevelScenes.Graph("Box", loft, new[] {
+            box + new Vector2(-2f, -8.5f), box + new Vector2(-2f, 8.5f), box + new Vector2(2f, 8.5f), box + new Vector2(2f, -8.5f) }));
+        Spider spider = TheSpider();
+        Play(AnchorOnFloor, new[] { "touch 640 83", "wait 1", "move 499 224", "wait 1", "release", "wait 60" });
+        Assert.Empty(Threads());
+        Assert.IsType<SpiderBehavior_Walking>(spider.GetCurrentBehavior());
+        Assert.Equal(1f, spider.NormalVector.x, 3);
+        Assert.Equal(20, spider.RemainingSilkThreads);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // A thread landing on a slippery surface (the den's slope, beyond the loft) is abandoned for free, and the spider
+    // slips off the slope.
+    [Fact]
+    public void AThreadLandingOnASlipperySurfaceIsAbandonedAndTheSpiderSlipsOff()
+    {
+        GameRun.Start();
+        Play(ToTheLoft, new[] { "touch 1200 83", "wait 310", "release", "wait 120", "touch 340 83", "wait 80", "release", "wait 120" });
+        Spider spider = TheSpider();
+        Assert.Equal("Den", spider.CurrentGamePlane.name);
+        Play(AnchorOnFloor, new[] { "touch 640 83", "wait 1", "move 450 145", "wait 1", "release" });
+        Assert.True(GameRun.RunUntil(() => !(spider.GetCurrentBehavior() is SpiderBehavior_SpinningSilk), 60));
+        Assert.Empty(Threads());
+        Assert.IsType<SpiderBehavior_Falling>(spider.GetCurrentBehavior());
+        Assert.True(spider.IsSlipping);
+        Assert.Equal(20, spider.RemainingSilkThreads);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // A thread spun from a web that comes back into that same web is abandoned for free (a new one can be fired at
+    // once). The touch input lets an anchored spider jump only away from its web, so the jump into it is made here
+    // through the spider's jump input.
+    [Fact]
+    public void AThreadSpunFromAWebBackIntoItIsAbandoned()
+    {
+        SpinTheWeb();
+        SpiderWeb web = Assert.Single(Webs());
+        Play(DropOntoTheWeb, new[] { "wait 30", "touch 640 358", "wait 2", "release", "wait 30" });
+        Spider spider = TheSpider();
+        Assert.Same(web, spider.AnchoredSpiderWeb);
+
+        spider.SpiderInput.m_JumpInputDirection = new Vector2(0.9f, -0.3f).normalized;
+        spider.SpiderInput.m_JumpInputSpeed = GameEngine.Singleton.DiscreteAirSpeedSlow;
+        spider.InitJump(JumpType.WITH_THREAD, Vector2.zero);
+        Assert.Equal(4, Threads().Count);
+        Assert.True(GameRun.RunUntil(() => !(spider.GetCurrentBehavior() is SpiderBehavior_SpinningSilk), 30));
+        Assert.Equal(3, Threads().Count);
+        Assert.Null(spider.AnchoredSpiderWeb);
+        Assert.Equal(17, spider.RemainingSilkThreads);
+        Assert.Same(web, Assert.Single(Webs()));
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
