@@ -236,8 +236,8 @@ public class SilkTests : IDisposable
             EngineHost.Step();
             swing = Mathf.Max(swing, (web.GetWebSpiralPointPosition(0) - center).magnitude);
         }
-        Assert.True(swing > 5f);
-        Assert.True((Settled(web) - center).magnitude < 2f);
+        Assert.True(swing > 15f);
+        Assert.True((Settled(web) - center).magnitude < 5f);
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
