@@ -1,5 +1,5 @@
 // What the silk jobs need in the carriage house's loft: a gnat hovering where three threads spun between its floor
-// and its ceiling close a web around it, and beside it a dragonfly that tears the web closed around it.
+// and its ceiling close a web around it, and below it a dragonfly that tears the web later closed around it.
 using UnityEngine;
 
 public static class LevelSilk
