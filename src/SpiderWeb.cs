@@ -129,16 +129,16 @@ public class SpiderWeb : MonoBehaviour
 		// A web on a moving path rides along with it; the renderer follows this transform.
 		transform.parent = (dynamicSpiderPath != null) ? dynamicSpiderPath.transform : parent.transform;
 
-		// A web spun inside an existing web is strong. The old web is grown a little first, since
-		// the new web's corners may lie right on its edges.
-		foreach( SpiderWeb web in SpiderWebContainer.Singleton.GetAllSpiderWebs() )
+		// A web spun over an existing web on its plane replaces it and is strong. The new web is
+		// grown a little first, since the old web's corners may lie right on its edges.
+		Poly2D grown = poly.Copy();
+		grown.Grow( GameEngine.Singleton.GrowWebPolyForRedundancy );
+		foreach( SpiderWeb web in new List<SpiderWeb>( SpiderWebContainer.Singleton.GetAllSpiderWebs() ) )
 		{
-			Poly2D grown = web.Poly.Copy();
-			grown.Grow( GameEngine.Singleton.GrowWebPolyForRedundancy );
-			if( grown.Contains( poly ) )
+			if( web.Poly.GamePlane == poly.GamePlane && grown.Contains( web.Poly ) )
 			{
 				m_bStrongWeb = true;
-				break;
+				owner.RemoveSpiderWeb( web, true );
 			}
 		}
 

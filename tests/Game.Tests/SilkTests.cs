@@ -459,9 +459,9 @@ public class SilkTests : IDisposable
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
-    // A web made inside another is strong, and the game mode has the HUD say so; a web beside it is not.
+    // A web made over another replaces it and is strong, and the game mode has the HUD say so; a web beside it is not.
     [Fact]
-    public void AWebMadeInsideAnotherIsStrongAndTheHudSaysSo()
+    public void AWebMadeOverAnotherReplacesItAndIsStrongAndTheHudSaysSo()
     {
         var shown = new List<string>();
         Action<tk2dTextMesh> show = mesh => shown.Add(mesh.text);
@@ -472,10 +472,11 @@ public class SilkTests : IDisposable
             SpiderWeb outer = Assert.Single(Webs());
             Spider spider = TheSpider();
             SilkThread[] threads = Threads().ToArray();
-            SpiderWeb inner = spider.AddNewSpiderWeb(Moved(outer.Poly, 0.5f, Vector2.zero), 0, false, null, threads);
             SpiderWeb beside = spider.AddNewSpiderWeb(Moved(outer.Poly, 0.5f, new Vector2(200f, 0f)), 0, false, null, threads);
+            SpiderWeb inner = spider.AddNewSpiderWeb(Moved(outer.Poly, 1.5f, Vector2.zero), 0, false, null, threads);
             Assert.True(inner.StrongWeb);
             Assert.False(beside.StrongWeb);
+            Assert.DoesNotContain(outer, Webs());
 
             GameEngine.Singleton.CurrentLevelData.CurrentGameMode.NotifyWebsCreated(spider, new List<SpiderWeb> { beside });
             EngineHost.RunFrames(120);
