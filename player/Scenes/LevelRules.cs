@@ -64,7 +64,10 @@ public static class LevelRules
         GamePrefabs.Spider(new Vector3(200f, 100f, 0f));
         foreach (float x in AntsX)
         {
+            // Each stays at its place, so the spider meets the row in order.
             Insect ant = GamePrefabs.CrawlingInsect("INSECT_ANT", new Vector3(x, 100f, 0f));
+            ant.GetComponent<InsectBehavior_Crawl>().crawl_distance_min = 0f;
+            ant.GetComponent<InsectBehavior_Crawl>().crawl_distance_max = 0f;
             InsectBehavior_Eaten eaten = GamePrefabs.Serialized(ant.gameObject.AddComponent<InsectBehavior_Eaten>());
             eaten.activate_on_spider_touch = true;
             eaten.enabled = false;
