@@ -314,4 +314,28 @@ public class RulesTests : IDisposable
         Assert.True(GameRun.RunUntil(() => Shown("SilkCountDelta(Clone): -20"), 60));
         Assert.True(GameRun.RunUntil(() => !Hud().m_DamageScreenFlash.activeSelf, 120));
     }
+
+    // Web scoring, in the carriage house's loft (the silk tests' steps): three threads close a web, which scores 10 for
+    // its three sides; the gnat trapped in it, eaten on the web, scores 50 times the web multiplier, which it raises to
+    // x2 (the web badge shows); spinning a thread from the web down to the floor, the spider lands walking: the
+    // multiplier is back to x1 (the HUD says so), and the second web that thread closes scores 10 at x1.
+    [Fact]
+    public void WebsScoreByTheirSidesAndInsectsEatenOnThemRaiseTheWebMultiplierUntilTheSpiderWalks()
+    {
+        GameRun.Start(m_DataPath);
+        SilkTests.Play(SilkTests.ToTheLoft, SilkTests.AnchorOnFloor, SilkTests.FirstThread, SilkTests.SecondThread, SilkTests.ThirdThread);
+        GameMode mode = Mode();
+        Assert.Equal(10, mode.CurrentScore);
+
+        SilkTests.Play(SilkTests.DropOntoTheWeb, SilkTests.CrawlToTheGnat);
+        Assert.Equal(60, mode.CurrentScore);
+        Assert.Equal(2, mode.GetCurrentWebMultiplier(Spider()));
+        Assert.True(Hud().m_P1MultiplierUI.WebMultiplierSprite.gameObject.activeSelf);
+
+        SilkTests.Play(SilkTests.ThreadFromTheWeb);
+        Assert.Equal(1, mode.GetCurrentWebMultiplier(Spider()));
+        Assert.True(Shown("P1ScoreMessage: Multiplier reset"));
+        Assert.False(Hud().m_P1MultiplierUI.WebMultiplierSprite.gameObject.activeSelf);
+        Assert.Equal(70, mode.CurrentScore);
+    }
 }
