@@ -21,9 +21,9 @@ public static class LevelRules
 
     public static void AddToLevelList(LevelList levels)
     {
-        levels.levelListData.Add(new LevelListData { filename = Name, id = 3 });
-        levels.levelListData.Add(new LevelListData { filename = Frenzy, id = 4 });
-        levels.levelListData.Add(new LevelListData { filename = Hungry, id = 5 });
+        levels.levelListData.Add(new LevelListData { filename = Name, id = 20 });
+        levels.levelListData.Add(new LevelListData { filename = Frenzy, id = 21 });
+        levels.levelListData.Add(new LevelListData { filename = Hungry, id = 22 });
     }
 
     // The world map's buttons for the three kinds.
