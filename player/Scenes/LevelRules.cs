@@ -10,7 +10,7 @@ public static class LevelRules
     public const string Name = "Larder";
     public const string Frenzy = "LarderFrenzy";
     public const string Hungry = "LarderHungry";
-    public static readonly float[] AntsX = { 500f, 650f, 800f, 950f };
+    static readonly float[] AntsX = { 500f, 650f, 800f, 950f };
 
     public static void Register()
     {
