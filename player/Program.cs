@@ -2,12 +2,16 @@
 // first scene, runs the frame loop, feeds the input commands (standard input or a file) and prints the log and the
 // screen text, and at the end of the input quits as Unity does.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using InControl;
 using UnityEngine;
 
 public static class Program
 {
+    static readonly Dictionary<int, Gamepad> s_Pads = new Dictionary<int, Gamepad>();
+
     public static int Main(string[] args)
     {
         string data = "player-data";
@@ -40,6 +44,7 @@ public static class Program
     public static void Boot()
     {
         tk2dTextMesh.Localize = LocalizationHelper.Lookup;
+        s_Pads.Clear();
         Scenes.Register();
         EngineHost.LoadSceneNow(Scenes.First);
     }
@@ -85,12 +90,70 @@ public static class Program
                     Input.SetLocation(float.Parse(words[1]), float.Parse(words[2]));
                 }
                 break;
+            case "pad":
+                Pad(int.Parse(words[1]), words.Skip(2).ToArray());
+                break;
+            case "spiders":
+                foreach (Spider spider in UnityEngine.Object.FindObjectsOfType<Spider>())
+                {
+                    Console.WriteLine("[spider] " + spider.PlayerNumber + " " + spider.GetCurrentBehavior().GetType().Name + " at "
+                        + (Vector2)spider.transform.position + " silk " + spider.RemainingSilkThreads + (spider.InTopDownWaterPool ? " in the water" : ""));
+                }
+                break;
             case "quit":
                 EngineHost.Quit();
                 break;
             default:
                 Console.WriteLine("[player] unknown command: " + command);
                 break;
+        }
+    }
+
+    // The gamepad on joystick N, attached on first use: its left stick held at X Y (each -1 to 1, centred without them)
+    // and the buttons named after them held (A jumps, B spins a thread), the others released.
+    public static void Pad(int joystick, params string[] state)
+    {
+        Gamepad pad;
+        if (!s_Pads.TryGetValue(joystick, out pad))
+        {
+            pad = s_Pads[joystick] = new Gamepad(joystick);
+            InputManager.AttachDevice(new UnityInputDevice(pad, joystick));
+        }
+        pad.Stick = state.Length >= 2 ? new Vector2(float.Parse(state[0]), float.Parse(state[1])) : Vector2.zero;
+        pad.Held = state.Skip(2).ToArray();
+    }
+
+    // A gamepad's profile whose controls read the state the pad command holds.
+    sealed class Gamepad : UnityInputDeviceProfile
+    {
+        public Vector2 Stick;
+        public string[] Held = new string[0];
+
+        public Gamepad(int joystick)
+        {
+            Name = "Gamepad " + joystick;
+            ButtonMappings = new[] { Map(InputControlType.Action1, () => Button("A")), Map(InputControlType.Action2, () => Button("B")) };
+            AnalogMappings = new[] { Map(InputControlType.LeftStickX, () => Stick.x), Map(InputControlType.LeftStickY, () => Stick.y) };
+        }
+
+        float Button(string name)
+        {
+            return Held.Contains(name) ? 1f : 0f;
+        }
+
+        static InputControlMapping Map(InputControlType target, Func<float> value)
+        {
+            return new InputControlMapping { Handle = target.ToString(), Target = target, Source = new Source { Value = value } };
+        }
+
+        sealed class Source : InputControlSource
+        {
+            public Func<float> Value;
+
+            public float GetValue(InputDevice inputDevice)
+            {
+                return Value();
+            }
         }
     }
 

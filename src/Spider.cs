@@ -2526,6 +2526,10 @@ public class Spider : GameObject2D
 	{
 		CheckCollisionForTackle( other.gameObject );
 		
+		Spider other_spider = other.GetComponent<Spider>();
+		if( other_spider != null && PlayerNumber < other_spider.PlayerNumber )
+			NotifyHighFive( other_spider );
+		
 		if( other.sharedMaterial && other.sharedMaterial.name == "TopDownWaterPoolMaterial" )
 			in_water_pool = true;
 	}

@@ -80,7 +80,9 @@ public static class GamePrefabs
         top_crawl.IdleAnim = Anim(top, "idle", true);
         top_crawl.CrawlCycleAnim = Anim(top, "walk", true);
         Behaviour<SpiderBehavior_TopDownJump>(go).JumpAnim = Anim(top, "jump", false);
-        Behaviour<SpiderBehavior_TopDownKnockback>(go).KnockbackAnim = Anim(top, "knockback", false);
+        SpiderBehavior_TopDownKnockback knockback = Behaviour<SpiderBehavior_TopDownKnockback>(go);
+        knockback.KnockbackAnim = Anim(top, "knockback", false);
+        knockback.priority = 1;
         return spider;
     }
 
@@ -119,6 +121,7 @@ public static class GamePrefabs
                 s_SilkThread = EngineHost.Asset(() =>
                 {
                     GameObject go = new GameObject("SilkThread");
+                    go.tag = "SilkThread";
                     go.AddComponent<LineRenderer>();
                     SilkThread thread = Serialized(go.AddComponent<SilkThread>());
                     thread.sharedMesh = new Mesh();

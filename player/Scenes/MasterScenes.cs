@@ -23,7 +23,10 @@ public static class MasterScenes
     {
         GameObject go = Persistent("InputMaster");
         go.AddComponent<SpiderInputManager>();
-        go.AddComponent<MultiPlayerManager>();
+        // In coop each player plays on a gamepad of their own.
+        MultiPlayerManager players = go.AddComponent<MultiPlayerManager>();
+        players.Player1.joystick_id = 1;
+        players.Player2.joystick_id = 2;
     }
 
     // The object tagged UIMaster: the HUD, the main menu with its dialogs, the loading screens, and the UI camera.
@@ -97,6 +100,8 @@ public static class MasterScenes
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
         levels.levelListData.Add(new LevelListData { filename = LevelCourtyard.Name, id = 2 });
         levels.levelListData.Add(new LevelListData { filename = LevelHold.Name, id = 3 });
+        levels.levelListData.Add(new LevelListData { filename = LevelTopDown.Name, id = 14 });
+        levels.levelListData.Add(new LevelListData { filename = LevelCoop.Name, id = 15 });
         go.AddComponent<GameConditions>();
         go.AddComponent<GamePlaneManager>();
         go.AddComponent<ObjectPoolManager>().m_Pools = LevelCourtyard.Pools();
