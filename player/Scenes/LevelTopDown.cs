@@ -62,7 +62,7 @@ public static class LevelTopDown
         InsectBehavior_TopDownCrawl crawl = Crawl(ant, 20f);
         crawl.crawl_strategy = InsectBehavior_TopDownCrawl.CrawlStrategy.PATROL_BACK_AND_FORTH;
         crawl.patrol_angle = 90f;
-        crawl.patrol_distance = 40f;
+        crawl.patrol_distance = 30f;
         InsectBehavior_TopDownTackled tackled = Disabled<InsectBehavior_TopDownTackled>(ant, 3);
         tackled.InitPhysics = InsectPhysics.RIGID_BODY_KINEMATIC;
         tackled.post_tackle_no_edge_behavior = crawl;
