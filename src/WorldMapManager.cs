@@ -7,6 +7,15 @@ using UnityEngine;
 /// </summary>
 public class WorldMapManager : MonoBehaviour
 {
+    // A menu button on the map and the camera that frames its screen (achievements, leaderboards, settings, skins,
+    // puzzles, coop, insects, weather): a click switches the main camera to it.
+    [System.Serializable]
+    public class ScreenButton
+    {
+        public tk2dUIItem button;
+        public CameraBehavior screen_camera;
+    }
+
     public WorldMapState MapState = WorldMapState.SETTINGS;
     public UIRoot SettingsScreenUIRoot;
 
@@ -16,6 +25,7 @@ public class WorldMapManager : MonoBehaviour
 
     public CameraBehavior_WorldMapLevelSelect level_select_camera;
     public WorldMapChunk[] chunks;
+    public ScreenButton[] screen_buttons = new ScreenButton[0];
 
     private bool m_bChunksHiddenForCredits = false;
 
@@ -24,6 +34,12 @@ public class WorldMapManager : MonoBehaviour
         if (chunks.Length > 0)
         {
             level_select_camera.NotifyMapChunkSelected(chunks[0]);
+        }
+
+        foreach (ScreenButton screen_button in screen_buttons)
+        {
+            CameraBehavior screen_camera = screen_button.screen_camera;
+            screen_button.button.OnClick += () => screen_camera.enabled = true;
         }
     }
 

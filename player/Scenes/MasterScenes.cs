@@ -27,6 +27,7 @@ public static class MasterScenes
         MultiPlayerManager players = go.AddComponent<MultiPlayerManager>();
         players.Player1.joystick_id = 1;
         players.Player2.joystick_id = 2;
+        go.AddComponent<Gesture>();
     }
 
     // The object tagged UIMaster: the HUD, the main menu with its dialogs, the loading screens, and the UI camera.
@@ -100,6 +101,7 @@ public static class MasterScenes
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
         levels.levelListData.Add(new LevelListData { filename = LevelCourtyard.Name, id = 2 });
         levels.levelListData.Add(new LevelListData { filename = LevelHold.Name, id = 3 });
+        levels.levelListData.Add(new LevelListData { filename = "Cellar", id = 4 });
         levels.levelListData.Add(new LevelListData { filename = LevelTopDown.Name, id = 14 });
         levels.levelListData.Add(new LevelListData { filename = LevelCoop.Name, id = 15 });
         go.AddComponent<GameConditions>();
