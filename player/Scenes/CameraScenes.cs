@@ -149,7 +149,7 @@ public static class CameraScenes
         Screen<CameraBehavior_Leaderboards>("Leaderboards", new Vector2(600f, 700f), camera, map_ui, manager, buttons);
         Screen<CameraBehavior_SkinSelector>("Skins", new Vector2(1000f, 700f), camera, map_ui, manager, buttons);
         Screen<CameraBehavior_Puzzleboard>("Puzzles", new Vector2(1400f, 700f), camera, map_ui, manager, buttons);
-        Screen<CameraBehavior_CoopLauncher>("Coop", new Vector2(200f, 200f), camera, map_ui, manager, buttons);
+        LevelCoop.LaunchButton(Screen<CameraBehavior_CoopLauncher>("Coop", new Vector2(200f, 200f), camera, map_ui, manager, buttons));
 
         GameObject screen = Screen<CameraBehavior_Settings>("Settings", new Vector2(600f, 200f), camera, map_ui, manager, buttons);
         Text("MusicOption", screen, "Music").transform.localPosition = new Vector2(-100f, 80f);

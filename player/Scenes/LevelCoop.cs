@@ -1,4 +1,4 @@
-// The level "Playroom", reached from the world map: a room for two players, each spider on its own gamepad (the input
+// The level "Playroom", reached from the world map's coop screen: a room for two players, each spider on its own gamepad (the input
 // master's players take joysticks 1 and 2). The main camera follows both spiders and splits the screen when they are
 // too far apart to share it; player two's camera waits switched off until then.
 using UnityEngine;
@@ -12,9 +12,10 @@ public static class LevelCoop
     public static readonly Vector3 Player2Start = new Vector3(1100f, 200f, 0f);
     public const int SilkAtStart = 30;
 
-    public static void MapButton(GameObject map_ui)
+    // The level's button on the world map's coop screen, which the coop launcher camera frames.
+    public static void LaunchButton(GameObject coop_screen)
     {
-        GameObject go = Text("Button_" + Name, map_ui, Name).gameObject;
+        GameObject go = Text("Button_" + Name, coop_screen, Name).gameObject;
         go.AddComponent<tk2dUIItem>();
         go.AddComponent<WorldMapButton>().level_filename = Name;
     }

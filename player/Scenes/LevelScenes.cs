@@ -37,7 +37,6 @@ public static class LevelScenes
         WorldMapButton button = button_object.AddComponent<WorldMapButton>();
         button.level_filename = "CarriageHouse";
         LevelTopDown.MapButton(map_ui);
-        LevelCoop.MapButton(map_ui);
 
         WorldMapManager manager = Build.Obj("WorldMapManager", null, "WorldMapManager").AddComponent<WorldMapManager>();
         manager.SettingsScreenUIRoot = map_ui.AddComponent<UIRoot>();

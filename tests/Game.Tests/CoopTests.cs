@@ -26,6 +26,8 @@ public class CoopTests : IDisposable
             Program.Run("pad 1");
             Program.Run("pad 2");
         }
+        Assert.True(Program.Click("ShowCoopButton"));
+        Assert.IsType<CameraBehavior_CoopLauncher>(Camera.main.GetComponent<CameraManager>().current_behavior);
         Assert.True(Program.Click("Button_" + LevelCoop.Name));
         Assert.True(GameRun.RunUntil(() => Application.loadedLevelName == LevelCoop.Name && HUDManager.Singleton.IsInStandardPlayMode()));
     }
