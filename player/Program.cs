@@ -121,7 +121,7 @@ public static class Program
 
     // The gamepad on joystick N, attached on first use: its left stick held at X Y (each -1 to 1, centred without them)
     // and the buttons named after them held (A jumps, B spins a thread), the others released.
-    public static void Pad(int joystick, params string[] state)
+    static void Pad(int joystick, string[] state)
     {
         Gamepad pad;
         if (!s_Pads.TryGetValue(joystick, out pad))

@@ -58,7 +58,7 @@ public static class LevelTopDown
     static void Insects(GamePlane room)
     {
         // Pacing up and down by the right wall. Tackled into a wall it is eaten; let go in the open it paces on.
-        Insect ant = Ant<Ant_TopDown>("Ant", AntPost);
+        Insect ant = TopDownInsect<Ant_TopDown>("Ant", AntPost);
         InsectBehavior_TopDownCrawl crawl = Crawl(ant, 20f);
         crawl.crawl_strategy = InsectBehavior_TopDownCrawl.CrawlStrategy.PATROL_BACK_AND_FORTH;
         crawl.patrol_angle = 90f;
@@ -68,23 +68,23 @@ public static class LevelTopDown
         tackled.post_tackle_no_edge_behavior = crawl;
         Disabled<InsectBehavior_TopDownTrapped>(ant, 2);
 
-        Insect fire_ant = Ant<FireAnt_TopDown>("FireAnt", new Vector2(400f, 800f));
+        Insect fire_ant = TopDownInsect<FireAnt_TopDown>("FireAnt", new Vector2(400f, 800f));
         typeof(Insect).GetField("spider_damage_on_touch", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(fire_ant, FireAntBite);
         Crawl(fire_ant, 20f).CanDamageSpider = true;
 
-        Insect runner = Ant<Ant_TopDown>("Runner", new Vector2(1100f, 750f));
+        Insect runner = TopDownInsect<Ant_TopDown>("Runner", new Vector2(1100f, 750f));
         InsectBehavior_TopDownFlee flee = Disabled<InsectBehavior_TopDownFlee>(runner, 1);
         flee.post_flee_behavior = Crawl(runner, 60f);
         flee.respect_wander_zones = false;
 
-        Insect fly = Ant<Insect>("Marshfly", new Vector2(700f, 750f));
+        Insect fly = TopDownInsect<Insect>("Marshfly", new Vector2(700f, 750f));
         fly.insect_type_id = "INSECT_MARSHFLY";
         InsectBehavior_TopDownFlyAway fly_away = Disabled<InsectBehavior_TopDownFlyAway>(fly, 1);
         fly_away.post_flight_behavior = Crawl(fly, 20f);
         fly_away.Destinations = new[] { Marker("FlyDestinationA", room, new Vector2(200f, 700f)), Marker("FlyDestinationB", room, new Vector2(1300f, 150f)) };
 
         // Against the bottom wall, barely moving, a body pushed about by forces.
-        Insect pacer = Ant<Ant_TopDown>("Pacer", new Vector2(1000f, 0f));
+        Insect pacer = TopDownInsect<Ant_TopDown>("Pacer", new Vector2(1000f, 0f));
         pacer.GetComponent<Rigidbody2D>().gravityScale = 0f;
         InsectBehavior_TopDownCrawlPhysical physical = GamePrefabs.Serialized(pacer.gameObject.AddComponent<InsectBehavior_TopDownCrawlPhysical>());
         physical.InitPhysics = InsectPhysics.RIGID_BODY_FULL_NO_ROTATION;
@@ -99,7 +99,7 @@ public static class LevelTopDown
     }
 
     // A top-down insect: it keeps where it is placed (no ground to find), on a body its behaviours may make solid.
-    static T Ant<T>(string name, Vector2 position) where T : Insect
+    static T TopDownInsect<T>(string name, Vector2 position) where T : Insect
     {
         GameObject go = Obj(name);
         go.transform.position = position;
