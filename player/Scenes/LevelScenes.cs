@@ -37,6 +37,7 @@ public static class LevelScenes
         WorldMapButton button = button_object.AddComponent<WorldMapButton>();
         button.level_filename = "CarriageHouse";
         LevelRules.MapButtons(map_ui);
+        LevelTopDown.MapButton(map_ui);
 
         WorldMapManager manager = Build.Obj("WorldMapManager", null, "WorldMapManager").AddComponent<WorldMapManager>();
         manager.SettingsScreenUIRoot = map_ui.AddComponent<UIRoot>();
