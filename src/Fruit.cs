@@ -18,6 +18,7 @@ public class Fruit : MonoBehaviour
 		{
 			if (other.transform.parent.tag == "Spider")
 			{
+				bCollisionHappened = true;
 			}
 		} // other.transform.parent != null
 	}

@@ -86,9 +86,7 @@ public class InsectBehavior_FollowPath : InsectBehavior
 
             //update pathfinder
             Pathfinder_Reset();
-            // The pathfinder gets fly_speed_max as its speed and current_fly_speed in the
-            // acceleration slot, matching the parameter order used by the other behaviours.
-            Pathfinder_InitData(fly_speed_max, current_fly_speed, rotate_degrees_per_second);
+            Pathfinder_InitData(fly_speed_max, fly_speed_accel, rotate_degrees_per_second);
             Pathfinder_SetCurrentSpeed(current_fly_speed);
             Pathfinder_FindPath(firstPointLocation);
         }

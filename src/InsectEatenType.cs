@@ -1,5 +1,5 @@
 /// <summary>
-/// How the spider came to eat an insect; a devoured insect scores as INSECTS_DEVOURED.
+/// How the spider came to eat an insect; only one eaten on a web scores as WEB_INSECT_EATEN.
 /// </summary>
 public enum InsectEatenType
 {

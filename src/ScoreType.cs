@@ -5,7 +5,5 @@ public enum ScoreType
 {
     WEB_SCORE,
     WEB_INSECT_EATEN,
-    NON_WEB_INSECT_EATEN,
-    INSECTS_EATEN,
-    INSECTS_DEVOURED
+    NON_WEB_INSECT_EATEN
 }

@@ -1089,7 +1089,7 @@ public class Spider : GameObject2D
 		{
 			m_BugsEatenThisCrawl++;
 		}
-		ScoreType score_type = (eaten_type == InsectEatenType.DEVOURED) ? ScoreType.INSECTS_DEVOURED : ScoreType.INSECTS_EATEN;
+		ScoreType score_type = (eaten_type == InsectEatenType.EATEN_ON_WEB) ? ScoreType.WEB_INSECT_EATEN : ScoreType.NON_WEB_INSECT_EATEN;
 		GameEngine.Singleton.CurrentLevelData.CurrentGameMode.NotifyInsectEaten( this, insectToEat, m_BugsEatenThisCrawl, score_type );
 		
 		Metrics.Singleton.NotifyInsectEaten( insectToEat );

@@ -168,7 +168,7 @@ public static class GamePrefabs
         }
     }
 
-    static SkeletonAnimation Skeleton3D(string name, GameObject parent, bool active)
+    public static SkeletonAnimation Skeleton3D(string name, GameObject parent, bool active)
     {
         GameObject go = Build.Obj(name, parent);
         go.AddComponent<MeshFilter>();
@@ -180,14 +180,14 @@ public static class GamePrefabs
     }
 
     // A behaviour that the spider switches on when it needs it.
-    static T Behaviour<T>(GameObject go) where T : Behaviour
+    public static T Behaviour<T>(GameObject go) where T : Behaviour
     {
         T behaviour = Serialized(go.AddComponent<T>());
         behaviour.enabled = false;
         return behaviour;
     }
 
-    static AnimInfo Anim(SkeletonAnimation skeleton, string name, bool looping)
+    public static AnimInfo Anim(SkeletonAnimation skeleton, string name, bool looping)
     {
         return new AnimInfo { Skeleton = skeleton, AnimName = name, bLooping = looping };
     }

@@ -42,6 +42,7 @@ public static class LevelScenes
         manager.level_select_camera = select;
         manager.chunks = new[] { chunk };
         manager.level_buttons = new[] { new WorldMapManager.LevelButton { button = button, level = "CarriageHouse" } };
+        LevelInsects.MapButton(map_ui);
     }
 
     // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's. The
@@ -84,7 +85,7 @@ public static class LevelScenes
     }
 
     // A plane whose camera keeps inside it.
-    static GamePlane Plane(string name, Vector2 origin, Vector2 size)
+    public static GamePlane Plane(string name, Vector2 origin, Vector2 size)
     {
         GameObject go = Build.Obj(name);
         go.transform.position = origin;
@@ -100,7 +101,7 @@ public static class LevelScenes
 
     // A closed surface graph as the editor saves it: nodes and edges numbered, each edge placed at its middle and
     // turned to its normal, with its collision data and its edge collider on LevelGeometry.
-    static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
+    public static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
     {
         TSGraph graph = Build.Obj(name, plane.gameObject).AddComponent<TSGraph>();
         var nodes = new TSGraphNode[points.Length];
@@ -154,7 +155,7 @@ public static class LevelScenes
     }
 
     // The main camera: perspective, looking along +z at the z = 0 plane of the game.
-    static CameraManager MainCamera()
+    public static CameraManager MainCamera()
     {
         GameObject go = Build.Obj("Main Camera", null, "MainCamera");
         go.transform.position = new Vector3(RoomWidth * 0.5f, RoomHeight * 0.5f, -1000f);

@@ -94,6 +94,7 @@ public static class MasterScenes
         LevelList levels = go.AddComponent<LevelList>();
         levels.levelListData.Add(new LevelListData { filename = "CarriageHouse", id = 0 });
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
+        levels.levelListData.Add(new LevelListData { filename = LevelInsects.Name, id = 2 });
         go.AddComponent<GameConditions>();
         go.AddComponent<GamePlaneManager>();
         go.AddComponent<ObjectPoolManager>();
@@ -187,7 +188,8 @@ public static class MasterScenes
     static GameObject InsectLibraryPrefab()
     {
         GameObject go = Prefab<InsectLibrary>("InsectLibrary");
-        foreach (string id in new[] { "INSECT_ANT", "INSECT_CLUSTERFLY", "INSECT_DRAGONFLY", "INSECT_GNAT", "INSECT_HORNET_ANGRY", "INSECT_MARSHFLY", "INSECT_SNAKEFLY" })
+        foreach (string id in new[] { "INSECT_ANT", "INSECT_CLUSTERFLY", "INSECT_DRAGONFLY", "INSECT_GNAT", "INSECT_HORNET_ANGRY", "INSECT_MARSHFLY", "INSECT_SNAKEFLY",
+            "INSECT_CRICKET", "INSECT_FIREFLY", "INSECT_INCHWORM", "INSECT_LADYBUG", "INSECT_MOSQUITO", "INSECT_MOTH" })
         {
             go.GetComponent<InsectLibrary>().insect_types.Add(new InsectTypeData { name_string_id = id });
         }

@@ -16,6 +16,7 @@ public static class Scenes
         EngineHost.RegisterScene("01_LOAD_GameEngine", MasterScenes.GameEngine);
         EngineHost.RegisterScene("XX_WORLDMAP", LevelScenes.WorldMap);
         EngineHost.RegisterScene("CarriageHouse", LevelScenes.CarriageHouse);
+        EngineHost.RegisterScene(LevelInsects.Name, LevelInsects.Build);
         EngineHost.RegisterResource("InGameUIMaster", HudPrefab.Build);
         EngineHost.RegisterResource(MasterScenes.SkeletonSide, () => MasterScenes.Skeleton("Spider_Side"));
         EngineHost.RegisterResource(MasterScenes.SkeletonTop, () => MasterScenes.Skeleton("Spider_Top"));
