@@ -64,7 +64,7 @@ public static class LevelInsects
 
     // The spider's pen, 400 wide: three threads close a web around the hovering gnat (a speed power-up; eating it
     // lights the shelf's lamp) and a cluster fly, which breaks out of a weak web; a marsh fly hovering in the upper
-    // right corner comes to look at what the web caught. The fruit hangs in the ceiling's right corner.
+    // right corner comes to look at what the web caught. The fruit hangs on the right wall.
     static TeleportSpiderTrigger Pantry(GamePlane plane, GameObject lamp, GameObject attractor)
     {
         Pen(plane, 0f, 400f);
@@ -102,7 +102,7 @@ public static class LevelInsects
         marsh_trapped.post_break_out_behavior = hover;
 
         GameObject fruit = Obj("Fruit");
-        fruit.transform.position = new Vector2(375f, 335f);
+        fruit.transform.position = new Vector2(380f, 270f);
         fruit.AddComponent<BoxCollider>().size = new Vector3(50f, 50f, 200f);
         fruit.GetComponent<BoxCollider>().isTrigger = true;
         fruit.AddComponent<Fruit>().Attractor = attractor;
@@ -112,7 +112,7 @@ public static class LevelInsects
 
     // The yard, reached by the teleport, which leaves the spider in its left corner: a dragonfly to tackle (stunned
     // by its first tackle, eaten on the second), a gnat that dodges the spider, a hornets' nest under the ceiling
-    // and an angry hornet low by the right wall, which attacks a spider coming along the floor.
+    // and an angry hornet low on the left, which attacks a spider that stays five seconds in the corner.
     static TeleportSpiderTrigger Yard(GamePlane plane)
     {
         Pen(plane, 500f, 1000f);
@@ -120,6 +120,7 @@ public static class LevelInsects
         Insect dragonfly = Flyer<Insect>("INSECT_DRAGONFLY", new Vector2(650f, 220f));
         dragonfly.can_be_tackled = true;
         InsectBehavior_Tackled tackled = Behaviour<InsectBehavior_Tackled>(dragonfly);
+        tackled.priority = 2;
         tackled.num_tackles_to_kill = 2;
         InsectBehavior_Stunned stunned = Behaviour<InsectBehavior_Stunned>(dragonfly);
         tackled.post_tackle_behavior = stunned;
@@ -131,17 +132,27 @@ public static class LevelInsects
         Begin<InsectBehavior_Hover>(dodger).hover_distance = 10f;
         Grid("Yard Nav", plane, new Rect(540f, 60f, 420f, 240f), 5, 4);
 
-        HornetNest(plane, new Vector2(800f, 320f));
+        HornetNest(plane, new Vector2(800f, 300f));
 
-        Insect hornet = Flyer<Hornet>("INSECT_HORNET_ANGRY", new Vector2(950f, 100f));
-        hornet.can_be_tackled = true;
+        Insect hornet = Flyer<Hornet>("INSECT_HORNET_ANGRY", new Vector2(700f, 50f));
         InsectBehavior_Attack attack = Behaviour<InsectBehavior_Attack>(hornet);
         attack.priority = 1;
+        attack.pre_attack_feedback = Feedback("AttackWarning", hornet);
+        attack.vulnerable_feedback = Feedback("Vulnerable", hornet);
         InsectBehavior_Hover hornet_hover = Begin<InsectBehavior_Hover>(hornet);
         hornet_hover.hover_distance = 10f;
         hornet_hover.CanAttack = true;
 
         return Teleport("ToPantry", plane, new Vector2(530f, 30f));
+    }
+
+    // A sign over the insect, off until the insect shows it; "Dismiss" fades it out and off.
+    static GameObject Feedback(string name, Insect insect)
+    {
+        GameObject go = Off(name, insect.gameObject);
+        go.AddComponent<tk2dSprite>();
+        go.AddComponent<UIAlphaOverTime>();
+        return go;
     }
 
     // A nest under the ceiling: touched, it shows its spawner, which sends three hornets out along a one-way path to
@@ -152,7 +163,7 @@ public static class LevelInsects
         go.transform.position = position;
         GamePrefabs.Skeleton3D("Skeleton", go, true);
         go.AddComponent<AudioSource>();
-        go.AddComponent<BoxCollider>().size = new Vector3(60f, 40f, 200f);
+        go.AddComponent<BoxCollider>().size = new Vector3(60f, 60f, 200f);
         go.GetComponent<BoxCollider>().isTrigger = true;
         HornetNest nest = GamePrefabs.Serialized(go.AddComponent<HornetNest>());
         nest.fade_out_time = 1f;

@@ -1,0 +1,239 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The insect jobs, in the insect house (player/Scenes/LevelInsects.cs), reached from a trained save's world map.
+public class InsectTests : IDisposable
+{
+    readonly string m_DataPath = GameRun.NewDataFolder();
+
+    public void Dispose()
+    {
+        if (Directory.Exists(m_DataPath))
+        {
+            Directory.Delete(m_DataPath, true);
+        }
+    }
+
+    // The pantry's three threads, as player/examples/insects.txt spins them: they close a web around the gnat.
+    static readonly string[] SpinWeb =
+    {
+        "touch 348 83", "wait 3", "release", "wait 20", "touch 598 710", "wait 3", "release", "wait 90",
+        "touch 682 10", "wait 3", "release", "wait 90",
+        "touch 640 83", "wait 3", "release", "wait 20", "touch 362 710", "wait 3", "release", "wait 90",
+        "touch 43 10", "wait 3", "release", "wait 90",
+        "touch 83 360", "wait 3", "release", "wait 20", "touch 1270 376", "wait 3", "release",
+    };
+
+    // A jump onto the web, then a crawl over the gnat's corner of it.
+    static readonly string[] CrawlToGnat = { "touch 28 400", "wait 3", "release", "wait 30", "touch 451 400", "wait 60", "release" };
+
+    // A touch held left of the spider walks it into the pantry's teleport, which leaves it in the yard's left corner.
+    static readonly string[] ToYard = { "touch 10 83", "wait 45", "release", "wait 30" };
+
+    // A returning, trained player: the map's button loads the insect house; with bPlay, until the HUD is up.
+    void EnterHouse(bool bPlay = true)
+    {
+        GameRun.Start(m_DataPath);
+        BootTests.UntilBooted();
+        SaveManager.Singleton.CurrentSession.TotalGameTime = 60f;
+        SaveManager.Singleton.CurrentSession.HighScorePerLevel["CarriageHouse"][0] = 500;
+        EngineHost.Quit();
+        GameRun.Start(m_DataPath);
+        BootTests.UntilBooted();
+        Program.Click("PlayButton");
+        Assert.True(GameRun.RunUntil(() => Application.loadedLevelName == "XX_WORLDMAP"));
+        Assert.True(Program.Click("Button_InsectHouse"));
+        Assert.True(GameRun.RunUntil(() => Application.loadedLevelName == LevelInsects.Name));
+        Assert.True(!bPlay || GameRun.RunUntil(() => HUDManager.Singleton.IsInStandardPlayMode()));
+    }
+
+    // A tap toward the world point, where the screen shows it or on the screen's edge on the way to it: away from
+    // the spider it jumps there, anchored it spins a thread.
+    static void TapToward(Vector2 point)
+    {
+        Vector2 from = Camera.main.WorldToScreenPoint(Spider().transform.position);
+        Vector2 to = Camera.main.WorldToScreenPoint(point);
+        Vector2 d = to - from;
+        float t = 1f;
+        t = Mathf.Min(t, d.x > 0f ? (Screen.width - 10f - from.x) / d.x : d.x < 0f ? (10f - from.x) / d.x : 1f);
+        t = Mathf.Min(t, d.y > 0f ? (Screen.height - 10f - from.y) / d.y : d.y < 0f ? (10f - from.y) / d.y : 1f);
+        Vector2 tap = from + d * t;
+        Play(string.Format("touch {0} {1}", Mathf.Round(tap.x), Mathf.Round(tap.y)), "wait 3", "release");
+    }
+
+    static void Play(params string[] commands)
+    {
+        foreach (string command in commands)
+        {
+            Program.Run(command);
+        }
+    }
+
+    // The insect of that kind whose pen starts left of x (the pens are 400 to 800 wide).
+    static Insect Find(string type_id, float x)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Insect>().First(i => i.insect_type_id == type_id && i.Position2.x >= x && i.Position2.x < x + 500f);
+    }
+
+    // The orbit behaviour of the moth that circles the named object.
+    static InsectBehavior_Orbit Orbiting(string name)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Insect>().Select(i => i.GetComponent<InsectBehavior_Orbit>()).First(o => o && o.orbit_object && o.orbit_object.name == name);
+    }
+
+    static Spider Spider()
+    {
+        return GameObject.FindWithTag("Spider").GetComponent<Spider>();
+    }
+
+    static GameMode Mode()
+    {
+        return GameEngine.Singleton.CurrentLevelData.CurrentGameMode;
+    }
+
+    static bool Is<T>(Insect insect)
+    {
+        return insect.GetCurrentBehavior() is T;
+    }
+
+    // Runs the frames and returns, for each insect, the behaviours it ran, in order, without repeats.
+    static List<string>[] Track(int frames, params Insect[] insects)
+    {
+        var runs = insects.Select(i => new List<string>()).ToArray();
+        for (int f = 0; f <= frames; f++)
+        {
+            for (int i = 0; i < insects.Length; i++)
+            {
+                string name = insects[i] && insects[i].GetCurrentBehavior() ? insects[i].GetCurrentBehavior().GetType().Name.Replace("InsectBehavior_", "") : "-";
+                if (runs[i].Count == 0 || runs[i][runs[i].Count - 1] != name)
+                {
+                    runs[i].Add(name);
+                }
+            }
+            EngineHost.Step();
+        }
+        return runs;
+    }
+
+    // Behaviours: each insect starts the behaviour its prefab ends with and hands over as the level sets it up.
+    [Fact]
+    public void TheInsectsRunTheirBehavioursAndHandOver()
+    {
+        EnterHouse(false);
+        Insect moth = Find("INSECT_MOTH", 1100f);
+        Insect cricket = Find("INSECT_CRICKET", 1800f);
+        Insect firefly = Find("INSECT_FIREFLY", 2500f);
+        Assert.True(GameRun.RunUntil(() => moth.GetCurrentBehavior(), 2));
+        InsectLandingPoint first = moth.CurrentLandingPoint;
+
+        List<string>[] runs = Track(180, cricket, firefly);
+        Assert.Equal(new[] { "Perch", "Falling", "Crawl" }, runs[0]);
+        Assert.True(cricket.Position2.y < 20f);
+        Assert.Equal(new[] { "Timer", "Hover" }, runs[1]);
+
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_FindLandingSpot>(moth), 120));
+        InsectLandingPoint next = moth.CurrentLandingPoint;
+        Assert.NotSame(first, next);
+        Assert.Same(moth, next.Occupant);
+        Assert.Null(first.Occupant);
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Perch>(moth), 600));
+        Assert.Equal(next.transform.position.x, moth.Position2.x, 1);
+        Assert.All(UnityEngine.Object.FindObjectsOfType<Insect>(), i => Assert.Equal(i.insect_type_id, i.InsectType.name_string_id));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Caught: the web closed around the gnat takes its one health point and traps it; a second later it is edible.
+    [Fact]
+    public void AWebClosedAroundTheGnatTrapsItAndASecondLaterItIsEdible()
+    {
+        EnterHouse();
+        Insect gnat = Find("INSECT_GNAT", 0f);
+        Play(SpinWeb);
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Trapped>(gnat), 120));
+
+        SpiderWeb web = SpiderWebContainer.Singleton.GetAllSpiderWebs().Single();
+        Assert.Same(web, gnat.CurrentSpiderWeb);
+        Assert.Equal(0, gnat.m_Health);
+        Assert.DoesNotContain(gnat, GameEngine.Singleton.CurrentLevelData.GetAllEdibleInsects());
+        EngineHost.RunFrames(61);
+        Assert.Contains(gnat, GameEngine.Singleton.CurrentLevelData.GetAllEdibleInsects());
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Eaten: crawling over the trapped gnat and marsh fly eats them for their silk, the first with the web
+    // multiplier at 1 and the second at 2; the gnat speeds the spider up, its first eating is announced and
+    // counted, and it lights the lamp a moth then orbits.
+    [Fact]
+    public void EatingTrappedInsectsGivesSilkAndScoresWithTheRisingWebMultiplier()
+    {
+        EnterHouse();
+        Insect gnat = Find("INSECT_GNAT", 0f);
+        Insect marshfly = Find("INSECT_MARSHFLY", 0f);
+        InsectBehavior_Orbit lamp_orbit = Orbiting("Lamp");
+        Play(SpinWeb);
+        Assert.True(GameRun.RunUntil(() => GameEngine.Singleton.CurrentLevelData.GetAllEdibleInsects().Contains(marshfly), 400));
+        Spider spider = Spider();
+        int silk = spider.RemainingSilkThreads;
+        int score = Mode().m_CurrentScore_P1;
+
+        Play(CrawlToGnat);
+
+        Assert.True(gnat == null && marshfly == null);
+        Assert.Equal(silk + 4, spider.RemainingSilkThreads);
+        Assert.Equal(score + 100 + 200, Mode().m_CurrentScore_P1);
+        Assert.Equal(3, Mode().GetCurrentWebMultiplier(spider));
+        Assert.True(spider.IsSpeedPowerUpActive());
+        Assert.Equal(1, Metrics.GetNumInsectsEatenByType(InsectLibrary.Singleton.GetInsectTypeByID("INSECT_GNAT")));
+        Assert.Equal("New insect discovered", GameObject.Find("AchievementTitle").GetComponent<tk2dTextMesh>().text);
+        Assert.True(lamp_orbit.orbit_object.activeSelf);
+        Assert.True(GameRun.RunUntil(() => lamp_orbit.enabled, 2));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Tackled: a jump into the dragonfly carries it ahead until it meets an edge; the first tackle stuns it, the
+    // second is its last: it is eaten, scored with the tackle multiplier, which then rises.
+    [Fact]
+    public void AJumpIntoTheDragonflyTacklesItIntoAnEdgeFirstStunningItThenEatingIt()
+    {
+        EnterHouse();
+        Play(ToYard);
+        Insect dragonfly = Find("INSECT_DRAGONFLY", 500f);
+        TapToward(dragonfly.Position2);
+
+        List<string> run = Track(300, dragonfly)[0];
+        Assert.Equal(new[] { "Jitter", "Tackled", "Stunned", "Jitter" }, run);
+        Spider spider = Spider();
+        Assert.Equal(1, Mode().GetCurrentTackleMultiplier(spider));
+
+        TapToward(dragonfly.Position2 + Vector2.up * 200f);
+        Assert.True(GameRun.RunUntil(() => dragonfly == null, 60));
+        Assert.Equal(100, Mode().m_CurrentScore_P1);
+        Assert.Equal(2, Mode().GetCurrentTackleMultiplier(spider));
+        Assert.Equal(1, Mode().GetCurrentWebMultiplier(spider));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Spawning: the spider's touch shows the nest's spawner, which sends three hornets out along the exit path,
+    // where each dies at its end; then the nest fades out.
+    [Fact]
+    public void TouchingTheNestSpawnsItsHornetsWhichFlyTheirPathOutAndDie()
+    {
+        EnterHouse();
+        Play(ToYard);
+        HornetNest nest = UnityEngine.Object.FindObjectOfType<HornetNest>();
+        InsectSpawner spawner = nest.GetComponentInChildren<InsectSpawner>(true);
+        Play("touch 1222 710", "wait 3", "release", "wait 30");
+
+        Assert.True(spawner.gameObject.activeSelf);
+        Hornet[] hornets = UnityEngine.Object.FindObjectsOfType<Hornet>().Where(h => h.bSpawned).ToArray();
+        Assert.NotEmpty(hornets);
+        Assert.All(hornets, h => Assert.True(Is<InsectBehavior_FollowPath>(h)));
+        Assert.True(GameRun.RunUntil(() => spawner.IsDone() && !UnityEngine.Object.FindObjectsOfType<Hornet>().Any(h => h.bSpawned), 600));
+        Assert.True(GameRun.RunUntil(() => nest.GetComponentInChildren<SkeletonAnimation>().skeleton.A == 0f, 120));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+}
