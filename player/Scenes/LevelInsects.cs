@@ -102,8 +102,8 @@ public static class LevelInsects
         marsh_trapped.post_break_out_behavior = hover;
 
         GameObject fruit = Obj("Fruit");
-        fruit.transform.position = new Vector2(380f, 270f);
-        fruit.AddComponent<BoxCollider>().size = new Vector3(50f, 50f, 200f);
+        fruit.transform.position = new Vector2(385f, 230f);
+        fruit.AddComponent<BoxCollider>().size = new Vector3(50f, 100f, 200f);
         fruit.GetComponent<BoxCollider>().isTrigger = true;
         fruit.AddComponent<Fruit>().Attractor = attractor;
 

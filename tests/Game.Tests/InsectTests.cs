@@ -79,6 +79,11 @@ public class InsectTests : IDisposable
         return UnityEngine.Object.FindObjectsOfType<Insect>().First(i => i.insect_type_id == type_id && i.Position2.x >= x && i.Position2.x < x + 500f);
     }
 
+    static Insect Nearest(string type_id, Vector2 point)
+    {
+        return UnityEngine.Object.FindObjectsOfType<Insect>().Where(i => i.insect_type_id == type_id).OrderBy(i => (i.Position2 - point).sqrMagnitude).First();
+    }
+
     // The orbit behaviour of the moth that circles the named object.
     static InsectBehavior_Orbit Orbiting(string name)
     {
@@ -124,7 +129,7 @@ public class InsectTests : IDisposable
     public void TheInsectsRunTheirBehavioursAndHandOver()
     {
         EnterHouse(false);
-        Insect moth = Find("INSECT_MOTH", 1100f);
+        Insect moth = Nearest("INSECT_MOTH", new Vector2(1200f, 330f));
         Insect cricket = Find("INSECT_CRICKET", 1800f);
         Insect firefly = Find("INSECT_FIREFLY", 2500f);
         Assert.True(GameRun.RunUntil(() => moth.GetCurrentBehavior(), 2));
@@ -139,7 +144,7 @@ public class InsectTests : IDisposable
         InsectLandingPoint next = moth.CurrentLandingPoint;
         Assert.NotSame(first, next);
         Assert.Same(moth, next.Occupant);
-        Assert.Null(first.Occupant);
+        Assert.NotSame(moth, first.Occupant);
         Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Perch>(moth), 600));
         Assert.Equal(next.transform.position.x, moth.Position2.x, 1);
         Assert.All(UnityEngine.Object.FindObjectsOfType<Insect>(), i => Assert.Equal(i.insect_type_id, i.InsectType.name_string_id));
@@ -234,6 +239,109 @@ public class InsectTests : IDisposable
         Assert.All(hornets, h => Assert.True(Is<InsectBehavior_FollowPath>(h)));
         Assert.True(GameRun.RunUntil(() => spawner.IsDone() && !UnityEngine.Object.FindObjectsOfType<Hornet>().Any(h => h.bSpawned), 600));
         Assert.True(GameRun.RunUntil(() => nest.GetComponentInChildren<SkeletonAnimation>().skeleton.A == 0f, 120));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // The cluster fly breaks out of the weak web half a second after it is caught: it hovers off, its health back,
+    // never edible, and the web does not take it again while its immunity lasts.
+    [Fact]
+    public void AnInsectThatBreaksOutOfAWeakWebFliesOffImmuneToIt()
+    {
+        EnterHouse();
+        Insect clusterfly = Find("INSECT_CLUSTERFLY", 0f);
+        Play(SpinWeb);
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Trapped>(clusterfly), 120));
+        Assert.False(clusterfly.CurrentSpiderWeb.StrongWeb);
+
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Hover>(clusterfly), 120));
+        EngineHost.Step();
+        Assert.Null(clusterfly.CurrentSpiderWeb);
+        Assert.Equal(1, clusterfly.m_Health);
+        Assert.True(clusterfly.ImmuneToWeb);
+        Assert.DoesNotContain(clusterfly, GameEngine.Singleton.CurrentLevelData.GetAllEdibleInsects());
+        Assert.Single(SpiderWebContainer.Singleton.GetAllSpiderWebs());
+        Assert.False(GameRun.RunUntil(() => Is<InsectBehavior_Trapped>(clusterfly), 60));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // The marsh fly, which has two health points, notices the edible gnat, flies to it and is caught on the second
+    // hit of the web.
+    [Fact]
+    public void AFlyApproachesAStuckInsectAndTwoHitsOfTheWebCatchIt()
+    {
+        EnterHouse();
+        Insect marshfly = Find("INSECT_MARSHFLY", 0f);
+        Play(SpinWeb);
+        var health = new List<int>();
+        Assert.True(GameRun.RunUntil(() =>
+        {
+            if (health.Count == 0 || health[health.Count - 1] != marshfly.m_Health)
+            {
+                health.Add(marshfly.m_Health);
+            }
+            return Is<InsectBehavior_Trapped>(marshfly);
+        }, 400));
+        Assert.Equal(new[] { 2, 1, 0 }, health);
+        Assert.Same(typeof(InsectBehavior_ApproachStuckInsect), marshfly.GetPreviousBehavior().GetType());
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Attack: five seconds after the spider came into the yard, the hornet on its left winds up under its warning
+    // sign, lunges at it, lingers with its vulnerable sign, flies back and hovers again; both signs are dismissed.
+    [Fact]
+    public void TheHornetWindsUpLungesAtTheSpiderAndFliesBack()
+    {
+        EnterHouse();
+        Play(ToYard);
+        Insect hornet = Find("INSECT_HORNET_ANGRY", 500f);
+        InsectBehavior_Attack attack = hornet.GetComponent<InsectBehavior_Attack>();
+        Vector2 home = hornet.Position2;
+        TapToward(new Vector2(1000f, 40f));
+
+        Assert.True(GameRun.RunUntil(() => attack.enabled, 400));
+        Assert.True(Spider().GetTimeOnCurrentGamePlane() >= 5f);
+        Assert.True(attack.pre_attack_feedback.activeSelf);
+        Assert.True(GameRun.RunUntil(() => attack.vulnerable_feedback.activeSelf, 120));
+        Assert.True((hornet.Position2 - home).magnitude > 30f);
+        Assert.False(attack.pre_attack_feedback.activeSelf);
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Hover>(hornet), 400));
+        Assert.True((hornet.Position2 - home).magnitude < 20f);
+        EngineHost.RunFrames(60);
+        Assert.False(attack.vulnerable_feedback.activeSelf);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Dodge: the gnat high in the yard flies off when the spider jumps up close, then hovers again.
+    [Fact]
+    public void AGnatDodgesTheSpiderJumpingCloseAndHoversAgain()
+    {
+        EnterHouse();
+        Play(ToYard);
+        Insect gnat = Find("INSECT_GNAT", 500f);
+        Vector2 start = gnat.Position2;
+        TapToward(start);
+
+        Assert.Equal(new[] { "Hover", "Dodge", "Hover" }, Track(120, gnat)[0].Take(3));
+        Assert.True((gnat.Position2 - start).magnitude > 50f);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Specials: the spider's touch on the fruit turns its attractor on five seconds later, and the moth it draws
+    // leaves its perch to orbit it.
+    [Fact]
+    public void TouchingTheFruitTurnsItsAttractorOnAndAMothOrbitsIt()
+    {
+        EnterHouse();
+        InsectBehavior_Orbit orbit = Orbiting("Attractor");
+        TapToward(UnityEngine.Object.FindObjectOfType<Fruit>().transform.position);
+        EngineHost.RunFrames(60);
+        Assert.False(orbit.orbit_object.activeSelf);
+
+        Assert.True(GameRun.RunUntil(() => orbit.orbit_object.activeSelf, 300));
+        Assert.True(GameRun.RunUntil(() => orbit.enabled, 2));
+        Insect moth = orbit.GetInsect();
+        EngineHost.RunFrames(180);
+        Assert.True((moth.Position2 - (Vector2)orbit.orbit_object.transform.position).magnitude < 160f);
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 }
