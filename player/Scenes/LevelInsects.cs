@@ -320,7 +320,7 @@ public static class LevelInsects
         InsectBehavior_Dodge home = Behaviour<InsectBehavior_Dodge>(homebody);
         home.dodge_distance = 0f;
         InsectBehavior_Hover far = Begin<InsectBehavior_Hover>(homebody);
-        far.hover_distance = 300f;
+        far.hover_distance = 600f;
         far.ReturnHomeDodgeBehavior = home;
 
         Insect ladybug = Flyer<Insect>("INSECT_LADYBUG", new Vector2(2950f, 320f));

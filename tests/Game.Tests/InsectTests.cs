@@ -35,7 +35,7 @@ public class InsectTests : IDisposable
     static readonly string[] ToYard = { "touch 10 83", "wait 45", "release", "wait 30" };
 
     // A returning, trained player: the map's button loads the insect house; with bPlay, until the HUD is up.
-    void EnterHouse(bool bPlay = true)
+    void EnterHouse(bool bPlay = true, Action beforeLoad = null)
     {
         GameRun.Start(m_DataPath);
         BootTests.UntilBooted();
@@ -46,6 +46,7 @@ public class InsectTests : IDisposable
         BootTests.UntilBooted();
         Program.Click("PlayButton");
         Assert.True(GameRun.RunUntil(() => Application.loadedLevelName == "XX_WORLDMAP"));
+        beforeLoad?.Invoke();
         Assert.True(Program.Click("Button_InsectHouse"));
         Assert.True(GameRun.RunUntil(() => Application.loadedLevelName == LevelInsects.Name));
         Assert.True(!bPlay || GameRun.RunUntil(() => HUDManager.Singleton.IsInStandardPlayMode()));
@@ -73,10 +74,11 @@ public class InsectTests : IDisposable
         }
     }
 
-    // The insect of that kind whose pen starts left of x (the pens are 400 to 800 wide).
+    // The insect of that kind in the pen that starts at x: the pantry at 0, the yard at 500, the shelf at 1100, the
+    // cellar at 1800, the attic at 2500 (800 wide; the others at most 600).
     static Insect Find(string type_id, float x)
     {
-        return UnityEngine.Object.FindObjectsOfType<Insect>().First(i => i.insect_type_id == type_id && i.Position2.x >= x && i.Position2.x < x + 500f);
+        return UnityEngine.Object.FindObjectsOfType<Insect>().First(i => i.insect_type_id == type_id && i.Position2.x >= x && i.Position2.x < x + (x < 2500f ? 500f : 800f));
     }
 
     static Insect Nearest(string type_id, Vector2 point)
@@ -342,6 +344,122 @@ public class InsectTests : IDisposable
         Insect moth = orbit.GetInsect();
         EngineHost.RunFrames(180);
         Assert.True((moth.Position2 - (Vector2)orbit.orbit_object.transform.position).magnitude < 160f);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // The attic's far hoverer, more than 150 from home at its ten-second check, flies home along the navigation
+    // graph and hovers there again.
+    [Fact]
+    public void AHovererFarFromHomeFliesBackAlongTheNavigationGraph()
+    {
+        EnterHouse(false);
+        Insect gnat = Find("INSECT_GNAT", 2500f);
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Dodge>(gnat), 700));
+        Assert.True((gnat.HomeLocation - gnat.Position2).magnitude > 150f);
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Hover>(gnat), 600));
+        Assert.True((gnat.HomeLocation - gnat.Position2).magnitude < 30f);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // The ladybug hovers by force: its body is dynamic and solid, and the pushes take it both ways.
+    [Fact]
+    public void AHovererByForceMovesItsBodyBothWays()
+    {
+        EnterHouse(false);
+        Insect ladybug = Find("INSECT_LADYBUG", 2500f);
+        var xs = new List<float>();
+        for (int f = 0; f < 180; f++)
+        {
+            EngineHost.Step();
+            xs.Add(ladybug.Position2.x);
+        }
+        Rigidbody2D body = ladybug.GetComponent<Rigidbody2D>();
+        Assert.False(body.isKinematic);
+        Assert.False(ladybug.GetComponent<Collider2D>().isTrigger);
+        Assert.Contains(xs.Zip(xs.Skip(1), (a, b) => b - a), d => d > 0.5f);
+        Assert.Contains(xs.Zip(xs.Skip(1), (a, b) => b - a), d => d < -0.5f);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // On a rainy night the mosquito's switch starts its timer at once, which hands over to the hover.
+    [Fact]
+    public void TheConditionsPickTheBehaviourASwitchStarts()
+    {
+        EnterHouse(false, () =>
+        {
+            GameConditions conditions = GameEngine.Singleton.GetComponent<GameConditions>();
+            conditions.CurrentWeather = Condition_Weather.RAINY;
+            conditions.CurrentTime = Condition_Time.NIGHT;
+        });
+        Insect mosquito = Find("INSECT_MOSQUITO", 2500f);
+        Assert.Equal(new[] { "-", "Timer", "Hover" }, Track(360, mosquito)[0]);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // The marsh fly in the attic wanders between navigation nodes of the wander zone it starts in, never leaving it.
+    [Fact]
+    public void AWandererStaysInItsWanderZone()
+    {
+        EnterHouse(false);
+        Insect marshfly = Find("INSECT_MARSHFLY", 2500f);
+        InsectWanderZone zone = UnityEngine.Object.FindObjectOfType<InsectWanderZone>();
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Wander>(marshfly), 2));
+        Assert.Equal(new[] { zone }, marshfly.ValidWanderZones);
+        for (int f = 0; f < 900; f++)
+        {
+            EngineHost.Step();
+            Assert.True(zone.Contains(marshfly.Position2));
+        }
+        Assert.True((marshfly.Position2 - zone.GetCenter()).magnitude > 1f);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Stasis: the moth and the dragonfly inside stasis volumes stay frozen, with no behaviour, until the volumes are
+    // switched off; then the moth looks for a landing spot and perches, and the dragonfly flies to its first patrol
+    // point, speeding up at its flight acceleration.
+    [Fact]
+    public void StasisVolumesHoldTheirInsectsUntilSwitchedOff()
+    {
+        EnterHouse();
+        Insect moth = Nearest("INSECT_MOTH", new Vector2(1600f, 240f));
+        Insect dragonfly = Nearest("INSECT_DRAGONFLY", new Vector2(3200f, 250f));
+        Vector2 moth_at = moth.Position2;
+        Vector2 dragonfly_at = dragonfly.Position2;
+        EngineHost.RunFrames(120);
+        Assert.True(moth.IsInStasis() && dragonfly.IsInStasis());
+        Assert.Null(moth.GetCurrentBehavior());
+        Assert.Equal(moth_at, moth.Position2);
+        Assert.Equal(dragonfly_at, dragonfly.Position2);
+
+        foreach (InsectStasisVolume volume in UnityEngine.Object.FindObjectsOfType<InsectStasisVolume>())
+        {
+            volume.enabled = false;
+        }
+        EngineHost.RunFrames(61);
+        Assert.True(Is<InsectBehavior_FindLandingSpot>(moth));
+        Assert.True(Is<InsectBehavior_FollowPath>(dragonfly));
+        Assert.True((dragonfly.Position2 - dragonfly_at).magnitude > 120f);
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Perch>(moth), 900));
+        Assert.Same(moth, moth.CurrentLandingPoint.Occupant);
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // The inchworm hangs from the cellar's ceiling on a soft-body thread from its tail; the ant by the exit point
+    // burrows into it, fades out and is gone.
+    [Fact]
+    public void TheInchwormHangsOnItsThreadAndTheAntByTheExitBurrows()
+    {
+        EnterHouse(false);
+        Inchworm worm = UnityEngine.Object.FindObjectOfType<Inchworm>();
+        Insect ant = Nearest("INSECT_ANT", new Vector2(2150f, 0f));
+        EngineHost.RunFrames(2);
+        Assert.Equal(new Vector3(worm.TailPosition.x, LevelInsects.PenHeight, 0f), worm.ThreadCeilingAnchorPoint.Position);
+        Assert.True(worm.ThreadCeilingAnchorPoint.FixedPosition);
+        Assert.False(worm.TailAnchorPoint.FixedPosition);
+
+        Assert.True(GameRun.RunUntil(() => !ant.gameObject.activeSelf, 1800));
+        Assert.True(ant.Position2.x > 2200f);
+        Assert.Equal(0f, ant.Skeleton.skeleton.A);
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 }
