@@ -17,14 +17,6 @@ public static class LevelInsects
     static List<InsectStasisVolume> s_StasisVolumes;
     static List<InchwormExitPoint> s_ExitPoints;
 
-    // The world map's button for this level.
-    public static void MapButton(GameObject map_ui)
-    {
-        GameObject go = Obj("Button_" + Name, map_ui);
-        go.AddComponent<tk2dUIItem>();
-        go.AddComponent<WorldMapButton>().level_filename = Name;
-    }
-
     public static void Build()
     {
         GameObject level = Obj("LevelData", null, "GameLevel");
