@@ -338,6 +338,20 @@ public class InsectBehavior_TopDownCrawl : InsectBehavior
     }
 
 
+    // A thread on the floor holds the insect back while it touches it, until the frame ends.
+    void OnTriggerStay2D(Collider2D col)
+    {
+        if (col.gameObject.tag == "SilkThread")
+        {
+            this.stuck_in_thread = true;
+        }
+    }
+
+    void LateUpdate()
+    {
+        this.stuck_in_thread = false;
+    }
+
     // While destinated, update steering speed.
     private void UpdateMoveSpeed(float deltaTime, bool bAccelerate)
     {

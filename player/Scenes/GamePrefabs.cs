@@ -119,6 +119,7 @@ public static class GamePrefabs
                 s_SilkThread = EngineHost.Asset(() =>
                 {
                     GameObject go = new GameObject("SilkThread");
+                    go.tag = "SilkThread";
                     go.AddComponent<LineRenderer>();
                     SilkThread thread = Serialized(go.AddComponent<SilkThread>());
                     thread.sharedMesh = new Mesh();

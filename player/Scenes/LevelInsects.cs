@@ -44,6 +44,7 @@ public static class LevelInsects
         TeleportSpiderTrigger to_pantry = Yard(plane);
         to_yard.m_DestinationTrigger = to_pantry;
         to_pantry.m_DestinationTrigger = to_yard;
+        Teleport("ToLawn", plane, new Vector2(970f, 30f)).m_DestinationTrigger = Lawn();
         Shelf(plane, lamp, attractor);
         Cellar(plane);
         Attic(plane);
@@ -145,6 +146,26 @@ public static class LevelInsects
         go.AddComponent<tk2dSprite>();
         go.AddComponent<UIAlphaOverTime>();
         return go;
+    }
+
+    // The lawn, a room seen from above past the yard's right corner, where an ant crawls about; a spider's thread on
+    // the floor slows it down while it crosses it. The ant is the lawn's, so it only runs while the lawn is shown.
+    static TeleportSpiderTrigger Lawn()
+    {
+        GamePlane lawn = LevelScenes.Plane("Lawn", new Vector2(4000f, 0f), new Vector2(500f, 400f));
+        lawn.is_top_down_plane = true;
+        LevelScenes.Graph("Lawn Walls", lawn, new[] { new Vector2(4000f, 0f), new Vector2(4500f, 0f), new Vector2(4500f, 400f), new Vector2(4000f, 400f) });
+
+        Insect ant = Flyer<Ant_TopDown>("INSECT_ANT", new Vector2(4250f, 200f));
+        ant.transform.SetParent(lawn.transform, true);
+        ant.is_top_down_insect = true;
+        InsectBehavior_TopDownCrawl crawl = Begin<InsectBehavior_TopDownCrawl>(ant);
+        crawl.idle_anim_info = Anim(ant, "idle", true);
+        crawl.crawl_anim_info = Anim(ant, "walk", true);
+
+        TeleportSpiderTrigger arrival = Teleport("LawnArrival", lawn, new Vector2(4060f, 200f));
+        arrival.m_TransitionDirection = TransitionDirection.RIGHT;
+        return arrival;
     }
 
     // A nest under the ceiling: touched, it shows its spawner, which sends three hornets out along a one-way path to

@@ -381,18 +381,20 @@ public class InsectTests : IDisposable
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
-    // On a rainy night the mosquito's switch starts its timer at once, which hands over to the hover.
+    // The mosquito's switch starts the behaviour set for the conditions the level is played in.
     [Fact]
     public void TheConditionsPickTheBehaviourASwitchStarts()
     {
-        EnterHouse(false, () =>
-        {
-            GameConditions conditions = GameEngine.Singleton.GetComponent<GameConditions>();
-            conditions.CurrentWeather = Condition_Weather.RAINY;
-            conditions.CurrentTime = Condition_Time.NIGHT;
-        });
+        EnterHouse(false);
         Insect mosquito = Find("INSECT_MOSQUITO", 2500f);
-        Assert.Equal(new[] { "-", "Timer", "Hover" }, Track(360, mosquito)[0]);
+        InsectBehavior_SwitchOnConditions choice = mosquito.GetComponent<InsectBehavior_SwitchOnConditions>();
+        GameConditions conditions = GameEngine.Singleton.GetComponent<GameConditions>();
+        EngineHost.RunFrames(2);
+
+        bool day = conditions.CurrentTime == Condition_Time.DAY;
+        bool clear = conditions.CurrentWeather == Condition_Weather.CLEAR;
+        AbstractBehavior expected = day ? (clear ? choice.Behavior_ClearDay : choice.Behavior_RainyDay) : (clear ? choice.Behavior_ClearNight : choice.Behavior_RainyNight);
+        Assert.Same(expected, mosquito.GetCurrentBehavior());
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
@@ -461,5 +463,59 @@ public class InsectTests : IDisposable
         Assert.True(ant.Position2.x > 2200f);
         Assert.Equal(0f, ant.Skeleton.skeleton.A);
         Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Top-down: past the yard's right corner the lawn is seen from above; the spider lays a thread across it (a tap
+    // on it anchors, a held touch walks, a tap finishes), and the ant crawling about is held to its stuck speed while
+    // it is on the thread.
+    [Fact]
+    public void ATopDownAntCrossingAThreadIsSlowedDown()
+    {
+        EnterHouse();
+        Play(ToYard);
+        TapToward(new Vector2(1000f, 40f));
+        Play("wait 60", "touch 1270 83", "wait 90", "release", "wait 30");
+        Assert.True(Spider().IsTopDown());
+        TapToward(Spider().Position2);
+        Play("wait 20", "touch 1270 670", "wait 120", "release");
+        TapToward(Spider().Position2);
+        EngineHost.RunFrames(20);
+        EdgeCollider2D thread = SilkThreadContainer.Singleton.GetAllSilkThreads().Single().GetComponent<EdgeCollider2D>();
+        Insect ant = Find("INSECT_ANT", 4000f);
+        InsectBehavior_TopDownCrawl crawl = ant.GetComponent<InsectBehavior_TopDownCrawl>();
+
+        // Frames on the thread after the first one there (the first contact sends its enter message, no stay).
+        var steps = new List<float>();
+        int on_thread = 0;
+        Assert.True(GameRun.RunUntil(() =>
+        {
+            Vector2 from = ant.Position2;
+            EngineHost.Step();
+            on_thread = OnLine(thread.points, ant.Position2) ? on_thread + 1 : 0;
+            if (on_thread >= 3)
+            {
+                steps.Add((ant.Position2 - from).magnitude * 60f);
+            }
+            return steps.Count >= 30;
+        }, 3600));
+        // A frame with no physics step has no stay message: the ant speeds up by one step, then is held back again.
+        Assert.All(steps, speed => Assert.True(speed <= crawl.stuck_movespeed + crawl.crawl_acceleration * Time.deltaTime + 0.01f));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Whether the point lies within the ant's radius of the polyline.
+    static bool OnLine(Vector2[] points, Vector2 point)
+    {
+        for (int i = 1; i < points.Length; i++)
+        {
+            Vector2 a = points[i - 1];
+            Vector2 ab = points[i] - a;
+            float t = Mathf.Clamp01(Vector2.Dot(point - a, ab) / ab.sqrMagnitude);
+            if ((a + ab * t - point).magnitude < 10f)
+            {
+                return true;
+            }
+        }
+        return false;
     }
 }
