@@ -56,7 +56,7 @@ public static class LevelInsects
     }
 
     // The spider's pen, 400 wide: three threads close a web around the hovering gnat (a speed power-up; eating it
-    // lights the shelf's lamp) and a cluster fly, which breaks out of a weak web; a marsh fly hovering in the upper
+    // unlocks an achievement and lights the shelf's lamp) and a cluster fly, which breaks out of a weak web; a marsh fly hovering in the upper
     // right corner comes to look at what the web caught. The fruit hangs on the right wall.
     static TeleportSpiderTrigger Pantry(GamePlane plane, GameObject lamp, GameObject attractor)
     {
@@ -64,6 +64,7 @@ public static class LevelInsects
 
         Insect gnat = Flyer<Insect>("INSECT_GNAT", new Vector2(200f, 115f));
         gnat.is_speed_power_up = true;
+        gnat.unlock_achievement = EngineHost.Asset(() => new GameObject("achievement_first_gnat"));
         InsectBehavior_Trapped gnat_trapped = Trap(gnat, 1f);
         InsectBehavior_Hover gnat_hover = Begin<InsectBehavior_Hover>(gnat);
         gnat_hover.hover_distance = 20f;

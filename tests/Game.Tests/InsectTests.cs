@@ -173,7 +173,7 @@ public class InsectTests : IDisposable
 
     // Eaten: crawling over the trapped gnat and marsh fly eats them for their silk, the first with the web
     // multiplier at 1 and the second at 2; the gnat speeds the spider up, its first eating is announced and
-    // counted, and it lights the lamp a moth then orbits.
+    // counted, it unlocks its achievement, and it lights the lamp a moth then orbits.
     [Fact]
     public void EatingTrappedInsectsGivesSilkAndScoresWithTheRisingWebMultiplier()
     {
@@ -195,9 +195,12 @@ public class InsectTests : IDisposable
         Assert.Equal(3, Mode().GetCurrentWebMultiplier(spider));
         Assert.True(spider.IsSpeedPowerUpActive());
         Assert.Equal(1, Metrics.GetNumInsectsEatenByType(InsectLibrary.Singleton.GetInsectTypeByID("INSECT_GNAT")));
-        Assert.Equal("New insect discovered", GameObject.Find("AchievementTitle").GetComponent<tk2dTextMesh>().text);
+        Assert.Contains("achievement_first_gnat", BrasaVik.AchievementsManager.Singleton.DebugPrint());
         Assert.True(lamp_orbit.orbit_object.activeSelf);
         Assert.True(GameRun.RunUntil(() => lamp_orbit.enabled, 2));
+        tk2dTextMesh banner = GameObject.Find("AchievementTitle").GetComponent<tk2dTextMesh>();
+        Assert.Equal("Achievement unlocked", banner.text);
+        Assert.True(GameRun.RunUntil(() => banner.text == "New insect discovered", 900));
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
@@ -395,6 +398,29 @@ public class InsectTests : IDisposable
         bool clear = conditions.CurrentWeather == Condition_Weather.CLEAR;
         AbstractBehavior expected = day ? (clear ? choice.Behavior_ClearDay : choice.Behavior_RainyDay) : (clear ? choice.Behavior_ClearNight : choice.Behavior_RainyNight);
         Assert.Same(expected, mosquito.GetCurrentBehavior());
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // The attic's dragonfly, which starts on the first node of its patrol loop, flies the loop node after node.
+    [Fact]
+    public void APatrollerFliesItsLoopNodeAfterNode()
+    {
+        EnterHouse(false);
+        Insect dragonfly = Nearest("INSECT_DRAGONFLY", new Vector2(2850f, 100f));
+        InsectPatrolPath patrol = dragonfly.GetComponent<InsectPatrolPath>();
+        Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_FollowPath>(dragonfly), 2));
+        var targets = new List<Vector2> { patrol.GetCurrentPathNodeLoc() };
+        Assert.True(GameRun.RunUntil(() =>
+        {
+            if (targets[targets.Count - 1] != patrol.GetCurrentPathNodeLoc())
+            {
+                Assert.True((dragonfly.Position2 - targets[targets.Count - 1]).magnitude < 30f);
+                targets.Add(patrol.GetCurrentPathNodeLoc());
+            }
+            return targets.Count == 6;
+        }, 1200));
+        Vector2[] loop = { new Vector2(2850f, 100f), new Vector2(3000f, 100f), new Vector2(3000f, 250f), new Vector2(2850f, 250f) };
+        Assert.Equal(new[] { loop[1], loop[2], loop[3], loop[0], loop[1], loop[2] }, targets);
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
