@@ -1,7 +1,8 @@
-// The insect house: a level of its own, reached from the world map. Its one room is walled off into pens, each with
+// The insect house: a level of its own, reached from the world map. Its main room is walled off into pens, each with
 // the insects of some of the insect jobs, the markup they read (landing points, wander zones, stasis volumes, an
-// exit point) and the navigation graphs they fly along. Only the current room runs, so all the pens share it; the
-// spider starts in the pantry and a teleport in its left corner leads to the yard.
+// exit point) and the navigation graphs they fly along. Only the current room runs, so the pens share one; the spider
+// starts in the pantry, a teleport in its left corner leads to the yard, one in the yard's right corner to the lawn, a
+// room seen from above.
 using System.Collections.Generic;
 using UnityEngine;
 using static Build;
@@ -56,8 +57,8 @@ public static class LevelInsects
     }
 
     // The spider's pen, 400 wide: three threads close a web around the hovering gnat (a speed power-up; eating it
-    // unlocks an achievement and lights the shelf's lamp) and a cluster fly, which breaks out of a weak web; a marsh fly hovering in the upper
-    // right corner comes to look at what the web caught. The fruit hangs on the right wall.
+    // unlocks an achievement and lights the shelf's lamp) and a cluster fly, which breaks out of a weak web; a marsh
+    // fly hovering in the upper right corner comes to look at what the web caught. The fruit hangs on the right wall.
     static TeleportSpiderTrigger Pantry(GamePlane plane, GameObject lamp, GameObject attractor)
     {
         Pen(plane, 0f, 400f);
@@ -106,7 +107,8 @@ public static class LevelInsects
 
     // The yard, reached by the teleport, which leaves the spider in its left corner: a dragonfly to tackle (stunned
     // by its first tackle, eaten on the second), a gnat that dodges the spider, a hornets' nest under the ceiling
-    // and an angry hornet low on the left, which attacks a spider that stays five seconds in the corner.
+    // and an angry hornet low in the middle, which attacks a spider that has been five seconds in the yard and is
+    // close on its right.
     static TeleportSpiderTrigger Yard(GamePlane plane)
     {
         Pen(plane, 500f, 1000f);
@@ -124,13 +126,16 @@ public static class LevelInsects
         InsectBehavior_Dodge dodge = Behaviour<InsectBehavior_Dodge>(dodger);
         dodge.priority = 1;
         Begin<InsectBehavior_Hover>(dodger).hover_distance = 10f;
-        Grid("Yard Nav", plane, new Rect(540f, 60f, 420f, 240f), 5, 4);
 
         HornetNest(plane, new Vector2(800f, 300f));
 
         Insect hornet = Flyer<Hornet>("INSECT_HORNET_ANGRY", new Vector2(700f, 50f));
         InsectBehavior_Attack attack = Behaviour<InsectBehavior_Attack>(hornet);
         attack.priority = 1;
+        attack.pre_attack_anim_info = Anim(hornet, "wind_up", true);
+        attack.attack_anim_info = Anim(hornet, "sting", true);
+        attack.post_attack_anim_info = Anim(hornet, "hover_tired", true);
+        attack.return_anim_info = Fly(hornet);
         attack.pre_attack_feedback = Feedback("AttackWarning", hornet);
         attack.vulnerable_feedback = Feedback("Vulnerable", hornet);
         InsectBehavior_Hover hornet_hover = Begin<InsectBehavior_Hover>(hornet);
@@ -155,7 +160,8 @@ public static class LevelInsects
     {
         GamePlane lawn = LevelScenes.Plane("Lawn", new Vector2(4000f, 0f), new Vector2(500f, 400f));
         lawn.is_top_down_plane = true;
-        LevelScenes.Graph("Lawn Walls", lawn, new[] { new Vector2(4000f, 0f), new Vector2(4500f, 0f), new Vector2(4500f, 400f), new Vector2(4000f, 400f) });
+        LevelScenes.Graph("Lawn Walls", lawn, new[] {
+            new Vector2(4000f, 0f), new Vector2(4500f, 0f), new Vector2(4500f, 400f), new Vector2(4000f, 400f) });
 
         Insect ant = Flyer<Ant_TopDown>("INSECT_ANT", new Vector2(4250f, 200f));
         ant.transform.SetParent(lawn.transform, true);
@@ -186,7 +192,8 @@ public static class LevelInsects
         InsectSpawner spawner = nest.SpawnObject.AddComponent<InsectSpawner>();
         spawner.num_to_spawn = 3;
         spawner.spawn_plane = plane;
-        spawner.exit_path = Path("Hornet Exit", plane, new[] { position + new Vector2(0f, -60f), position + new Vector2(-100f, -200f), position + new Vector2(-150f, -280f) });
+        spawner.exit_path = Path("Hornet Exit", plane, new[] {
+            position + new Vector2(0f, -60f), position + new Vector2(-100f, -200f), position + new Vector2(-150f, -280f) });
         spawner.insect_prefab = EngineHost.Asset(() =>
         {
             Insect hornet = Flyer<Hornet>("INSECT_HORNET_ANGRY", Vector2.zero);
@@ -230,7 +237,6 @@ public static class LevelInsects
     {
         Insect moth = Flyer<Insect>("INSECT_MOTH", position);
         moth.use_landing_points = true;
-        Trap(moth, 1f);
         InsectBehavior_FindLandingSpot find = Behaviour<InsectBehavior_FindLandingSpot>(moth);
         find.InitAnim = Fly(moth);
         InsectBehavior_Orbit orbit = Behaviour<InsectBehavior_Orbit>(moth);
@@ -265,7 +271,6 @@ public static class LevelInsects
 
         Insect cricket = Flyer<Cricket>("INSECT_CRICKET", new Vector2(2050f, 300f));
         cricket.find_ground_direction = Insect.FindGroundDirection.UP;
-        Trap(cricket, 1f);
         Walk(cricket);
         InsectBehavior_Falling falling = Behaviour<InsectBehavior_Falling>(cricket);
         InsectBehavior_Perch perch = Begin<InsectBehavior_Perch>(cricket);
@@ -275,7 +280,6 @@ public static class LevelInsects
         perch.leave_perch_time_max = 1.5f;
 
         Inchworm worm = Flyer<Inchworm>("INSECT_INCHWORM", new Vector2(2300f, 200f));
-        Trap(worm, 1f);
         Begin<InsectBehavior_Jitter>(worm);
         GameObject thread = Obj("InchwormThread");
         thread.AddComponent<LineRenderer>();
@@ -288,7 +292,6 @@ public static class LevelInsects
     {
         Insect ant = Flyer<T>("INSECT_ANT", position);
         ant.find_ground_direction = Insect.FindGroundDirection.DOWN;
-        Trap(ant, 1f);
         InsectBehavior_Crawl crawl = Walk(ant);
         crawl.enabled = true;
         return crawl;
@@ -317,12 +320,12 @@ public static class LevelInsects
         s_WanderZones.Add(zone);
 
         Insect wanderer = Flyer<Insect>("INSECT_MARSHFLY", new Vector2(2650f, 180f));
-        Trap(wanderer, 1f);
         InsectBehavior_Wander wander = Begin<InsectBehavior_Wander>(wanderer);
         wander.follow_path_type = FollowPathType.RANDOM;
         wander.max_wander_distance = 1000f;
 
-        TSGraph loop = Path("Patrol Loop", plane, new[] { new Vector2(2850f, 100f), new Vector2(3000f, 100f), new Vector2(3000f, 250f), new Vector2(2850f, 250f) }, true);
+        TSGraph loop = Path("Patrol Loop", plane, new[] {
+            new Vector2(2850f, 100f), new Vector2(3000f, 100f), new Vector2(3000f, 250f), new Vector2(2850f, 250f) }, true);
         Patroller(new Vector2(2850f, 100f), loop);
         InsectStasisVolume stasis = StasisVolume(new Rect(3150f, 200f, 100f, 100f));
         InsectBehavior_FollowPath frozen = Patroller(new Vector2(3200f, 250f), loop);
@@ -330,7 +333,6 @@ public static class LevelInsects
         s_StasisVolumes.Add(stasis);
 
         Insect homebody = Flyer<Insect>("INSECT_GNAT", new Vector2(2900f, 180f));
-        Trap(homebody, 1f);
         InsectBehavior_Dodge home = Behaviour<InsectBehavior_Dodge>(homebody);
         home.dodge_distance = 0f;
         InsectBehavior_Hover far = Begin<InsectBehavior_Hover>(homebody);
@@ -341,11 +343,9 @@ public static class LevelInsects
         Rigidbody2D body = ladybug.gameObject.AddComponent<Rigidbody2D>();
         body.gravityScale = 0f;
         body.drag = 2f;
-        Trap(ladybug, 1f);
         Begin<InsectBehavior_HoverPhysical>(ladybug).InitPhysics = InsectPhysics.RIGID_BODY_FULL_NO_ROTATION;
 
         Insect firefly = Flyer<Insect>("INSECT_FIREFLY", new Vector2(2700f, 300f));
-        Trap(firefly, 1f);
         InsectBehavior_Hover after = Behaviour<InsectBehavior_Hover>(firefly);
         InsectBehavior_Timer timer = Begin<InsectBehavior_Timer>(firefly);
         timer.behavior_time = 2f;
@@ -353,7 +353,6 @@ public static class LevelInsects
         timer.post_timer_behavior = after;
 
         Insect mosquito = Flyer<Insect>("INSECT_MOSQUITO", new Vector2(3200f, 100f));
-        Trap(mosquito, 1f);
         InsectBehavior_SwitchOnConditions choice = Behaviour<InsectBehavior_SwitchOnConditions>(mosquito);
         choice.Behavior_ClearDay = Behaviour<InsectBehavior_Hover>(mosquito);
         choice.Behavior_RainyDay = Behaviour<InsectBehavior_Jitter>(mosquito);
@@ -368,7 +367,6 @@ public static class LevelInsects
     static InsectBehavior_FollowPath Patroller(Vector2 position, TSGraph loop)
     {
         Insect dragonfly = Flyer<Insect>("INSECT_DRAGONFLY", position);
-        Trap(dragonfly, 1f);
         dragonfly.gameObject.AddComponent<InsectPatrolPath>().m_PatrolPath = loop;
         return Begin<InsectBehavior_FollowPath>(dragonfly);
     }

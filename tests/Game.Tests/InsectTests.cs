@@ -78,18 +78,24 @@ public class InsectTests : IDisposable
     // cellar at 1800, the attic at 2500 (800 wide; the others at most 600).
     static Insect Find(string type_id, float x)
     {
-        return UnityEngine.Object.FindObjectsOfType<Insect>().First(i => i.insect_type_id == type_id && i.Position2.x >= x && i.Position2.x < x + (x < 2500f ? 500f : 800f));
+        float width = x < 2500f ? 500f : 800f;
+        return Insects().First(i => i.insect_type_id == type_id && i.Position2.x >= x && i.Position2.x < x + width);
+    }
+
+    static Insect[] Insects()
+    {
+        return UnityEngine.Object.FindObjectsOfType<Insect>();
     }
 
     static Insect Nearest(string type_id, Vector2 point)
     {
-        return UnityEngine.Object.FindObjectsOfType<Insect>().Where(i => i.insect_type_id == type_id).OrderBy(i => (i.Position2 - point).sqrMagnitude).First();
+        return Insects().Where(i => i.insect_type_id == type_id).OrderBy(i => (i.Position2 - point).sqrMagnitude).First();
     }
 
     // The orbit behaviour of the moth that circles the named object.
     static InsectBehavior_Orbit Orbiting(string name)
     {
-        return UnityEngine.Object.FindObjectsOfType<Insect>().Select(i => i.GetComponent<InsectBehavior_Orbit>()).First(o => o && o.orbit_object && o.orbit_object.name == name);
+        return Insects().Select(i => i.GetComponent<InsectBehavior_Orbit>()).First(o => o && o.orbit_object && o.orbit_object.name == name);
     }
 
     static Spider Spider()
@@ -115,7 +121,8 @@ public class InsectTests : IDisposable
         {
             for (int i = 0; i < insects.Length; i++)
             {
-                string name = insects[i] && insects[i].GetCurrentBehavior() ? insects[i].GetCurrentBehavior().GetType().Name.Replace("InsectBehavior_", "") : "-";
+                AbstractBehavior current = insects[i] ? insects[i].GetCurrentBehavior() : null;
+                string name = current ? current.GetType().Name.Replace("InsectBehavior_", "") : "-";
                 if (runs[i].Count == 0 || runs[i][runs[i].Count - 1] != name)
                 {
                     runs[i].Add(name);
@@ -149,7 +156,7 @@ public class InsectTests : IDisposable
         Assert.NotSame(moth, first.Occupant);
         Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Perch>(moth), 600));
         Assert.Equal(next.transform.position.x, moth.Position2.x, 1);
-        Assert.All(UnityEngine.Object.FindObjectsOfType<Insect>(), i => Assert.Equal(i.insect_type_id, i.InsectType.name_string_id));
+        Assert.All(Insects(), i => Assert.Equal(i.insect_type_id, i.InsectType.name_string_id));
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
@@ -239,10 +246,10 @@ public class InsectTests : IDisposable
         Play("touch 1222 710", "wait 3", "release", "wait 30");
 
         Assert.True(spawner.gameObject.activeSelf);
-        Hornet[] hornets = UnityEngine.Object.FindObjectsOfType<Hornet>().Where(h => h.bSpawned).ToArray();
+        Insect[] hornets = Insects().Where(h => h.bSpawned).ToArray();
         Assert.NotEmpty(hornets);
-        Assert.All(hornets, h => Assert.True(Is<InsectBehavior_FollowPath>(h)));
-        Assert.True(GameRun.RunUntil(() => spawner.IsDone() && !UnityEngine.Object.FindObjectsOfType<Hornet>().Any(h => h.bSpawned), 600));
+        Assert.All(hornets, h => Assert.True(h is Hornet && Is<InsectBehavior_FollowPath>(h)));
+        Assert.True(GameRun.RunUntil(() => spawner.IsDone() && !Insects().Any(h => h.bSpawned), 600));
         Assert.True(GameRun.RunUntil(() => nest.GetComponentInChildren<SkeletonAnimation>().skeleton.A == 0f, 120));
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
@@ -396,7 +403,8 @@ public class InsectTests : IDisposable
 
         bool day = conditions.CurrentTime == Condition_Time.DAY;
         bool clear = conditions.CurrentWeather == Condition_Weather.CLEAR;
-        AbstractBehavior expected = day ? (clear ? choice.Behavior_ClearDay : choice.Behavior_RainyDay) : (clear ? choice.Behavior_ClearNight : choice.Behavior_RainyNight);
+        AbstractBehavior expected = day ? (clear ? choice.Behavior_ClearDay : choice.Behavior_RainyDay)
+            : (clear ? choice.Behavior_ClearNight : choice.Behavior_RainyNight);
         Assert.Same(expected, mosquito.GetCurrentBehavior());
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
