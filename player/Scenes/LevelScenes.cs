@@ -42,6 +42,7 @@ public static class LevelScenes
         manager.level_select_camera = select;
         manager.chunks = new[] { chunk };
         WorldMapScreen.Build(manager);
+        CameraScenes.WorldMap(camera, map_ui, plane, manager);
     }
 
     // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's; the exit
@@ -57,6 +58,7 @@ public static class LevelScenes
         garage.compass_direction = CompassDirection.EAST;
         GamePlane loft = Room("Loft", new Vector2(RoomWidth + 800f, 0f), LoftHeight);
         loft.compass_direction = CompassDirection.WEST;
+        LevelSilk.Loft(loft);
 
         TeleportSpiderTrigger to_loft = Teleport("ToLoft", garage, new Vector2(RoomWidth - 60f, 60f), TransitionDirection.RIGHT);
         TeleportSpiderTrigger to_garage = Teleport("ToGarage", loft, new Vector2(60f, 60f), TransitionDirection.LEFT);

@@ -75,7 +75,7 @@ public class InsectTests : IDisposable
     }
 
     // The insect of that kind in the pen that starts at x: the pantry at 0, the yard at 500, the shelf at 1100, the
-    // cellar at 1800, the attic at 2500 (800 wide; the others at most 600).
+    // cellar at 1800 (their insects lie within 500 of it), the attic at 2500 (within 800), the lawn at 4000.
     static Insect Find(string type_id, float x)
     {
         float width = x < 2500f ? 500f : 800f;
