@@ -518,22 +518,25 @@ public class InsectTests : IDisposable
         Insect ant = Find("INSECT_ANT", 4000f);
         InsectBehavior_TopDownCrawl crawl = ant.GetComponent<InsectBehavior_TopDownCrawl>();
 
-        // Frames on the thread after the first one there (the first contact sends its enter message, no stay).
+        // Frames on the thread, away from the walls that push the ant back, after the first one there (the first
+        // contact sends its enter message, no stay).
         var steps = new List<float>();
         int on_thread = 0;
+        Rect inside = new Rect(4040f, 40f, 420f, 320f);
         Assert.True(GameRun.RunUntil(() =>
         {
             Vector2 from = ant.Position2;
             EngineHost.Step();
-            on_thread = OnLine(thread.points, ant.Position2) ? on_thread + 1 : 0;
+            on_thread = OnLine(thread.points, ant.Position2) && inside.Contains(ant.Position2) ? on_thread + 1 : 0;
             if (on_thread >= 3)
             {
                 steps.Add((ant.Position2 - from).magnitude * 60f);
             }
             return steps.Count >= 30;
         }, 3600));
-        // A frame with no physics step has no stay message: the ant speeds up by one step, then is held back again.
-        Assert.All(steps, speed => Assert.True(speed <= crawl.stuck_movespeed + crawl.crawl_acceleration * Time.deltaTime + 0.01f));
+        // A frame with no physics step (they run at 50 a second) has no stay message: the ant speeds up by a step or
+        // two of its acceleration, then is held back again.
+        Assert.All(steps, speed => Assert.True(speed <= crawl.stuck_movespeed + 2f * crawl.crawl_acceleration * Time.deltaTime + 0.01f));
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
