@@ -105,6 +105,7 @@ public static class MasterScenes
         levels.levelListData.Add(new LevelListData { filename = "Cellar", id = 4 });
         levels.levelListData.Add(new LevelListData { filename = LevelTopDown.Name, id = 14 });
         levels.levelListData.Add(new LevelListData { filename = LevelCoop.Name, id = 15 });
+        levels.levelListData.Add(new LevelListData { filename = LevelInsects.Name, id = 5 });
         go.AddComponent<GameConditions>();
         go.AddComponent<GamePlaneManager>();
         go.AddComponent<ObjectPoolManager>().m_Pools = LevelCourtyard.Pools();
@@ -198,7 +199,8 @@ public static class MasterScenes
     static GameObject InsectLibraryPrefab()
     {
         GameObject go = Prefab<InsectLibrary>("InsectLibrary");
-        foreach (string id in new[] { "INSECT_ANT", "INSECT_CLUSTERFLY", "INSECT_DRAGONFLY", "INSECT_GNAT", "INSECT_HORNET_ANGRY", "INSECT_MARSHFLY", "INSECT_SNAKEFLY" })
+        foreach (string id in new[] { "INSECT_ANT", "INSECT_CLUSTERFLY", "INSECT_DRAGONFLY", "INSECT_GNAT", "INSECT_HORNET_ANGRY", "INSECT_MARSHFLY", "INSECT_SNAKEFLY",
+            "INSECT_CRICKET", "INSECT_FIREFLY", "INSECT_INCHWORM", "INSECT_LADYBUG", "INSECT_MOSQUITO", "INSECT_MOTH" })
         {
             go.GetComponent<InsectLibrary>().insect_types.Add(new InsectTypeData { name_string_id = id });
         }

@@ -22,6 +22,7 @@ public static class Scenes
         EngineHost.RegisterScene("Cellar", CameraScenes.Cellar);
         EngineHost.RegisterScene(LevelTopDown.Name, LevelTopDown.Build);
         EngineHost.RegisterScene(LevelCoop.Name, LevelCoop.Build);
+        EngineHost.RegisterScene(LevelInsects.Name, LevelInsects.Build);
         EngineHost.RegisterResource("InGameUIMaster", HudPrefab.Build);
         EngineHost.RegisterResource(MasterScenes.SkeletonSide, () => MasterScenes.Skeleton("Spider_Side"));
         EngineHost.RegisterResource(MasterScenes.SkeletonTop, () => MasterScenes.Skeleton("Spider_Top"));

@@ -1,7 +1,8 @@
-// The world map's screen around its level buttons: the buttons of the courtyard and the hold, the label that tells whether the conditions changed since the last
-// visit, the location notice, the conditions box (overview, place, weather, or location services off), the time
-// machine and the weather device with their confirmation, the settings and credits buttons, the well, the rain over
-// the map, and the refresh of the conditions on each visit. Also the credits prefab the main menu rolls.
+// The world map's screen around its level buttons: the buttons of the courtyard, the hold and the insect house, the
+// label that tells whether the conditions changed since the last visit, the location notice, the conditions box
+// (overview, place, weather, or location services off), the time machine and the weather device with their
+// confirmation, the settings and credits buttons, the well, the rain over the map, and the refresh of the conditions on
+// each visit. Also the credits prefab the main menu rolls.
 using UnityEngine;
 using static Build;
 
@@ -15,6 +16,7 @@ public static class WorldMapScreen
 
         LevelButton(map_ui, LevelCourtyard.Name);
         LevelButton(map_ui, LevelHold.Name);
+        LevelButton(map_ui, LevelInsects.Name);
 
         ConditionsHaveChanged changed = Obj("ConditionsLabel", map_ui).AddComponent<ConditionsHaveChanged>();
         changed.newConditions = Label("NewConditions", changed.gameObject, "New conditions today.");
