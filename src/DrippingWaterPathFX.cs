@@ -27,7 +27,7 @@ public class DrippingWaterPathFX : MonoBehaviour
 	//----------------------------------------
 	void Start () {
 		// Removes the whole GameObject before any path or pool work, so no drops ever spawn.
-		if(DestroyOnLowPerformanceDevices) {
+		if(DestroyOnLowPerformanceDevices && PerformanceManager.Singleton.IsLowPerformanceDevice()) {
 			Destroy(this.gameObject);
 			return;
 		}

@@ -114,11 +114,10 @@ public class DropletDrippingFX : MonoBehaviour
 			if (Time.time > m_DestroyAt) {
 				TrailRenderer trailRenderer = gameObject.GetComponent<TrailRenderer>();
 				if (trailRenderer) {
-					// A negative trail time clears the trail. Without a trail renderer the droplet
-					// never reaches release.
+					// A negative trail time clears the trail.
 					trailRenderer.time = -1.0f;
-					destroy_timer = 0.1f;
 				}
+				destroy_timer = 0.1f;
 			}
 			return;
 		}

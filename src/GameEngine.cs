@@ -97,9 +97,10 @@ public class GameEngine : MonoBehaviour
 				if (level != null)
 				{
 					m_pCurrentLevelData = level.GetComponent<LevelData>();
-	                // The flag is cleared only once the tagged object is found, so the search is
-	                // retried on each access until the level's data exists.
-	                m_bNewLevelLoaded = false;
+	                // The flag is cleared only once the tagged object is found outside a level load
+	                // (while loading, the old level's object can still be found), so the search is
+	                // retried on each access until the new level's data exists.
+	                m_bNewLevelLoaded = s_bLevelLoading;
 				}
             }
 

@@ -82,6 +82,7 @@ public class LightningEffect : MonoBehaviour {
 			// randoSpritesExists guards it.
 			randoSpriteIndex = UnityEngine.Random.Range(0, randoSprites.Length);
 			m_CurrentState = LightningState.Striking;
+			SFX_Thunder.Play(GetAudioSource());
 		}
 		
 		// run through a strike
@@ -90,8 +91,6 @@ public class LightningEffect : MonoBehaviour {
 			// One full sine cycle lasts m_LightningTotalTime. Each whole unit of percentDone is
 			// one clump, so 3 clumps of 0.15 s end after 0.45 s.
 			float percentDone = m_LightningTime / m_LightningTotalTime;
-			// Thunder is played on every frame of the strike.
-			SFX_Thunder.Play(GetAudioSource());
 			
 			// Restores the ambient light and every tint. The next UpdateState then schedules a new
 			// wait.

@@ -7,4 +7,10 @@ public class ResolutionButton : MonoBehaviour {
 
     public int resolution_height;
     public int resolution_width;
+
+    // Sent by the button's tk2dUIItem when it is clicked.
+    void OnResolutionButtonPressed()
+    {
+        Screen.SetResolution(resolution_width, resolution_height, Screen.fullScreen);
+    }
 }

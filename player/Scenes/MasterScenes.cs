@@ -83,6 +83,7 @@ public static class MasterScenes
         confirmation.startNewGameMessage = Text("NewGameMessage", menu.ConfirmationDialogRoot, "Start a new game in this slot?").gameObject;
         Button("ConfirmOkButton", menu.ConfirmationDialogRoot, "OK", menu.ConfirmationDialogRoot, "OkButtonPressed");
         Button("ConfirmCancelButton", menu.ConfirmationDialogRoot, "Cancel", root, "DismissConfirmationDialog");
+        MenuPC.Build(root, menu);
     }
 
     // The object tagged GameEngine, with the level list and the persistent prefabs it spawns in its Awake. The skin
@@ -96,7 +97,7 @@ public static class MasterScenes
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
         go.AddComponent<GameConditions>();
         go.AddComponent<GamePlaneManager>();
-        go.AddComponent<ObjectPoolManager>();
+        go.AddComponent<ObjectPoolManager>().m_Pools = LevelEffects.Pools();
 
         engine.persistent_prefabs = EngineHost.Asset(() => new[]
         {
@@ -105,6 +106,8 @@ public static class MasterScenes
             InsectLibraryPrefab(),
             Prefab<LocalNotificationManager>("LocalNotificationManager"),
             SaveManagerPrefab(),
+            LevelEffects.MusicMaster(),
+            LevelEffects.AmbientAudio(),
         });
     }
 
