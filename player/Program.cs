@@ -25,7 +25,7 @@ public static class Program
         }
         Application.persistentDataPath = Path.GetFullPath(data);
         Directory.CreateDirectory(Application.persistentDataPath);
-        tk2dTextMesh.TextChanged += mesh => Console.WriteLine("[screen] " + mesh.name + ": " + mesh.text);
+        tk2dTextMesh.TextChanged += mesh => Console.WriteLine("[screen] " + mesh.name + ": " + mesh.FormattedText);
         Boot();
         string line;
         while (!EngineHost.HasQuit && (line = input.ReadLine()) != null)

@@ -24,7 +24,7 @@ public class ConditionsInfoBoxWeather : MonoBehaviour
 		}
 		tk2dTextMesh mesh = this.gameObject.GetComponent<tk2dTextMesh>();
 		// Sets the key rather than the text so the mesh looks up the localized string.
-		mesh.capsStyle = CapsStyle.ALL_CAPS;
+		mesh.capsStyle = CapsStyle.AllUpperCase;
 		mesh.textKey = textKey;
 	}
 }

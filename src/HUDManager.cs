@@ -514,7 +514,7 @@ public class HUDManager : MonoBehaviour
 			else
 				banner_msg.textKey = message.textKey;
 
-			banner_msg.capsStyle = message.capitalizeText ? CapsStyle.AllUpperCase : CapsStyle.AllCaptials;
+			banner_msg.capsStyle = message.capitalizeText ? CapsStyle.AllUpperCase : CapsStyle.None;
 			if (message.useCustomColor)
 				banner_msg.color = message.customColor;
 
@@ -977,7 +977,7 @@ public class HUDManager : MonoBehaviour
 		
 		// update the score
 		tk2dTextMesh text_object = hud_text_obj.GetComponentInChildren<tk2dTextMesh>();
-		text_object.capsStyle = message.capitalizeText ? CapsStyle.AllUpperCase : CapsStyle.AllCaptials;
+		text_object.capsStyle = message.capitalizeText ? CapsStyle.AllUpperCase : CapsStyle.None;
 		if (message.useCustomColor)
 			text_object.color = message.customColor;
 		text_object.textKey = message.textKey;

@@ -1,7 +1,8 @@
 // Stand-in for 2D Toolkit's tk2dTextMesh (outside code), with the additions of the game's own copy of tk2d
 // (textKey, capsStyle, maxNumLines, desiredFontSize, fontSize, sizeToFit, justChangedTextSize, UpdateDropShadow).
-// A data holder: no glyph mesh is built. Setting textKey shows the key's localised string. TextChanged tells the
-// player what the screen shows: a new text of a mesh on screen, and the text of a mesh that comes on screen.
+// A data holder: no glyph mesh is built. Setting textKey shows the key's localised string; FormattedText is the text
+// as drawn, in capitals with CapsStyle.AllUpperCase. TextChanged tells the player what the screen shows: a new text
+// or caps style of a mesh on screen, and the text of a mesh that comes on screen.
 using System;
 using UnityEngine;
 
@@ -21,7 +22,6 @@ public class tk2dTextMesh : MonoBehaviour
     public int maxChars = 16;
     public int maxNumLines;
     public TextAnchor anchor = TextAnchor.LowerLeft;
-    public CapsStyle capsStyle;
     public bool kerning;
     public float Spacing;
     public float LineSpacing;
@@ -37,6 +37,7 @@ public class tk2dTextMesh : MonoBehaviour
 
     string m_Text = "";
     string m_TextKey = "";
+    CapsStyle m_CapsStyle;
     float m_FontSize;
     int m_SortingOrder;
 
@@ -44,6 +45,28 @@ public class tk2dTextMesh : MonoBehaviour
     {
         get { return m_Text; }
         set { SetText(value); }
+    }
+
+    public string FormattedText
+    {
+        get { return m_CapsStyle == CapsStyle.AllUpperCase ? m_Text.ToUpperInvariant() : m_Text; }
+    }
+
+    public CapsStyle capsStyle
+    {
+        get { return m_CapsStyle; }
+        set
+        {
+            if (m_CapsStyle == value)
+            {
+                return;
+            }
+            m_CapsStyle = value;
+            if (m_EnableCalled && m_Text.Length > 0)
+            {
+                TextChanged?.Invoke(this);
+            }
+        }
     }
 
     public string textKey
