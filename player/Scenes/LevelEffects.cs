@@ -3,6 +3,7 @@
 // a snow globe, a tinted beam, a storm (lightning, rain on the screen) and a lantern in the loft, leaves in the
 // screen's corner that the spider and insects show through, the level's music and ambience; the camera's render
 // settings; the ant's LOD box. Art is a blank placeholder, sounds are silent clips of a length.
+using System.Linq;
 using UnityEngine;
 using static Build;
 
@@ -48,13 +49,14 @@ public static class LevelEffects
         }
     }
 
-    public static ObjectPoolManager.Pool[] Pools()
+    // The pools of the other levels, and the drops' and splashes'.
+    public static ObjectPoolManager.Pool[] Pools(ObjectPoolManager.Pool[] others)
     {
-        return new[]
+        return others.Concat(new[]
         {
             new ObjectPoolManager.Pool { prefab = WaterDrop, size = 4 },
             new ObjectPoolManager.Pool { prefab = Splash, size = 4 },
-        };
+        }).ToArray();
     }
 
     // The music master (tagged MusicMaster) with the playlists the levels name.
