@@ -63,6 +63,7 @@ public static class LevelScenes
         to_loft.m_DestinationTrigger = to_garage;
         to_garage.m_DestinationTrigger = to_loft;
         ExitPortal(garage, new Vector2(60f, 60f));
+        LevelRooms.CarriageHouse(garage, to_loft, to_garage);
 
         CameraManager camera = MainCamera();
         CameraBehavior_FollowSpider follow = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
@@ -102,9 +103,10 @@ public static class LevelScenes
         return plane;
     }
 
-    // A closed surface graph as the editor saves it: nodes and edges numbered, each edge placed at its middle and
-    // turned to its normal, with its collision data and its edge collider on LevelGeometry.
-    public static TSGraph Graph(string name, GamePlane plane, Vector2[] points)
+    // A closed surface graph (or an open one, from the first point to the last) as the editor saves it: nodes and
+    // edges numbered, each edge placed at its middle and turned to its normal, with its collision data and its edge
+    // collider on LevelGeometry.
+    public static TSGraph Graph(string name, GamePlane plane, Vector2[] points, bool closed = true)
     {
         TSGraph graph = Build.Obj(name, plane.gameObject).AddComponent<TSGraph>();
         var nodes = new TSGraphNode[points.Length];
@@ -116,7 +118,7 @@ public static class LevelScenes
             nodes[i].FixToPlane = true;
             nodes[i].AssociatedPlane = plane;
         }
-        for (int i = 0; i < points.Length; i++)
+        for (int i = 0; i < (closed ? points.Length : points.Length - 1); i++)
         {
             TSGraphNode start = nodes[i];
             TSGraphNode end = nodes[(i + 1) % points.Length];
