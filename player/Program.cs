@@ -85,6 +85,15 @@ public static class Program
                     Input.SetLocation(float.Parse(words[1]), float.Parse(words[2]));
                 }
                 break;
+            case "look":
+                Look(string.Join(" ", words.Skip(1)));
+                break;
+            case "sounds":
+                foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying))
+                {
+                    Console.WriteLine("[sound] " + source.name + ": " + source.clip.name);
+                }
+                break;
             case "quit":
                 EngineHost.Quit();
                 break;
@@ -97,6 +106,19 @@ public static class Program
     static KeyCode Key(string name)
     {
         return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
+    // Prints where the active object of that name is and how far it is turned, and its children.
+    static void Look(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null)
+        {
+            Console.WriteLine("[player] nothing to look at: " + name);
+            return;
+        }
+        Console.WriteLine("[look] " + name + " at " + go.transform.position + " turned " + go.transform.eulerAngles.z + ": "
+            + string.Join(", ", go.transform.Cast<Transform>().Select(child => child.name + " " + child.position)));
     }
 
     // Clicks the tk2d UI item on the active object of that name.

@@ -53,9 +53,7 @@ public static class GamePrefabs
         spider.ANIM_Default = Anim(side, "idle", true);
         spider.ANIM_TacklePose = Anim(side, "tackle", false);
         spider.power_up_trails = trails.AddComponent<TrailRenderer>();
-        GameObject blur = Build.Obj("JumpBlur", go);
-        blur.AddComponent<MeshRenderer>();
-        spider.jump_blur = blur.AddComponent<SpiderJumpBlur>();
+        LevelEffects.SpiderEffects(spider);
         spider.m_SilkThreadPrefab = SilkThreadPrefab;
         spider.m_SpiderWebPrefab = SpiderWebPrefab;
         spider.DeathThemePrefab = DeathThemePrefab;

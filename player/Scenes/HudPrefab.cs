@@ -115,6 +115,7 @@ public static class HudPrefab
         MenuButton button = group.AddComponent<MenuButton>();
         button.message_target = GameObject.FindWithTag("UIMaster");
         button.message_id = "ShowMainMenu";
+        MenuPC.Hover(group);
         return group;
     }
 

@@ -1,8 +1,8 @@
 // The carriage house's sounds and effects, and the audio managers and effect pools they use: a creaking board on the
-// garage floor, the arrow over the teleport to the loft, water dripping down the garage wall onto a wet patch of floor,
-// a snow globe, a tinted beam, a storm (lightning, rain on the screen) and a lantern in the loft, leaves in the
-// screen's corner that the spider and insects show through, the level's music and ambience; the camera's render
-// settings; the ant's LOD box. Art is a blank placeholder, sounds are silent clips of a length.
+// garage floor, water dripping down the garage wall onto a wet patch of floor, a snow globe, a tinted beam, a storm
+// (lightning in the loft's window, rain on the screen), a lantern, leaves in the screen's corner that
+// the spider and insects show through, the level's music and ambience; the camera's render settings; the ant's LOD
+// box. Art is a blank placeholder, sounds are silent clips of a length.
 using System.Linq;
 using UnityEngine;
 using static Build;
@@ -66,7 +66,7 @@ public static class LevelEffects
         go.AddComponent<MusicManager>().playlists = new[]
         {
             new MusicManager.Playlist { name = "DefaultPlaylist", tracks = new[] { Clip("MenuTheme", 60f) } },
-            new MusicManager.Playlist { name = "CarriageHouse", tracks = new[] { Clip("CarriageHouseTheme", 30f), Clip("CarriageHouseTheme2", 20f) } },
+            new MusicManager.Playlist { name = "CarriageHouse", tracks = new[] { Clip("CarriageHouseTheme", 8f), Clip("CarriageHouseTheme2", 6f) } },
         };
         return go;
     }
@@ -85,12 +85,24 @@ public static class LevelEffects
         return go;
     }
 
-    public static void Dress(GameObject level, GamePlane garage, GamePlane loft, TeleportSpiderTrigger to_loft, CameraManager camera)
+    // The spider's jump blur, and its jump and landing sounds.
+    public static void SpiderEffects(Spider spider)
     {
-        // The area around the camera where effects and LOD boxes stay active: about a room's view.
+        GameObject blur = Obj("JumpBlur", spider.gameObject);
+        blur.AddComponent<MeshRenderer>();
+        spider.jump_blur = blur.AddComponent<SpiderJumpBlur>();
+        spider.SFX_JumpLight.m_clipList = new[] { Clip("JumpLight", 0.4f) };
+        spider.SFX_JumpStrong.m_clipList = new[] { Clip("JumpStrong", 0.6f) };
+        spider.SFX_Landing.m_clipList = new[] { Clip("Landing", 0.3f), Clip("Landing2", 0.3f) };
+    }
+
+    public static void Dress(GameObject level, GamePlane garage, GamePlane loft, CameraManager camera)
+    {
+        // The area around the camera where LOD boxes stay active (narrower than the view), and the wider one where
+        // effects do.
         LevelData data = level.GetComponent<LevelData>();
-        data.LODAreaWidth = 2000f;
-        data.LODAreaHeight = 1200f;
+        data.LODAreaWidth = 1000f;
+        data.LODAreaHeight = 1000f;
         data.CameraWideLODAreaWidth = 2400f;
 
         level.AddComponent<SetMusicPlaylist>().playlist_name = "CarriageHouse";
@@ -105,18 +117,27 @@ public static class LevelEffects
         camera.gameObject.AddComponent<SetCameraSortingMode>().sortMode = TransparencySortMode.Orthographic;
 
         CreakyBoard(garage);
-        TransitionArrow(to_loft);
         Drip(garage);
         SnowGlobe(garage);
         TintedBeam(garage);
         Storm(level, loft);
-        Lantern(loft);
+        Lantern(garage);
         Leaves();
 
-        GameObject lod = Obj("LODBox", GameObject.Find("INSECT_ANT"));
-        lod.AddComponent<BoxCollider2D>().size = new Vector2(60f, 60f);
-        lod.GetComponent<BoxCollider2D>().isTrigger = true;
-        lod.transform.parent.GetComponent<Insect>().LOD_Box = lod.AddComponent<LODBox>();
+        Ant(GameObject.Find("INSECT_ANT").GetComponent<Insect>());
+    }
+
+    // The ant's steps sound as it sets off and stops, and it stops when it is outside the area around the camera.
+    static void Ant(Insect ant)
+    {
+        InsectBehavior_Crawl crawl = ant.GetComponent<InsectBehavior_Crawl>();
+        crawl.crawl_loop_audio.m_clipList = new[] { Clip("AntSteps", 1f) };
+        crawl.crawl_idle_audio.m_clipList = new[] { Clip("AntStops", 0.5f) };
+        GameObject lod = Obj("LODBox", ant.gameObject);
+        BoxCollider2D box = lod.AddComponent<BoxCollider2D>();
+        box.isTrigger = true;
+        box.size = new Vector2(60f, 60f);
+        ant.LOD_Box = lod.AddComponent<LODBox>();
     }
 
     // A 3D trigger on the floor: the spider's collider entering creaks the board, leaving creaks it back.
@@ -131,18 +152,6 @@ public static class LevelEffects
         sound.m_On_Enter = Sounds(Clip("Creak", 0.5f), Clip("Creak2", 0.5f));
         sound.m_On_Exit = Sounds(Clip("CreakBack", 0.5f));
         sound.m_On_Stay = Sounds();
-    }
-
-    // The arrow over the teleport: it turns toward the next room while the spider is near.
-    static void TransitionArrow(TeleportSpiderTrigger to_loft)
-    {
-        GameObject go = Obj("TransitionArrow", to_loft.gameObject);
-        LevelTransitionArrow arrow = go.AddComponent<LevelTransitionArrow>();
-        arrow.arrow_rotator = Obj("ArrowRotator", go);
-        arrow.arrow_rotator.AddComponent<tk2dSprite>();
-        GameObject trigger = Obj("ArrowTrigger", go);
-        trigger.AddComponent<BoxCollider2D>().isTrigger = true;
-        trigger.AddComponent<LevelTransitionArrowAnimationTrigger2D>().parent = arrow;
     }
 
     // Water from the ceiling runs down the right part of the garage wall and splashes on a wet patch of floor; the
@@ -166,6 +175,7 @@ public static class LevelEffects
         drip.dropRate = 0.5f;
         drip.drop = WaterDrop;
         drip.objectOnDestroy = Splash;
+        drip.DestroyOnLowPerformanceDevices = true;
 
         GameObject wet = Obj("WetFloor", garage.gameObject);
         wet.transform.localPosition = new Vector3(1240f, 0f, 0f);
@@ -298,9 +308,9 @@ public static class LevelEffects
     }
 
     // A lantern whose flare flickers.
-    static void Lantern(GamePlane loft)
+    static void Lantern(GamePlane garage)
     {
-        GameObject go = Obj("Lantern", loft.gameObject);
+        GameObject go = Obj("Lantern", garage.gameObject);
         go.transform.localPosition = new Vector3(400f, 300f, 0f);
         go.AddComponent<LensFlare>();
         OscillateFlareIntensity flicker = go.AddComponent<OscillateFlareIntensity>();

@@ -75,7 +75,7 @@ public static class LevelScenes
         GamePrefabs.Spider(new Vector3(400f, 200f, 0f));
         GamePrefabs.CrawlingInsect("INSECT_ANT", new Vector3(1000f, 100f, 0f));
         LevelSpider.Den(loft);
-        LevelEffects.Dress(level, garage, loft, to_loft, camera);
+        LevelEffects.Dress(level, garage, loft, camera);
     }
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the

@@ -25,6 +25,14 @@ public static class MenuPC
         menu.GooglePlayInfoDialog = SignInDialog(root);
     }
 
+    // Over a button in play, the PC UI shows the plain pointer.
+    public static void Hover(GameObject button)
+    {
+        tk2dUIHoverItem hover = button.AddComponent<tk2dUIHoverItem>();
+        hover.sendMessageTarget = GameObject.FindWithTag("PCUIMaster");
+        hover.SendMessageOnToggleHoverMethodName = "ToggleHoverOnMenuButton";
+    }
+
     // A mouse indicator that starts off; its text shows on screen while it is on.
     static GameObject Indicator(string name, GameObject parent, string text)
     {
@@ -77,7 +85,6 @@ public static class MenuPC
     {
         GameObject dialog = Off("SignInDialog", root);
         GooglePlayInfoDialogUI ui = dialog.AddComponent<GooglePlayInfoDialogUI>();
-        dialog.AddComponent<UISetInputContext>();
         ui.LoggedInRoot = Off("SignedIn", dialog);
         ui.loggedInNameTextMesh = Text("SignedInName", ui.LoggedInRoot);
         Button("SignOutButton", ui.LoggedInRoot, "Sign out", dialog, "SignOutButtonPressed");
