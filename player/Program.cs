@@ -85,6 +85,13 @@ public static class Program
                     Input.SetLocation(float.Parse(words[1]), float.Parse(words[2]));
                 }
                 break;
+            case "device":
+                SystemInfo.systemMemorySize = int.Parse(words[1]);
+                if (words.Length > 2)
+                {
+                    SystemInfo.deviceModel = string.Join(" ", words.Skip(2));
+                }
+                break;
             case "look":
                 Look(string.Join(" ", words.Skip(1)));
                 break;

@@ -42,6 +42,7 @@ public static class LevelScenes
         manager.level_select_camera = select;
         manager.chunks = new[] { chunk };
         WorldMapScreen.Build(manager);
+        LevelMemTest.MapButton(map_ui);
     }
 
     // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's; the exit

@@ -98,6 +98,7 @@ public static class MasterScenes
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
         levels.levelListData.Add(new LevelListData { filename = LevelCourtyard.Name, id = 2 });
         levels.levelListData.Add(new LevelListData { filename = LevelHold.Name, id = 3 });
+        levels.levelListData.Add(new LevelListData { filename = LevelMemTest.Name, id = 4 });
         go.AddComponent<GameConditions>();
         go.AddComponent<GamePlaneManager>();
         go.AddComponent<ObjectPoolManager>().m_Pools = LevelEffects.Pools(LevelCourtyard.Pools());

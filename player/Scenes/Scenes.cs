@@ -18,6 +18,7 @@ public static class Scenes
         EngineHost.RegisterScene("CarriageHouse", LevelScenes.CarriageHouse);
         EngineHost.RegisterScene(LevelCourtyard.Name, LevelCourtyard.Build);
         EngineHost.RegisterScene(LevelHold.Name, LevelHold.Build);
+        EngineHost.RegisterScene(LevelMemTest.Name, LevelMemTest.Build);
         EngineHost.RegisterResource("InGameUIMaster", HudPrefab.Build);
         EngineHost.RegisterResource(MasterScenes.SkeletonSide, () => MasterScenes.Skeleton("Spider_Side"));
         EngineHost.RegisterResource(MasterScenes.SkeletonTop, () => MasterScenes.Skeleton("Spider_Top"));

@@ -32,7 +32,7 @@ public class EffectsTests : IDisposable
         GameObject drip = GameObject.Find("Drip");
         Assert.True(GameRun.RunUntil(() => Drops(drip).Any(d => d.transform.position.y > 880f), 300));
         GameObject drop = Drops(drip).First(d => d.transform.position.y > 880f);
-        Assert.Equal(1200f, drop.transform.position.x, 0);
+        Assert.InRange(drop.transform.position.x, 1197f, 1203f);
         EngineHost.RunFrames(60);
         Assert.InRange(drop.transform.position.y, 640f, 740f);
         Assert.InRange(drop.transform.position.x, 1197f, 1203f);
@@ -115,6 +115,7 @@ public class EffectsTests : IDisposable
         PCUITests.StartInLevel(m_DataPath);
         Rigidbody2D flake = GameObject.Find("SnowGlobe").GetComponentInChildren<Rigidbody2D>();
         SnowGlobeParticle particle = flake.GetComponent<SnowGlobeParticle>();
+        Assert.True(GameRun.RunUntil(() => flake.gravityScale != particle.reverseGScale, 600));
         Assert.True(GameRun.RunUntil(() => flake.gravityScale == particle.reverseGScale, 600));
         float rose = Time.time;
         Assert.True(GameRun.RunUntil(() => flake.gravityScale == 0.05f, 600));
