@@ -87,6 +87,7 @@ public class SilkThread : GameObject2D
 	bool m_bIsVirtual;
 	bool m_bNeedsIntersectionsSorted;
 	bool m_bCompletedWithHornetTackle;
+	bool m_bBroken;
 
 	AnchorInfo m_AnchorInfo;
 	AnchorInfo m_TargetInfo;
@@ -535,7 +536,7 @@ public class SilkThread : GameObject2D
 		if (path_a == path_b)
 		{
 			if (path_a.allowedInternalSilkThreadType == DynamicSpiderPath.InternalSilkThreadType.ALLOW_ALWAYS){
-				return true;
+				return false;
 			}
 			
 			if (path_a.IsMoving)
@@ -563,11 +564,12 @@ public class SilkThread : GameObject2D
 	
 	public void BreakThread (bool breakImmediate = false)
 	{
-		// Unity's overloaded null check catches a component that has already been destroyed,
-		// because breaking virtual threads and webs can reach this thread a second time.
-		if (this == null || !gameObject){
+		// Breaking virtual threads and webs can reach this thread a second time, also within the
+		// frame it broke in, before Destroy takes effect.
+		if (this == null || !gameObject || m_bBroken){
 			return;
 		}
+		m_bBroken = true;
 		if (m_Owner)
 		{
 			m_Owner.RemoveSilkThread(this);
@@ -1143,14 +1145,9 @@ public class SilkThread : GameObject2D
 			} else {
 				virtual_thread_count += 1;
 			}
-			// Counting stops at three real threads. Polygons made mostly of virtual threads are
-			// discarded, and when counting stops early num_virtual_threads only includes the
-			// virtual threads seen before the third real one.
-			if (real_thread_count >= 3){
-				break;
-			}
 		}
 
+		// Polygons with fewer than three real threads are discarded.
 		if (real_thread_count >= 3)
 		{
 			pd.num_virtual_threads = virtual_thread_count;

@@ -24,6 +24,7 @@ public static class MasterScenes
         GameObject go = Persistent("InputMaster");
         go.AddComponent<SpiderInputManager>();
         go.AddComponent<MultiPlayerManager>();
+        go.AddComponent<Gesture>();
     }
 
     // The object tagged UIMaster: the HUD, the main menu with its dialogs, the loading screens, and the UI camera.
@@ -98,7 +99,8 @@ public static class MasterScenes
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
         levels.levelListData.Add(new LevelListData { filename = LevelCourtyard.Name, id = 2 });
         levels.levelListData.Add(new LevelListData { filename = LevelHold.Name, id = 3 });
-        levels.levelListData.Add(new LevelListData { filename = LevelMemTest.Name, id = 4 });
+        levels.levelListData.Add(new LevelListData { filename = "Cellar", id = 4 });
+        levels.levelListData.Add(new LevelListData { filename = LevelMemTest.Name, id = 5 });
         go.AddComponent<GameConditions>();
         go.AddComponent<GamePlaneManager>();
         go.AddComponent<ObjectPoolManager>().m_Pools = LevelEffects.Pools(LevelCourtyard.Pools());
