@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 
 // The effects that compute, as the carriage house has them: drips, lightning, rain on the screen, a snow globe, a
-// flickering lantern, a tinted beam, see-through leaves, the ant's LOD box, a wet floor, the spider's jump blur.
+// flickering lantern, a tinted beam, see-through leaves, the ant's LOD box, a wet floor, the spider's jump blur, the
+// line meshes of a web.
 public class EffectsTests : IDisposable
 {
     readonly string m_DataPath = GameRun.NewDataFolder();
@@ -204,6 +205,68 @@ public class EffectsTests : IDisposable
         ParticleSystem spray = GameObject.Find("WetFloor").GetComponentInChildren<ParticleSystem>();
         Assert.Equal(20f, spray.emissionRate);
         Assert.Equal(Vector3.one, spray.transform.localScale);
+    }
+
+    // A web's threads are line meshes: a pair of vertices a point, either side of it across the line (half a width
+    // squared away, as the mesh builds its corners), a quad between two points; the meshes follow their points as the
+    // spider lands on the web and it gives.
+    [Fact]
+    public void AWebsThreadsAreLineMeshesThatFollowTheirPoints()
+    {
+        SilkTests.SpinTheWeb();
+        LineMesh spiral = GameObject.Find("Spiral").GetComponent<LineMesh>();
+        Vector3[] before = AssertFollowsItsPoints(spiral, 1.5f * 1.5f);
+        AssertFollowsItsPoints(GameObject.Find("RadialThread_0").GetComponent<LineMesh>(), 1f);
+
+        SilkTests.Play(SilkTests.DropOntoTheWeb, new[] { "wait 10" });
+        Assert.NotEqual(before, AssertFollowsItsPoints(spiral, 1.5f * 1.5f));
+    }
+
+    static Vector3[] AssertFollowsItsPoints(LineMesh line, float width)
+    {
+        Mesh mesh = line.GetComponent<MeshFilter>().sharedMesh;
+        int points = mesh.vertexCount / 2;
+        Assert.True(points >= 2);
+        Assert.Equal((points - 1) * 6, mesh.triangles.Length);
+        for (int i = 0; i < points; i++)
+        {
+            Vector3 a = mesh.vertices[i * 2];
+            Vector3 b = mesh.vertices[i * 2 + 1];
+            Assert.True(((a + b) * 0.5f - line.GetPosition(i)).magnitude < 0.01f);
+            Assert.Equal(width, (a - b).magnitude, 2);
+        }
+        return mesh.vertices;
+    }
+
+    // Nothing in the game makes a skinned line mesh; one made here weighs each vertex between the first bone and its
+    // nearest other bone, the nearer the heavier, and is drawn by a skinned renderer instead of its mesh renderer.
+    [Fact]
+    public void ASkinnedLineMeshWeighsEachVertexBetweenTheFirstBoneAndItsNearestOther()
+    {
+        PCUITests.StartInLevel(m_DataPath);
+        SkinnedLineMesh line = new GameObject("SkinnedLine").AddComponent<SkinnedLineMesh>();
+        line.AddPoint(Vector3.zero, Color.white, 2f);
+        line.AddPoint(new Vector3(100f, 0f, 0f), Color.white, 2f);
+        line.AddPoint(new Vector3(200f, 0f, 0f), Color.white, 2f);
+        EngineHost.RunFrames(1);
+        Transform[] bones = new[] { 0f, 100f, 200f }.Select(x => new GameObject("Bone").transform).ToArray();
+        for (int i = 0; i < bones.Length; i++)
+        {
+            bones[i].parent = line.transform;
+            bones[i].localPosition = new Vector3(i * 100f, 0f, 0f);
+        }
+        line.SetBonesAndWeightsByDistance(bones);
+
+        Mesh mesh = line.GetComponent<SkinnedMeshRenderer>().sharedMesh;
+        BoneWeight last = mesh.boneWeights[4];
+        Assert.Equal(2, last.boneIndex0);
+        Assert.Equal(0, last.boneIndex1);
+        Assert.True(last.weight0 > last.weight1);
+        Assert.Equal(1f, last.weight0 + last.weight1, 4);
+        Assert.Equal(0, mesh.boneWeights[0].boneIndex0);
+        Assert.Equal(bones, line.GetComponent<SkinnedMeshRenderer>().bones);
+        EngineHost.RunFrames(1);
+        Assert.Null(line.GetComponent<MeshRenderer>());
     }
 
     // The blur behind the jumping spider fades in as it jumps and out once it has landed.

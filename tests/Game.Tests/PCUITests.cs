@@ -1,10 +1,12 @@
 using System;
 using System.IO;
 using System.Linq;
+using InControl;
 using UnityEngine;
 using Xunit;
 
-// The PC UI and the settings screens: the mouse pointer and jump indicators, the resolution picker, the sign-in dialog.
+// The PC UI and the settings screens: the mouse pointer and jump indicators, the resolution picker, the sign-in dialog,
+// the save slots, the gamepad highlight.
 public class PCUITests : IDisposable
 {
     readonly string m_DataPath = GameRun.NewDataFolder();
@@ -180,5 +182,118 @@ public class PCUITests : IDisposable
 
         Assert.True(Program.Click("ResumeButton"));
         Assert.False(dialog.gameObject.activeSelf);
+    }
+
+    // A slot played through training shows its player, total score, time played and share complete; the current one
+    // is marked as such; a slot never played shows empty.
+    [Fact]
+    public void APlayedSlotShowsItsPlayerScoreTimeAndShareAndTheCurrentOneIsMarked()
+    {
+        ConditionsTests.MakeTrainedSave(m_DataPath);
+        GameRun.Start(m_DataPath);
+        BootTests.UntilBooted();
+        SessionSaveData session = SaveManager.Singleton.CurrentSession;
+        session.PlayerName = "Ann";
+        session.BestRankPerLevel["CarriageHouse"] = SocietyRank.RANK_4_KNIGHT;
+        Program.Click("PlayButton");
+        Assert.True(GameRun.RunUntil(() => Application.loadedLevelName == "XX_WORLDMAP" && !GameEngine.s_bLevelLoading));
+        Program.Click("Button_CarriageHouse");
+        Assert.True(GameRun.RunUntil(() => HUDManager.Singleton.IsInStandardPlayMode()));
+        Program.Click("MainMenuButton");
+        Assert.True(Program.Click("SessionsButton"));
+
+        Assert.Equal("Ann", Text("Slot1Name"));
+        Assert.Equal("500", Text("Slot1Score"));
+        Assert.Equal("0:01:00", Text("Slot1Time"));
+        Assert.Equal((100f / GameEngine.Singleton.GetComponent<LevelList>().levelListData.Count).ToString("F1") + "%", Text("Slot1Complete"));
+        Assert.NotNull(GameObject.Find("Slot1Current"));
+        Assert.Null(GameObject.Find("Slot1Empty"));
+        Assert.NotNull(GameObject.Find("Slot2Empty"));
+        Assert.Null(GameObject.Find("Slot2Saved"));
+    }
+
+    static string Text(string name)
+    {
+        return GameObject.Find(name).GetComponent<tk2dTextMesh>().text;
+    }
+
+    // No menu here derives a gamepad highlight; one over five items moves on a push of the stick to the nearest item
+    // within 30 degrees of it, even past a nearer one only within 45; failing that to the nearest within 45; never
+    // while the UI's input is blocked.
+    [Fact]
+    public void TheGamepadHighlightMovesToTheNearestItemInTheSticksDirection()
+    {
+        StartInLevel(m_DataPath);
+        InputManager.AttachDevice(new UnityInputDevice(new PadProfile(), 1));
+        Highlighter highlighter = new GameObject("Highlighter").AddComponent<Highlighter>();
+        GameObject start = Item(0f, 0f), ahead = Item(200f, 0f), aside = Item(60f, 50f), above = Item(200f, 120f), corner = Item(40f, 50f);
+        highlighter.Set(start, ahead, aside, above, corner);
+
+        Push("JoystickButton2");
+        Assert.Same(ahead, highlighter.current);
+        Push("JoystickButton4");
+        Assert.Same(above, highlighter.current);
+        Push("JoystickButton4");
+        Assert.Same(above, highlighter.current);
+
+        SpiderInputManager.Singleton.BlockUIInput(highlighter);
+        Push("JoystickButton1");
+        Assert.Same(above, highlighter.current);
+        SpiderInputManager.Singleton.StopBlockingUIInput(highlighter);
+        EngineHost.RunFrames(1);
+        highlighter.current = start;
+        Push("JoystickButton4");
+        Assert.Same(corner, highlighter.current);
+    }
+
+    static GameObject Item(float x, float y)
+    {
+        GameObject go = new GameObject("Item");
+        go.transform.position = new Vector3(x, y, 0f);
+        return go;
+    }
+
+    // A push of the stick held for a few frames, then let go.
+    static void Push(string key)
+    {
+        Program.Run("keydown " + key);
+        EngineHost.RunFrames(3);
+        Program.Run("keyup " + key);
+        EngineHost.RunFrames(10);
+    }
+
+    class Highlighter : GamepadHighlighter
+    {
+        public GameObject current;
+
+        public void Set(params GameObject[] all)
+        {
+            items = all;
+            current = all[0];
+        }
+
+        protected override GameObject GetCurrentHighlightedItem()
+        {
+            return current;
+        }
+
+        protected override void SelectItem(GameObject next_item)
+        {
+            current = next_item;
+        }
+    }
+
+    // A pad whose left stick is read from joystick buttons.
+    class PadProfile : UnityInputDeviceProfile
+    {
+        public PadProfile()
+        {
+            Name = "Test Pad";
+            AnalogMappings = new[]
+            {
+                new InputControlMapping { Handle = "X", Target = InputControlType.LeftStickX, Source = KeyCodeAxis(KeyCode.JoystickButton1, KeyCode.JoystickButton2) },
+                new InputControlMapping { Handle = "Y", Target = InputControlType.LeftStickY, Source = KeyCodeAxis(KeyCode.JoystickButton3, KeyCode.JoystickButton4) },
+            };
+        }
     }
 }
