@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using InControl;
@@ -294,6 +295,29 @@ public class PCUITests : IDisposable
                 new InputControlMapping { Handle = "X", Target = InputControlType.LeftStickX, Source = KeyCodeAxis(KeyCode.JoystickButton1, KeyCode.JoystickButton2) },
                 new InputControlMapping { Handle = "Y", Target = InputControlType.LeftStickY, Source = KeyCodeAxis(KeyCode.JoystickButton3, KeyCode.JoystickButton4) },
             };
+        }
+    }
+
+    // A text shows in capitals only where the game asks for them: the spider's status message both ways.
+    [Fact]
+    public void ATextShowsInCapitalsOnlyWhereTheGameAsksForThem()
+    {
+        Spider spider = StartInLevel(m_DataPath);
+        var shown = new List<string>();
+        Action<tk2dTextMesh> seen = mesh => shown.Add(mesh.FormattedText);
+        tk2dTextMesh.TextChanged += seen;
+        try
+        {
+            string text = LocalizationHelper.Lookup("HUD_LOW_SILK");
+            HUDManager.Singleton.PlaySpiderStatusMessage(spider, "HUD_LOW_SILK", true);
+            Assert.Equal(text.ToUpperInvariant(), shown.Last());
+            HUDManager.Singleton.PlaySpiderStatusMessage(spider, "HUD_LOW_SILK", false);
+            Assert.Equal(text, shown.Last());
+            Assert.NotEqual(text, text.ToUpperInvariant());
+        }
+        finally
+        {
+            tk2dTextMesh.TextChanged -= seen;
         }
     }
 }
