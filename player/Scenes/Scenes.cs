@@ -19,6 +19,8 @@ public static class Scenes
         EngineHost.RegisterScene(LevelCourtyard.Name, LevelCourtyard.Build);
         EngineHost.RegisterScene(LevelHold.Name, LevelHold.Build);
         EngineHost.RegisterScene("Cellar", CameraScenes.Cellar);
+        EngineHost.RegisterScene(LevelTopDown.Name, LevelTopDown.Build);
+        EngineHost.RegisterScene(LevelCoop.Name, LevelCoop.Build);
         EngineHost.RegisterScene(LevelMemTest.Name, LevelMemTest.Build);
         EngineHost.RegisterResource("InGameUIMaster", HudPrefab.Build);
         EngineHost.RegisterResource(MasterScenes.SkeletonSide, () => MasterScenes.Skeleton("Spider_Side"));
