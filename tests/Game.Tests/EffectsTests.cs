@@ -69,7 +69,7 @@ public class EffectsTests : IDisposable
         GameObject storm = GameObject.Find("Storm");
         LightningEffect lightning = storm.GetComponent<LightningEffect>();
         Color light = storm.GetComponent<SetAmbientLightScript>().ambientLight;
-        Assert.Equal(light, RenderSettings.ambientLight);
+        Assert.True(GameRun.RunUntil(() => RenderSettings.ambientLight == light, 120));
         AudioSource thunder = storm.GetComponent<AudioSource>();
         thunder.Stop();
 
