@@ -1,8 +1,8 @@
 // The carriage house's sounds and effects, and the audio managers and effect pools they use: a creaking board on the
 // garage floor, water dripping down the garage wall onto a wet patch of floor, a snow globe, a tinted beam, a storm
-// (lightning in the loft's window, rain on the screen), a lantern, leaves in the screen's corner that
-// the spider and insects show through, the level's music and ambience; the camera's render settings; the ant's LOD
-// box. Art is a blank placeholder, sounds are silent clips of a length.
+// (lightning in the loft's window, rain on the screen), a lantern, leaves in the screen's corner that the spider and
+// insects show through, the level's music and ambience; the camera's render settings; the ant's sounds and LOD box;
+// the spider's jump blur and sounds. Art is a blank placeholder, sounds are silent clips of a length.
 using System.Linq;
 using UnityEngine;
 using static Build;
@@ -12,9 +12,10 @@ public static class LevelEffects
     static GameObject s_WaterDrop;
     static GameObject s_Splash;
     static GameObject s_Spray;
+    static tk2dSprite s_RainDrop;
 
     // The drop that runs down an FX path; it has no trail.
-    public static GameObject WaterDrop
+    static GameObject WaterDrop
     {
         get
         {
@@ -32,7 +33,7 @@ public static class LevelEffects
     }
 
     // The splash a drop leaves where it ends.
-    public static GameObject Splash
+    static GameObject Splash
     {
         get
         {
@@ -46,6 +47,38 @@ public static class LevelEffects
                 });
             }
             return s_Splash;
+        }
+    }
+
+    // The spray of a wet floor.
+    static ParticleSystem Spray
+    {
+        get
+        {
+            if (s_Spray == null)
+            {
+                s_Spray = EngineHost.Asset(() =>
+                {
+                    GameObject go = new GameObject("Spray");
+                    go.AddComponent<ParticleSystem>().emissionRate = 5f;
+                    return go;
+                });
+            }
+            return s_Spray.GetComponent<ParticleSystem>();
+        }
+    }
+
+    // A drop of rain on the screen.
+    static tk2dSprite RainDrop
+    {
+        get
+        {
+            if (s_RainDrop == null)
+            {
+                s_RainDrop = EngineHost.Asset(() => new GameObject("RainDrop").AddComponent<tk2dSprite>());
+                s_RainDrop.color = new Color(1f, 1f, 1f, 0.8f);
+            }
+            return s_RainDrop;
         }
     }
 
@@ -65,7 +98,6 @@ public static class LevelEffects
         GameObject go = Obj("MusicMaster", null, "MusicMaster");
         go.AddComponent<MusicManager>().playlists = new[]
         {
-            new MusicManager.Playlist { name = "DefaultPlaylist", tracks = new[] { Clip("MenuTheme", 60f) } },
             new MusicManager.Playlist { name = "CarriageHouse", tracks = new[] { Clip("CarriageHouseTheme", 8f), Clip("CarriageHouseTheme2", 6f) } },
         };
         return go;
@@ -183,23 +215,6 @@ public static class LevelEffects
         wet.AddComponent<SlipperySurfaceEffect>().m_BaseParticlePrefab = Spray;
     }
 
-    static ParticleSystem Spray
-    {
-        get
-        {
-            if (s_Spray == null)
-            {
-                s_Spray = EngineHost.Asset(() =>
-                {
-                    GameObject go = new GameObject("Spray");
-                    go.AddComponent<ParticleSystem>().emissionRate = 5f;
-                    return go;
-                });
-            }
-            return s_Spray.GetComponent<ParticleSystem>();
-        }
-    }
-
     static TSGraphNode Node(TSGraph graph, Vector2 position)
     {
         TSGraphNode node = Obj("Node", graph.gameObject).AddComponent<TSGraphNode>();
@@ -290,21 +305,6 @@ public static class LevelEffects
         tk2dSprite sprite = Obj(name, window).AddComponent<tk2dSprite>();
         sprite.color = new Color(0.3f, 0.3f, 0.4f, 1f);
         return new LightningEffect.LightningEffectTk2DSprite { sprite = sprite, noLightningTint = sprite.color, fullLightningTint = Color.white };
-    }
-
-    static tk2dSprite s_RainDrop;
-
-    static tk2dSprite RainDrop
-    {
-        get
-        {
-            if (s_RainDrop == null)
-            {
-                s_RainDrop = EngineHost.Asset(() => new GameObject("RainDrop").AddComponent<tk2dSprite>());
-                s_RainDrop.color = new Color(1f, 1f, 1f, 0.8f);
-            }
-            return s_RainDrop;
-        }
     }
 
     // A lantern whose flare flickers.
