@@ -98,6 +98,7 @@ public static class MasterScenes
         GameObject go = Obj("GameEngine", null, "GameEngine");
         global::GameEngine engine = go.AddComponent<global::GameEngine>();
         LevelList levels = go.AddComponent<LevelList>();
+        LevelRules.AddToLevelList(levels);
         levels.levelListData.Add(new LevelListData { filename = "CarriageHouse", id = 0 });
         levels.levelListData.Add(new LevelListData { filename = "XX_WORLDMAP", id = 1 });
         levels.levelListData.Add(new LevelListData { filename = LevelCourtyard.Name, id = 2 });
