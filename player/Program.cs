@@ -29,7 +29,7 @@ public static class Program
         }
         Application.persistentDataPath = Path.GetFullPath(data);
         Directory.CreateDirectory(Application.persistentDataPath);
-        tk2dTextMesh.TextChanged += mesh => Console.WriteLine("[screen] " + mesh.name + ": " + mesh.text);
+        tk2dTextMesh.TextChanged += mesh => Console.WriteLine("[screen] " + mesh.name + ": " + mesh.FormattedText);
         Boot();
         string line;
         while (!EngineHost.HasQuit && (line = input.ReadLine()) != null)
@@ -104,6 +104,22 @@ public static class Program
                         + (Vector2)spider.transform.position + " silk " + spider.RemainingSilkThreads + (spider.InTopDownWaterPool ? " in the water" : ""));
                 }
                 break;
+            case "device":
+                SystemInfo.systemMemorySize = int.Parse(words[1]);
+                if (words.Length > 2)
+                {
+                    SystemInfo.deviceModel = string.Join(" ", words.Skip(2));
+                }
+                break;
+            case "look":
+                Look(string.Join(" ", words.Skip(1)));
+                break;
+            case "sounds":
+                foreach (AudioSource source in UnityEngine.Object.FindObjectsOfType<AudioSource>().Where(s => s.isPlaying))
+                {
+                    Console.WriteLine("[sound] " + source.name + ": " + source.clip.name);
+                }
+                break;
             case "quit":
                 EngineHost.Quit();
                 break;
@@ -170,6 +186,19 @@ public static class Program
     static KeyCode Key(string name)
     {
         return (KeyCode)Enum.Parse(typeof(KeyCode), name, true);
+    }
+
+    // Prints where the active object of that name is and how far it is turned, and its children.
+    static void Look(string name)
+    {
+        GameObject go = GameObject.Find(name);
+        if (go == null)
+        {
+            Console.WriteLine("[player] nothing to look at: " + name);
+            return;
+        }
+        Console.WriteLine("[look] " + name + " at " + go.transform.position + " turned " + go.transform.eulerAngles.z + ": "
+            + string.Join(", ", go.transform.Cast<Transform>().Select(child => child.name + " " + child.position)));
     }
 
     // Clicks the tk2d UI item on the active object of that name.

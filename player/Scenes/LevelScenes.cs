@@ -45,6 +45,7 @@ public static class LevelScenes
         manager.chunks = new[] { chunk };
         WorldMapScreen.Build(manager);
         CameraScenes.WorldMap(camera, map_ui, plane, manager);
+        LevelMemTest.MapButton(map_ui);
     }
 
     // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's; the exit
@@ -79,6 +80,7 @@ public static class LevelScenes
         GamePrefabs.Spider(new Vector3(400f, 200f, 0f));
         GamePrefabs.CrawlingInsect("INSECT_ANT", new Vector3(1000f, 100f, 0f));
         LevelSpider.Den(loft);
+        LevelEffects.Dress(level, garage, loft, camera);
     }
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the

@@ -88,6 +88,7 @@ public static class MasterScenes
         confirmation.startNewGameMessage = Text("NewGameMessage", menu.ConfirmationDialogRoot, "Start a new game in this slot?").gameObject;
         Button("ConfirmOkButton", menu.ConfirmationDialogRoot, "OK", menu.ConfirmationDialogRoot, "OkButtonPressed");
         Button("ConfirmCancelButton", menu.ConfirmationDialogRoot, "Cancel", root, "DismissConfirmationDialog");
+        MenuPC.Build(root, menu);
     }
 
     // The object tagged GameEngine, with the level list and the persistent prefabs it spawns in its Awake. The skin
@@ -106,9 +107,10 @@ public static class MasterScenes
         levels.levelListData.Add(new LevelListData { filename = LevelTopDown.Name, id = 14 });
         levels.levelListData.Add(new LevelListData { filename = LevelCoop.Name, id = 15 });
         levels.levelListData.Add(new LevelListData { filename = LevelInsects.Name, id = 5 });
+        levels.levelListData.Add(new LevelListData { filename = LevelMemTest.Name, id = 16 });
         go.AddComponent<GameConditions>();
         go.AddComponent<GamePlaneManager>();
-        go.AddComponent<ObjectPoolManager>().m_Pools = LevelCourtyard.Pools();
+        go.AddComponent<ObjectPoolManager>().m_Pools = LevelEffects.Pools(LevelCourtyard.Pools());
 
         engine.persistent_prefabs = EngineHost.Asset(() => new[]
         {
@@ -117,6 +119,8 @@ public static class MasterScenes
             InsectLibraryPrefab(),
             Prefab<LocalNotificationManager>("LocalNotificationManager"),
             SaveManagerPrefab(),
+            LevelEffects.MusicMaster(),
+            LevelEffects.AmbientAudio(),
         });
     }
 

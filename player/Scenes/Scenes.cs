@@ -23,6 +23,7 @@ public static class Scenes
         EngineHost.RegisterScene(LevelTopDown.Name, LevelTopDown.Build);
         EngineHost.RegisterScene(LevelCoop.Name, LevelCoop.Build);
         EngineHost.RegisterScene(LevelInsects.Name, LevelInsects.Build);
+        EngineHost.RegisterScene(LevelMemTest.Name, LevelMemTest.Build);
         EngineHost.RegisterResource("InGameUIMaster", HudPrefab.Build);
         EngineHost.RegisterResource(MasterScenes.SkeletonSide, () => MasterScenes.Skeleton("Spider_Side"));
         EngineHost.RegisterResource(MasterScenes.SkeletonTop, () => MasterScenes.Skeleton("Spider_Top"));
