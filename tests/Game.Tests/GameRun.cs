@@ -31,6 +31,8 @@ public static class GameRun
         GameEngine.s_bAppShuttingDown = false;
         GameEngine.s_bLevelLoading = false;
         InControl.InputManager.Reset();
+        // The same random rolls on every run, so a test sees the same game each time.
+        UnityEngine.Random.InitState(1);
         Program.Boot();
     }
 

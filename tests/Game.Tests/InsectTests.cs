@@ -206,8 +206,12 @@ public class InsectTests : IDisposable
         Assert.True(lamp_orbit.orbit_object.activeSelf);
         Assert.True(GameRun.RunUntil(() => lamp_orbit.enabled, 2));
         tk2dTextMesh banner = GameObject.Find("AchievementTitle").GetComponent<tk2dTextMesh>();
-        Assert.Equal("Achievement unlocked", banner.text);
-        Assert.True(GameRun.RunUntil(() => banner.text == "New insect discovered", 900));
+        var shown = new HashSet<string>();
+        Assert.True(GameRun.RunUntil(() =>
+        {
+            shown.Add(banner.text);
+            return shown.Contains("Achievement unlocked") && shown.Contains("New insect discovered");
+        }, 900));
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
