@@ -19,11 +19,7 @@ public class CameraTests : IDisposable
     // A returning player's Play opens the world map.
     void ToWorldMap()
     {
-        GameRun.Start(m_DataPath);
-        BootTests.UntilBooted();
-        SaveManager.Singleton.CurrentSession.TotalGameTime = 60f;
-        SaveManager.Singleton.CurrentSession.HighScorePerLevel["CarriageHouse"][0] = 500;
-        EngineHost.Quit();
+        ConditionsTests.MakeTrainedSave(m_DataPath);
         GameRun.Start(m_DataPath);
         BootTests.UntilBooted();
         Program.Click("PlayButton");

@@ -37,11 +37,7 @@ public class InsectTests : IDisposable
     // A returning, trained player: the map's button loads the insect house; with bPlay, until the HUD is up.
     void EnterHouse(bool bPlay = true, Action beforeLoad = null)
     {
-        GameRun.Start(m_DataPath);
-        BootTests.UntilBooted();
-        SaveManager.Singleton.CurrentSession.TotalGameTime = 60f;
-        SaveManager.Singleton.CurrentSession.HighScorePerLevel["CarriageHouse"][0] = 500;
-        EngineHost.Quit();
+        ConditionsTests.MakeTrainedSave(m_DataPath);
         GameRun.Start(m_DataPath);
         BootTests.UntilBooted();
         Program.Click("PlayButton");

@@ -20,11 +20,7 @@ public class LevelLoadingTests : IDisposable
     [Fact]
     public void TheMapLoadsTheLevelThroughTheLoadingScreenAndRestartingLoadsItAgain()
     {
-        GameRun.Start(m_DataPath);
-        BootTests.UntilBooted();
-        SaveManager.Singleton.CurrentSession.TotalGameTime = 60f;
-        SaveManager.Singleton.CurrentSession.HighScorePerLevel["CarriageHouse"][0] = 500;
-        EngineHost.Quit();
+        ConditionsTests.MakeTrainedSave(m_DataPath);
         GameRun.Start(m_DataPath);
         BootTests.UntilBooted();
         Program.Click("PlayButton");

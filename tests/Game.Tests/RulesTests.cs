@@ -37,16 +37,12 @@ public class RulesTests : IDisposable
     // until its HUD is up.
     void PlayLarder(string level)
     {
+        if (!File.Exists(PreviewLabs.PlayerPrefs.FilePath))
+        {
+            ConditionsTests.MakeTrainedSave(m_DataPath);
+        }
         GameRun.Start(m_DataPath);
         BootTests.UntilBooted();
-        if (!SaveManager.Singleton.CurrentSession.HasFinishedTraining())
-        {
-            SaveManager.Singleton.CurrentSession.TotalGameTime = 60f;
-            SaveManager.Singleton.CurrentSession.HighScorePerLevel["CarriageHouse"][0] = 500;
-            EngineHost.Quit();
-            GameRun.Start(m_DataPath);
-            BootTests.UntilBooted();
-        }
         Program.Click("PlayButton");
         Assert.True(GameRun.RunUntil(() => Application.loadedLevelName == "XX_WORLDMAP"));
         EngineHost.RunFrames(2);
