@@ -18,10 +18,7 @@ public static class CameraScenes
     // that completes the level.
     public static void Cellar()
     {
-        GameObject level = Obj("LevelData", null, "GameLevel");
-        level.AddComponent<LevelData>();
-        level.AddComponent<GameMode_Adventure>();
-        Obj("InsectMarkup", null, "InsectMarkupContainer").AddComponent<InsectMarkupContainer>();
+        GameObject level = LevelScenes.GameLevel();
 
         GamePlane stairs = LevelScenes.Room("Stairs", Vector2.zero, LevelScenes.RoomHeight);
         stairs.compass_direction = CompassDirection.EAST;
@@ -35,11 +32,8 @@ public static class CameraScenes
         to_stairs.m_DestinationTrigger = to_crawlspace;
 
         // A camera for one player: no coop manager.
-        CameraManager camera = LevelScenes.MainCamera();
-        CameraBehavior_FollowSpider follow = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
-        camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        CameraManager camera = LevelScenes.FollowCamera();
         camera.gameObject.AddComponent<CameraBehavior_ShowEntireRoom>().enabled = false;
-        camera.initial_behavior = follow;
         CameraShakeProfile shake = camera.CameraShakeProfileRoot.AddComponent<CameraShakeProfile>();
         shake.ShakeID = ShakeType.SPIDER_DAMAGE;
         shake.ShakeMinTime = 0.05f;

@@ -22,20 +22,15 @@ public static class LevelCoop
 
     public static void Build()
     {
-        GameObject level = Obj("LevelData", null, "GameLevel");
-        level.AddComponent<LevelData>();
-        level.AddComponent<GameMode_Adventure>().mp_silk_threads_at_start = SilkAtStart;
-        Obj("InsectMarkup", null, "InsectMarkupContainer").AddComponent<InsectMarkupContainer>();
+        GameObject level = LevelScenes.GameLevel();
+        level.GetComponent<GameMode_Adventure>().mp_silk_threads_at_start = SilkAtStart;
 
         GamePlane room = LevelScenes.Room(Name, Vector2.zero, LevelScenes.RoomHeight);
         room.compass_direction = CompassDirection.SOUTH;
 
-        CameraManager camera = LevelScenes.MainCamera();
-        CameraBehavior_FollowSpider follow = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
-        camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        CameraManager camera = LevelScenes.FollowCamera();
         camera.gameObject.AddComponent<CameraBehavior_FollowMultipleSpiders>().enabled = false;
         camera.gameObject.AddComponent<CoopCameraManager>().player_two_camera = PlayerTwoCamera();
-        camera.initial_behavior = follow;
 
         GamePrefabs.Spider(Player1Start);
         GamePrefabs.Spider(Player2Start).PlayerNumber = 2;

@@ -13,19 +13,13 @@ public static class LevelHold
 
     public static void Build()
     {
-        GameObject level = Obj("LevelData", null, "GameLevel");
-        level.AddComponent<LevelData>();
-        level.AddComponent<GameMode_Adventure>();
-        Obj("InsectMarkup", null, "InsectMarkupContainer").AddComponent<InsectMarkupContainer>();
+        LevelScenes.GameLevel();
 
         GamePlane room = LevelScenes.Room("Hold", Vector2.zero, LevelScenes.RoomHeight);
         room.compass_direction = CompassDirection.SOUTH;
 
-        CameraManager camera = LevelScenes.MainCamera();
-        CameraBehavior_FollowSpider follow = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
-        camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        CameraManager camera = LevelScenes.FollowCamera();
         camera.gameObject.AddComponent<CoopCameraManager>();
-        camera.initial_behavior = follow;
 
         GamePrefabs.Spider(new Vector3(Hub.x, Hub.y + WheelRadius + 80f, 0f));
 

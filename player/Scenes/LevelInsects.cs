@@ -30,9 +30,7 @@ public static class LevelInsects
         s_ExitPoints = new List<InchwormExitPoint>();
 
         GamePlane plane = LevelScenes.Plane("House", Vector2.zero, new Vector2(RoomWidth, PenHeight));
-        CameraManager camera = LevelScenes.MainCamera();
-        camera.initial_behavior = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
-        camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        CameraManager camera = LevelScenes.FollowCamera();
         camera.gameObject.AddComponent<CoopCameraManager>();
         GamePrefabs.Spider(new Vector3(100f, 30f, 0f));
 

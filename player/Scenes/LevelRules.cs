@@ -55,9 +55,7 @@ public static class LevelRules
         Obj("InsectMarkup", null, "InsectMarkupContainer").AddComponent<InsectMarkupContainer>();
 
         GamePlane room = LevelScenes.Room("Larder", Vector2.zero, LevelScenes.RoomHeight);
-        CameraManager camera = LevelScenes.MainCamera();
-        camera.initial_behavior = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
-        camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        CameraManager camera = LevelScenes.FollowCamera();
         camera.gameObject.AddComponent<CameraBehavior_ShowEntireRoom>().enabled = false;
         camera.gameObject.AddComponent<CoopCameraManager>();
 

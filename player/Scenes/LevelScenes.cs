@@ -52,10 +52,7 @@ public static class LevelScenes
     // portal is at the left end of the garage's floor. The spider starts on the garage floor, an ant crawls on it.
     public static void CarriageHouse()
     {
-        GameObject level = Build.Obj("LevelData", null, "GameLevel");
-        level.AddComponent<LevelData>();
-        level.AddComponent<GameMode_Adventure>();
-        Build.Obj("InsectMarkup", null, "InsectMarkupContainer").AddComponent<InsectMarkupContainer>();
+        GameObject level = GameLevel();
 
         GamePlane garage = Room("Garage", Vector2.zero, RoomHeight);
         garage.compass_direction = CompassDirection.EAST;
@@ -70,17 +67,33 @@ public static class LevelScenes
         ExitPortal(garage, new Vector2(60f, 60f));
         LevelRooms.CarriageHouse(garage, to_loft, to_garage);
 
-        CameraManager camera = MainCamera();
-        CameraBehavior_FollowSpider follow = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
-        camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        CameraManager camera = FollowCamera();
         camera.gameObject.AddComponent<CameraBehavior_ShowEntireRoom>().enabled = false;
         camera.gameObject.AddComponent<CoopCameraManager>();
-        camera.initial_behavior = follow;
 
         GamePrefabs.Spider(new Vector3(400f, 200f, 0f));
         GamePrefabs.CrawlingInsect("INSECT_ANT", new Vector3(1000f, 100f, 0f));
         LevelSpider.Den(loft);
         LevelEffects.Dress(level, garage, loft, camera);
+    }
+
+    // The object tagged GameLevel with the level's data and its adventure mode, and the insects' markup.
+    public static GameObject GameLevel()
+    {
+        GameObject level = Build.Obj("LevelData", null, "GameLevel");
+        level.AddComponent<LevelData>();
+        level.AddComponent<GameMode_Adventure>();
+        Build.Obj("InsectMarkup", null, "InsectMarkupContainer").AddComponent<InsectMarkupContainer>();
+        return level;
+    }
+
+    // The main camera, following the spider, with free look ready.
+    public static CameraManager FollowCamera()
+    {
+        CameraManager camera = MainCamera();
+        camera.initial_behavior = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
+        camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        return camera;
     }
 
     // A room: its walls, floor and ceiling are one closed surface graph, walked inside (counter-clockwise, so the

@@ -27,21 +27,15 @@ public static class LevelTopDown
 
     public static void Build()
     {
-        GameObject level = Obj("LevelData", null, "GameLevel");
-        level.AddComponent<LevelData>();
-        level.AddComponent<GameMode_Adventure>();
-        Obj("InsectMarkup", null, "InsectMarkupContainer").AddComponent<InsectMarkupContainer>();
+        LevelScenes.GameLevel();
 
         GamePlane room = LevelScenes.Room(Name, Vector2.zero, LevelScenes.RoomHeight);
         room.is_top_down_plane = true;
         room.compass_direction = CompassDirection.NORTH;
         NavGraph(room);
 
-        CameraManager camera = LevelScenes.MainCamera();
-        CameraBehavior_FollowSpider follow = camera.gameObject.AddComponent<CameraBehavior_FollowSpider>();
-        camera.gameObject.AddComponent<CameraBehavior_FreeLook>().enabled = false;
+        CameraManager camera = LevelScenes.FollowCamera();
         camera.gameObject.AddComponent<CoopCameraManager>();
-        camera.initial_behavior = follow;
 
         // Seen from above the spider is solid: an insect it runs into against a wall is squished.
         Spider spider = GamePrefabs.Spider(SpiderStart);
