@@ -1,6 +1,6 @@
 // The PC pieces of the UI master: the mouse pointer and jump indicators of PCUIManager on the object tagged
-// PCUIMaster (with the two players' jump arcs), the settings dialog's resolution picker, and the sign-in dialog that
-// the main menu shows in a level.
+// PCUIMaster (with the two players' jump arcs), the settings dialog's resolution picker, the sign-in dialog that
+// the main menu shows in a level, and the gamepad's highlight over the main menu's buttons.
 using UnityEngine;
 using static Build;
 
@@ -23,6 +23,7 @@ public static class MenuPC
         Button("ResolutionsButton", menu.SettingsRoot, "Resolution", root, "ShowResolutionPicker");
         menu.ResolutionPickerRoot = ResolutionPicker(root);
         menu.GooglePlayInfoDialog = SignInDialog(root);
+        GamepadHighlight(menu.MainMenuRoot);
     }
 
     // Over a button in play, the PC UI shows the plain pointer.
@@ -31,6 +32,21 @@ public static class MenuPC
         tk2dUIHoverItem hover = button.AddComponent<tk2dUIHoverItem>();
         hover.sendMessageTarget = GameObject.FindWithTag("PCUIMaster");
         hover.SendMessageOnToggleHoverMethodName = "ToggleHoverOnMenuButton";
+    }
+
+    // The gamepad's highlight over a dialog's buttons, which stand in a column: the stick moves it from button to
+    // button, A (OK) clicks the one under it.
+    static void GamepadHighlight(GameObject dialog)
+    {
+        tk2dUIItem[] buttons = dialog.GetComponentsInChildren<tk2dUIItem>(true);
+        for (int i = 0; i < buttons.Length; i++)
+        {
+            buttons[i].transform.localPosition = new Vector3(0f, -60f * i, 0f);
+        }
+        GameObject highlight = Obj("GamepadHighlight", dialog);
+        GamepadMenuHighlighter highlighter = highlight.AddComponent<GamepadMenuHighlighter>();
+        highlighter.items_root = dialog;
+        highlighter.clickSpoofer = highlight.AddComponent<UIItemClickSpoofer>();
     }
 
     // A mouse indicator that starts off; its text shows on screen while it is on.

@@ -71,13 +71,15 @@ public static class WorldMapScreen
         rain.toActivate = new[] { Label("RainOverMap", rain.gameObject, "Rain falls on the manor.")[0].gameObject };
     }
 
-    // The credits: they roll for ten seconds, or until skipped.
+    // The credits: they roll for ten seconds, or until skipped; rolled from play (a last level's portal), they take the
+    // keyboard for the menus.
     public static GameObject Credits(GameObject ui_master)
     {
         return EngineHost.Asset(() =>
         {
             GameObject go = new GameObject("Credits");
             go.AddComponent<CreditsManager>().credits_time = 10f;
+            go.AddComponent<UISetInputContext>();
             Text("CreditsText", go, "A spider's tale, told by its makers.");
             Button("SkipCreditsButton", go, "Skip", ui_master, "DismissCredits");
             return go;

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using InControl;
 using UnityEngine;
 using Xunit;
 
@@ -218,84 +217,85 @@ public class PCUITests : IDisposable
         return GameObject.Find(name).GetComponent<tk2dTextMesh>().text;
     }
 
-    // No menu here derives a gamepad highlight; one over five items moves on a push of the stick to the nearest item
-    // within 30 degrees of it, even past a nearer one only within 45; failing that to the nearest within 45; never
-    // while the UI's input is blocked.
+    // The gamepad's highlight over the main menu starts on its first button; a push of the stick down moves it to the
+    // next, and A clicks that one: the save slots open.
+    [Fact]
+    public void TheStickMovesTheMenusHighlightAndTheGamepadsButtonClicksTheHighlightedButton()
+    {
+        StartInLevel(m_DataPath);
+        Program.Click("MainMenuButton");
+        Transform highlight = MainMenuManager.Singleton.MainMenuRoot.transform.Find("GamepadHighlight");
+        Assert.Equal(GameObject.Find("SettingsButton").transform.position, highlight.position);
+
+        Push(0f, -1f);
+        Assert.Equal(GameObject.Find("SessionsButton").transform.position, highlight.position);
+        Program.Run("pad 1 0 0 A");
+        EngineHost.RunFrames(2);
+        Assert.True(MainMenuManager.Singleton.SessionsRoot.activeSelf);
+    }
+
+    // Over five items, a push of the stick moves the highlight to the nearest item within 30 degrees of it, even past a
+    // nearer one only within 45; failing that to the nearest within 45; never while the UI's input is blocked.
     [Fact]
     public void TheGamepadHighlightMovesToTheNearestItemInTheSticksDirection()
     {
         StartInLevel(m_DataPath);
-        InputManager.AttachDevice(new UnityInputDevice(new PadProfile(), 1));
-        Highlighter highlighter = new GameObject("Highlighter").AddComponent<Highlighter>();
-        GameObject start = Item(0f, 0f), ahead = Item(200f, 0f), aside = Item(60f, 50f), above = Item(200f, 120f), corner = Item(40f, 50f);
-        highlighter.Set(start, ahead, aside, above, corner);
+        GameObject menu = new GameObject("Menu");
+        menu.SetActive(false);
+        GameObject start = Item(menu, 0f, 0f), ahead = Item(menu, 200f, 0f), aside = Item(menu, 60f, 50f), above = Item(menu, 200f, 120f), corner = Item(menu, 40f, 50f);
+        GameObject highlight = new GameObject("Highlight");
+        highlight.transform.SetParent(menu.transform);
+        GamepadMenuHighlighter highlighter = highlight.AddComponent<GamepadMenuHighlighter>();
+        highlighter.items_root = menu;
+        UIItemClickSpoofer spoofer = highlighter.clickSpoofer = highlight.AddComponent<UIItemClickSpoofer>();
+        menu.SetActive(true);
 
-        Push("JoystickButton2");
-        Assert.Same(ahead, highlighter.current);
-        Push("JoystickButton4");
-        Assert.Same(above, highlighter.current);
-        Push("JoystickButton4");
-        Assert.Same(above, highlighter.current);
+        Push(1f, 0f);
+        Assert.Same(ahead, spoofer.uiItem.gameObject);
+        Push(0f, 1f);
+        Assert.Same(above, spoofer.uiItem.gameObject);
+        Push(0f, 1f);
+        Assert.Same(above, spoofer.uiItem.gameObject);
 
         SpiderInputManager.Singleton.BlockUIInput(highlighter);
-        Push("JoystickButton1");
-        Assert.Same(above, highlighter.current);
+        Push(-1f, 0f);
+        Assert.Same(above, spoofer.uiItem.gameObject);
         SpiderInputManager.Singleton.StopBlockingUIInput(highlighter);
+        menu.SetActive(false);
+        menu.SetActive(true);
         EngineHost.RunFrames(1);
-        highlighter.current = start;
-        Push("JoystickButton4");
-        Assert.Same(corner, highlighter.current);
+        Assert.Same(start, spoofer.uiItem.gameObject);
+        Push(0f, 1f);
+        Assert.Same(corner, spoofer.uiItem.gameObject);
     }
 
-    static GameObject Item(float x, float y)
+    static GameObject Item(GameObject menu, float x, float y)
     {
         GameObject go = new GameObject("Item");
+        go.transform.SetParent(menu.transform);
         go.transform.position = new Vector3(x, y, 0f);
+        go.AddComponent<tk2dUIItem>();
         return go;
     }
 
-    // A push of the stick held for a few frames, then let go.
-    static void Push(string key)
+    // A push of the gamepad's stick held for a few frames, then let go.
+    static void Push(float x, float y)
     {
-        Program.Run("keydown " + key);
+        Program.Run("pad 1 " + x + " " + y);
         EngineHost.RunFrames(3);
-        Program.Run("keyup " + key);
+        Program.Run("pad 1");
         EngineHost.RunFrames(10);
     }
 
-    class Highlighter : GamepadHighlighter
+    // Credits rolled from play, as a last level's portal rolls them before its end screen, take the keyboard for the
+    // menus.
+    [Fact]
+    public void CreditsRolledFromPlayTakeTheKeyboardForTheMenus()
     {
-        public GameObject current;
-
-        public void Set(params GameObject[] all)
-        {
-            items = all;
-            current = all[0];
-        }
-
-        protected override GameObject GetCurrentHighlightedItem()
-        {
-            return current;
-        }
-
-        protected override void SelectItem(GameObject next_item)
-        {
-            current = next_item;
-        }
-    }
-
-    // A pad whose left stick is read from joystick buttons.
-    class PadProfile : UnityInputDeviceProfile
-    {
-        public PadProfile()
-        {
-            Name = "Test Pad";
-            AnalogMappings = new[]
-            {
-                new InputControlMapping { Handle = "X", Target = InputControlType.LeftStickX, Source = KeyCodeAxis(KeyCode.JoystickButton1, KeyCode.JoystickButton2) },
-                new InputControlMapping { Handle = "Y", Target = InputControlType.LeftStickY, Source = KeyCodeAxis(KeyCode.JoystickButton3, KeyCode.JoystickButton4) },
-            };
-        }
+        StartInLevel(m_DataPath);
+        Assert.Equal(KeyInputContext.IN_GAME, SpiderInputManager.Singleton.GetKeyInputContext());
+        MainMenuManager.Singleton.ShowCredits(UnityEngine.Object.FindObjectOfType<Portal>());
+        Assert.Equal(KeyInputContext.IN_METAGAME, SpiderInputManager.Singleton.GetKeyInputContext());
     }
 
     // A text shows in capitals only where the game asks for them: the spider's status message both ways.
