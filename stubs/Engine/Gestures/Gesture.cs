@@ -51,7 +51,7 @@ public class Gesture : MonoBehaviour
         int count = 0;
         foreach (Touch touch in Input.touches)
         {
-            if (touch.phase == TouchPhase.Ended || touch.phase == TouchPhase.Canceled)
+            if (touch.phase == TouchPhase.Ended)
             {
                 continue;
             }

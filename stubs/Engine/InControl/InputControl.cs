@@ -32,19 +32,9 @@ namespace InControl
             get { return m_ThisValue; }
         }
 
-        public float LastValue
-        {
-            get { return m_LastValue; }
-        }
-
         public bool IsPressed
         {
             get { return m_ThisState; }
-        }
-
-        public bool HasChanged
-        {
-            get { return m_ThisValue != m_LastValue; }
         }
 
         public bool WasPressed

@@ -16,15 +16,12 @@ namespace InControl
         public InputDevice(string name)
         {
             Name = name;
-            Meta = "";
             LeftStick = new TwoAxisInputControl();
             RightStick = new TwoAxisInputControl();
             DPad = new TwoAxisInputControl();
         }
 
         public string Name { get; protected set; }
-
-        public string Meta { get; protected set; }
 
         public ulong LastChangeTick { get; private set; }
 

@@ -26,16 +26,6 @@ namespace InControl
             Log(text, LogMessageType.Info);
         }
 
-        public static void LogWarning(string text)
-        {
-            Log(text, LogMessageType.Warning);
-        }
-
-        public static void LogError(string text)
-        {
-            Log(text, LogMessageType.Error);
-        }
-
         static void Log(string text, LogMessageType type)
         {
             if (OnLogMessage != null)

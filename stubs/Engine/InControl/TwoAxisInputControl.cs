@@ -19,11 +19,6 @@ namespace InControl
             get { return new Vector2(X, Y); }
         }
 
-        public bool IsPressed
-        {
-            get { return X != 0f || Y != 0f; }
-        }
-
         public void UpdateWithAxes(float x, float y, ulong updateTick)
         {
             HasChanged = x != X || y != Y;
@@ -33,11 +28,6 @@ namespace InControl
             {
                 UpdateTick = updateTick;
             }
-        }
-
-        public static implicit operator Vector2(TwoAxisInputControl control)
-        {
-            return control.Vector;
         }
     }
 }

@@ -18,7 +18,6 @@ namespace InControl
         {
             Profile = profile;
             JoystickId = joystickId;
-            Meta = profile.Meta;
             AddControls(profile.ButtonMappings);
             AddControls(profile.AnalogMappings);
         }

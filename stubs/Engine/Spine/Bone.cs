@@ -6,7 +6,7 @@ namespace Spine
 {
     public class Bone
     {
-        public float worldX, worldY, worldRotation, worldScaleX, worldScaleY;
+        public float worldX, worldY, worldRotation;
         float m00, m01, m10, m11;
 
         public Bone(BoneData data, Bone parent)
@@ -58,8 +58,6 @@ namespace Spine
                 m10 = Parent.m10 * a + Parent.m11 * c;
                 m11 = Parent.m10 * b + Parent.m11 * d;
             }
-            worldScaleX = (float)Math.Sqrt(m00 * m00 + m10 * m10);
-            worldScaleY = (float)Math.Sqrt(m01 * m01 + m11 * m11);
         }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the Spine runtime's Event (outside code): a named event fired by an animation's EventTimeline.
+// Stand-in for the Spine runtime's Event (outside code): a named event that an AnimationState raises for
+// the event keys its animations pass (the placeholder animations have none).
 namespace Spine
 {
     public class Event
@@ -9,9 +10,6 @@ namespace Spine
         }
 
         public string Name { get; private set; }
-        public int Int;
-        public float Float;
-        public string String;
 
         public override string ToString()
         {

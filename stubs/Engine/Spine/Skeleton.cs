@@ -1,5 +1,5 @@
 // Stand-in for the Spine runtime's Skeleton (outside code): bones made from the data (grown as the placeholder data
-// make bones on demand), the skin, flip flags, tint and a clock.
+// make bones on demand), flip flags, tint and a clock.
 using System.Collections.Generic;
 
 namespace Spine
@@ -18,7 +18,6 @@ namespace Spine
 
         public SkeletonData Data { get; private set; }
         public List<Bone> Bones { get; private set; }
-        public Skin Skin { get; private set; }
         public bool FlipX { get; set; }
         public float Time { get; set; }
 
@@ -33,11 +32,6 @@ namespace Spine
         {
             int index = FindBoneIndex(boneName);
             return index < 0 ? null : Bones[index];
-        }
-
-        public void SetSkin(string skinName)
-        {
-            Skin = Data.FindSkin(skinName);
         }
 
         public void UpdateWorldTransform()

@@ -1,7 +1,7 @@
 // Stand-in for spine-unity's SkeletonComponent (outside code): the MonoBehaviour that owns a Spine skeleton made from
-// skeletonDataAsset with the skin initialSkinName. Awake and each Update (re)initialize it when the asset or skin
-// name has changed since the last Initialize, then Update calls UpdateSkeleton(Time.deltaTime). No mesh is built:
-// forceUpdateNormals is only cleared once the frame's update is done.
+// skeletonDataAsset (the placeholder data have no skins to put on for initialSkinName). Awake and each Update
+// (re)initialize it when the asset or skin name has changed since the last Initialize, then Update calls
+// UpdateSkeleton(Time.deltaTime). No mesh is built: forceUpdateNormals is only cleared once the frame's update is done.
 using System;
 using Spine;
 using UnityEngine;
@@ -47,10 +47,6 @@ public class SkeletonComponent : MonoBehaviour
             return;
         }
         skeleton = new Skeleton(skeletonDataAsset.GetSkeletonData());
-        if (!string.IsNullOrEmpty(initialSkinName) && initialSkinName != "default")
-        {
-            skeleton.SetSkin(initialSkinName);
-        }
     }
 
     public virtual void UpdateSkeleton(float deltaTime)

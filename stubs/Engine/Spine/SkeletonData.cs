@@ -1,6 +1,6 @@
-// Stand-in for the Spine runtime's SkeletonData, BoneData and Skin (outside code). Skeleton data are art, so this is
-// a blank placeholder: it answers every animation, bone and skin name asked for, making each on demand (an
-// animation of PlaceholderDuration seconds with no timelines; a bone under "root" at the origin) and keeping it.
+// Stand-in for the Spine runtime's SkeletonData and BoneData (outside code). Skeleton data are art, so this is a
+// blank placeholder: it answers every animation and bone name asked for, making each on demand (an animation of
+// PlaceholderDuration seconds with no timelines; a bone under "root" at the origin) and keeping it.
 using System.Collections.Generic;
 
 namespace Spine
@@ -10,16 +10,13 @@ namespace Spine
         public const float PlaceholderDuration = 1f;
 
         readonly Dictionary<string, Animation> m_Animations = new Dictionary<string, Animation>();
-        readonly Dictionary<string, Skin> m_Skins = new Dictionary<string, Skin>();
 
-        public SkeletonData(string name)
+        public SkeletonData()
         {
-            Name = name;
             Bones = new List<BoneData>();
             Bones.Add(new BoneData("root", null));
         }
 
-        public string Name { get; set; }
         public List<BoneData> Bones { get; private set; }
 
         public Animation FindAnimation(string animationName)
@@ -53,27 +50,6 @@ namespace Spine
             Bones.Add(new BoneData(boneName, Bones[0]));
             return Bones.Count - 1;
         }
-
-        public BoneData FindBone(string boneName)
-        {
-            int index = FindBoneIndex(boneName);
-            return index < 0 ? null : Bones[index];
-        }
-
-        public Skin FindSkin(string skinName)
-        {
-            if (string.IsNullOrEmpty(skinName))
-            {
-                return null;
-            }
-            Skin skin;
-            if (!m_Skins.TryGetValue(skinName, out skin))
-            {
-                skin = new Skin(skinName);
-                m_Skins[skinName] = skin;
-            }
-            return skin;
-        }
     }
 
     public class BoneData
@@ -88,20 +64,5 @@ namespace Spine
         public BoneData Parent { get; private set; }
         public float X, Y, Rotation;
         public float ScaleX = 1f, ScaleY = 1f;
-    }
-
-    public class Skin
-    {
-        public Skin(string name)
-        {
-            Name = name;
-        }
-
-        public string Name { get; private set; }
-
-        public override string ToString()
-        {
-            return Name;
-        }
     }
 }

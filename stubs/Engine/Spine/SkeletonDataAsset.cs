@@ -1,5 +1,5 @@
 // Stand-in for spine-unity's SkeletonDataAsset (outside code): the skeleton art asset, here a blank placeholder with
-// a name whose SkeletonData answers every animation, bone and skin name (see Spine.SkeletonData).
+// a name whose SkeletonData answers every animation and bone name (see Spine.SkeletonData).
 using System;
 using Spine;
 using UnityEngine;
@@ -13,7 +13,7 @@ public class SkeletonDataAsset : ScriptableObject
     {
         if (m_SkeletonData == null)
         {
-            m_SkeletonData = new SkeletonData(name);
+            m_SkeletonData = new SkeletonData();
         }
         return m_SkeletonData;
     }

@@ -7,11 +7,6 @@ public class tk2dSpriteCollectionData : MonoBehaviour
     public string spriteCollectionName = "";
     public tk2dSpriteDefinition[] spriteDefinitions = new tk2dSpriteDefinition[0];
 
-    public int GetSpriteIdByName(string name)
-    {
-        return GetSpriteIdByName(name, 0);
-    }
-
     public int GetSpriteIdByName(string name, int defaultValue)
     {
         for (int i = 0; i < spriteDefinitions.Length; i++)

@@ -1,6 +1,6 @@
 // Stand-in for 2D Toolkit's tk2dUIHoverItem (outside code): whether the pointer is over its item. Nothing tracks
-// the pointer here: the player or a test sets IsOver, which raises OnToggleHover and sends the toggle-hover
-// message with the item to sendMessageTarget, as a change of hover does in the real one.
+// the pointer here: the player or a test sets IsOver, which sends the toggle-hover message with the item to
+// sendMessageTarget, as a change of hover does in the real one.
 using System;
 using UnityEngine;
 
@@ -8,8 +8,6 @@ public class tk2dUIHoverItem : tk2dUIBaseItemControl
 {
     public GameObject sendMessageTarget;
     public string SendMessageOnToggleHoverMethodName = "";
-
-    [field: NonSerialized] public event Action<tk2dUIHoverItem> OnToggleHover;
 
     [NonSerialized] bool m_IsOver;
 
@@ -23,7 +21,6 @@ public class tk2dUIHoverItem : tk2dUIBaseItemControl
                 return;
             }
             m_IsOver = value;
-            OnToggleHover?.Invoke(this);
             if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnToggleHoverMethodName))
             {
                 sendMessageTarget.SendMessage(SendMessageOnToggleHoverMethodName, this, SendMessageOptions.RequireReceiver);

@@ -1,24 +1,12 @@
-// Stand-in for 2D Toolkit's tk2dUIScrollableArea (outside code): a scrolled list. Value (0 to 1) places
-// contentContainer along the scroll axis by Value times the part of ContentLength beyond VisibleAreaLength
-// (vertical content moves up, horizontal content left); setting Value raises OnScroll.
-using System;
+// Stand-in for 2D Toolkit's tk2dUIScrollableArea (outside code): a vertically scrolled list. The scroll value
+// (0 to 1) moves contentContainer up by the value times ContentLength.
 using UnityEngine;
 
 public class tk2dUIScrollableArea : MonoBehaviour
 {
-    public enum Axes
-    {
-        XAxis,
-        YAxis
-    }
-
-    public Axes scrollAxes = Axes.YAxis;
     public GameObject contentContainer;
 
-    [field: NonSerialized] public event Action<tk2dUIScrollableArea> OnScroll;
-
     float m_ContentLength;
-    float m_VisibleAreaLength;
     float m_Value;
 
     public float ContentLength
@@ -31,38 +19,13 @@ public class tk2dUIScrollableArea : MonoBehaviour
         }
     }
 
-    public float VisibleAreaLength
-    {
-        get { return m_VisibleAreaLength; }
-        set
-        {
-            m_VisibleAreaLength = value;
-            PlaceContent();
-        }
-    }
-
-    public float Value
-    {
-        get { return m_Value; }
-        set
-        {
-            float v = Mathf.Clamp01(value);
-            if (v != m_Value)
-            {
-                m_Value = v;
-                PlaceContent();
-                OnScroll?.Invoke(this);
-            }
-        }
-    }
-
     public void SetScrollPercentWithoutEvent(float percent)
     {
         m_Value = Mathf.Clamp01(percent);
         PlaceContent();
     }
 
-    // The length along the scroll axis of the box around the active renderers in contentContainer.
+    // The height of the box around the active renderers in contentContainer.
     public float MeasureContentLength()
     {
         if (contentContainer == null)
@@ -79,7 +42,7 @@ public class tk2dUIScrollableArea : MonoBehaviour
         {
             b.Encapsulate(r.bounds);
         }
-        return scrollAxes == Axes.YAxis ? b.size.y : b.size.x;
+        return b.size.y;
     }
 
     void PlaceContent()
@@ -88,16 +51,8 @@ public class tk2dUIScrollableArea : MonoBehaviour
         {
             return;
         }
-        float offset = m_Value * Mathf.Max(0f, m_ContentLength - m_VisibleAreaLength);
         Vector3 p = contentContainer.transform.localPosition;
-        if (scrollAxes == Axes.YAxis)
-        {
-            p.y = offset;
-        }
-        else
-        {
-            p.x = -offset;
-        }
+        p.y = m_Value * Mathf.Max(0f, m_ContentLength);
         contentContainer.transform.localPosition = p;
     }
 }

@@ -10,7 +10,6 @@ namespace UnityEngine
         bool m_Orthographic;
         float m_OrthographicSize = 5f;
         float m_NearClipPlane = 0.3f;
-        float m_FarClipPlane = 1000f;
         float m_Aspect;
         bool m_AspectSet;
         Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
@@ -70,25 +69,13 @@ namespace UnityEngine
             set { m_NearClipPlane = value; }
         }
 
-        public float farClipPlane
-        {
-            get { return m_FarClipPlane; }
-            set { m_FarClipPlane = value; }
-        }
-
         public int cullingMask { get; set; } = -1;
-
-        public float depth { get; set; }
-
-        public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0.02f);
-
-        public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 
         public TransparencySortMode transparencySortMode { get; set; }
 
         public RenderingPath renderingPath { get; set; } = RenderingPath.UsePlayerSettings;
 
-        // Width over height of the pixel rect, unless set (ResetAspect goes back to that).
+        // Width over height of the pixel rect, unless set.
         public float aspect
         {
             get
@@ -105,11 +92,6 @@ namespace UnityEngine
                 m_Aspect = value;
                 m_AspectSet = true;
             }
-        }
-
-        public void ResetAspect()
-        {
-            m_AspectSet = false;
         }
 
         // Normalized viewport rect on the screen.
@@ -131,16 +113,6 @@ namespace UnityEngine
                 float w = Screen.width, h = Screen.height;
                 m_Rect = new Rect(value.x / w, value.y / h, value.width / w, value.height / h);
             }
-        }
-
-        public int pixelWidth
-        {
-            get { return (int)pixelRect.width; }
-        }
-
-        public int pixelHeight
-        {
-            get { return (int)pixelRect.height; }
         }
 
         // ---- projection ----

@@ -15,10 +15,6 @@ namespace UnityEngine
         {
         }
 
-        public static void DrawRay(Ray r)
-        {
-        }
-
         public static void DrawSphere(Vector3 center, float radius)
         {
         }
@@ -32,10 +28,6 @@ namespace UnityEngine
         }
 
         public static void DrawWireCube(Vector3 center, Vector3 size)
-        {
-        }
-
-        public static void DrawIcon(Vector3 center, string name)
         {
         }
 

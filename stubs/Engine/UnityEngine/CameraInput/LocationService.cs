@@ -15,17 +15,9 @@ namespace UnityEngine
     {
         internal float m_Latitude;
         internal float m_Longitude;
-        internal float m_Altitude;
-        internal float m_HorizontalAccuracy;
-        internal float m_VerticalAccuracy;
-        internal double m_Timestamp;
 
         public float latitude { get { return m_Latitude; } }
         public float longitude { get { return m_Longitude; } }
-        public float altitude { get { return m_Altitude; } }
-        public float horizontalAccuracy { get { return m_HorizontalAccuracy; } }
-        public float verticalAccuracy { get { return m_VerticalAccuracy; } }
-        public double timestamp { get { return m_Timestamp; } }
     }
 
     public class LocationService
@@ -55,11 +47,6 @@ namespace UnityEngine
             Start(10f, 10f);
         }
 
-        public void Start(float desiredAccuracyInMeters)
-        {
-            Start(desiredAccuracyInMeters, 10f);
-        }
-
         public void Start(float desiredAccuracyInMeters, float updateDistanceInMeters)
         {
             if (m_Status == LocationServiceStatus.Running || m_Status == LocationServiceStatus.Initializing)
@@ -67,11 +54,6 @@ namespace UnityEngine
                 return;
             }
             m_Status = m_EnabledByUser ? LocationServiceStatus.Initializing : LocationServiceStatus.Failed;
-        }
-
-        public void Stop()
-        {
-            m_Status = LocationServiceStatus.Stopped;
         }
 
         internal void FrameBegin()

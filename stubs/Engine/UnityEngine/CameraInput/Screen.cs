@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Screen, Resolution and SleepTimeout (outside code): plain values, 1280x720 at
-// 96 dpi unless the player or a test sets them (SetResolution takes effect at once; SetDpi is this stand-in's own).
+// 96 dpi unless the player or a test sets the resolution (SetResolution takes effect at once).
 namespace UnityEngine
 {
     public static class Screen
@@ -10,7 +10,6 @@ namespace UnityEngine
 
         static int s_Width = DefaultWidth;
         static int s_Height = DefaultHeight;
-        static float s_Dpi = DefaultDpi;
 
         static readonly Resolution[] s_Resolutions =
         {
@@ -34,23 +33,13 @@ namespace UnityEngine
 
         public static float dpi
         {
-            get { return s_Dpi; }
-        }
-
-        public static void SetDpi(float dpi)
-        {
-            s_Dpi = dpi;
+            get { return DefaultDpi; }
         }
 
         // The modes of the display, lowest first.
         public static Resolution[] resolutions
         {
             get { return (Resolution[])s_Resolutions.Clone(); }
-        }
-
-        public static Resolution currentResolution
-        {
-            get { return new Resolution(s_Width, s_Height, 60); }
         }
 
         public static bool fullScreen { get; set; }
@@ -75,7 +64,6 @@ namespace UnityEngine
         {
             s_Width = DefaultWidth;
             s_Height = DefaultHeight;
-            s_Dpi = DefaultDpi;
             fullScreen = false;
             showCursor = true;
             sleepTimeout = SleepTimeout.SystemSetting;

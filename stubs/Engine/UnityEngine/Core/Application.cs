@@ -7,18 +7,10 @@ namespace UnityEngine
 {
     public enum RuntimePlatform
     {
-        OSXEditor = 0,
-        OSXPlayer = 1,
-        WindowsPlayer = 2,
-        WindowsEditor = 7,
         IPhonePlayer = 8,
         Android = 11,
         LinuxPlayer = 13,
-        LinuxEditor = 16,
-        PS4 = 25,
-        XboxOne = 27,
-        tvOS = 31,
-        Switch = 32
+        PS4 = 25
     }
 
     public static class Application
@@ -59,11 +51,6 @@ namespace UnityEngine
             get { return EngineHost.IsLoadingLevel; }
         }
 
-        public static int loadedLevel
-        {
-            get { return EngineHost.s_LoadedLevel; }
-        }
-
         public static string loadedLevelName
         {
             get { return EngineHost.s_LoadedLevelName; }
@@ -77,21 +64,6 @@ namespace UnityEngine
         public static void LoadLevel(string name)
         {
             EngineHost.QueueLoad(name, false);
-        }
-
-        public static void LoadLevel(int index)
-        {
-            EngineHost.QueueLoad(EngineHost.SceneName(index), false);
-        }
-
-        public static void LoadLevelAdditive(string name)
-        {
-            EngineHost.QueueLoad(name, true);
-        }
-
-        public static AsyncOperation LoadLevelAsync(string name)
-        {
-            return EngineHost.QueueLoad(name, false);
         }
 
         public static AsyncOperation LoadLevelAdditiveAsync(string name)

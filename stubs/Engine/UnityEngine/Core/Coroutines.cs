@@ -1,6 +1,5 @@
 // Stand-in for the Unity engine's coroutine types (outside code): the yield instructions that the frame loop
 // understands, the Coroutine handle and AsyncOperation.
-using System;
 using System.Collections;
 
 namespace UnityEngine
@@ -39,18 +38,14 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour m_Owner;
-        internal readonly IEnumerator m_Routine;
-        internal readonly string m_MethodName;
         internal readonly System.Collections.Generic.Stack<IEnumerator> m_Stack = new System.Collections.Generic.Stack<IEnumerator>();
         internal object m_Waiting;
         internal int m_LastFrame;
         internal bool m_Done;
 
-        internal Coroutine(MonoBehaviour owner, IEnumerator routine, string methodName)
+        internal Coroutine(MonoBehaviour owner, IEnumerator routine)
         {
             m_Owner = owner;
-            m_Routine = routine;
-            m_MethodName = methodName;
             m_Stack.Push(routine);
         }
 
@@ -63,21 +58,6 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool m_IsDone;
-        internal Action m_Work;
-
-        public bool isDone
-        {
-            get { return m_IsDone; }
-        }
-
-        public float progress
-        {
-            get { return m_IsDone ? 1f : 0f; }
-        }
-
-        public bool allowSceneActivation { get; set; } = true;
-
-        public int priority { get; set; }
 
         internal override bool KeepWaiting()
         {

@@ -17,7 +17,6 @@ namespace UnityEngine
         static readonly List<MonoBehaviour> s_Behaviours = new List<MonoBehaviour>();
         static readonly List<MonoBehaviour> s_StartQueue = new List<MonoBehaviour>();
         static readonly List<Coroutine> s_Coroutines = new List<Coroutine>();
-        static readonly List<PendingInvoke> s_Invokes = new List<PendingInvoke>();
         static readonly List<KeyValuePair<Object, float>> s_DestroyQueue = new List<KeyValuePair<Object, float>>();
         static readonly List<PendingLoad> s_PendingLoads = new List<PendingLoad>();
         static readonly List<GameObject> s_PendingActivation = new List<GameObject>();
@@ -28,9 +27,7 @@ namespace UnityEngine
         static int s_DeferDepth;
         static int s_AssetDepth;
         static string s_BuildingScene;
-        internal static int s_LoadedLevel = -1;
         internal static string s_LoadedLevelName = "";
-        internal static float s_LevelLoadTime;
 
         public static bool HasQuit { get; private set; }
 
@@ -70,11 +67,6 @@ namespace UnityEngine
         internal static int SceneIndex(string name)
         {
             return s_Scenes.FindIndex(s => s.Key == name);
-        }
-
-        internal static string SceneName(int index)
-        {
-            return index >= 0 && index < s_Scenes.Count ? s_Scenes[index].Key : null;
         }
 
         internal static Object LoadResource(string path, Type type)
@@ -128,7 +120,6 @@ namespace UnityEngine
             RunStarts();
             CallOnAll("Update");
             ResumeCoroutines(y => !(y is WaitForEndOfFrame || y is WaitForFixedUpdate));
-            RunInvokes();
             CallOnAll("LateUpdate");
             ResumeCoroutines(y => y is WaitForEndOfFrame);
             RunDestroys();
@@ -209,16 +200,13 @@ namespace UnityEngine
             s_Behaviours.Clear();
             s_StartQueue.Clear();
             s_Coroutines.Clear();
-            s_Invokes.Clear();
             s_DestroyQueue.Clear();
             s_PendingLoads.Clear();
             s_PendingActivation.Clear();
             s_Resources.Clear();
             s_Assets.Clear();
             s_DeferDepth = s_AssetDepth = 0;
-            s_LoadedLevel = -1;
             s_LoadedLevelName = "";
-            s_LevelLoadTime = 0f;
             HasQuit = false;
             ExceptionCount = 0;
             Time.Reset();
@@ -277,9 +265,7 @@ namespace UnityEngine
                         DestroyNow(go);
                     }
                 }
-                s_LoadedLevel = index;
                 s_LoadedLevelName = name;
-                s_LevelLoadTime = Time.s_Time;
             }
             string previous = s_BuildingScene;
             s_BuildingScene = name;
@@ -313,7 +299,6 @@ namespace UnityEngine
                 s_Assets.Add(go);
                 return;
             }
-            go.m_SceneName = s_BuildingScene ?? s_LoadedLevelName;
             s_GameObjects.Add(go);
             if (s_DeferDepth > 0)
             {
@@ -450,7 +435,7 @@ namespace UnityEngine
             }
             if (objectInactive)
             {
-                StopCoroutines(mb, co => true);
+                StopCoroutines(mb);
             }
         }
 
@@ -594,8 +579,7 @@ namespace UnityEngine
                 {
                     CallMessage(mb, "OnDestroy", null);
                 }
-                StopCoroutines(mb, co => true);
-                CancelInvokes(mb, null);
+                StopCoroutines(mb);
             }
             c.m_Destroyed = true;
         }
@@ -633,7 +617,7 @@ namespace UnityEngine
             object result = Invoke(mb, method, argument);
             if (result is IEnumerator routine)
             {
-                StartCoroutine(mb, routine, name);
+                StartCoroutine(mb, routine);
             }
             return true;
         }
@@ -654,13 +638,6 @@ namespace UnityEngine
                 ReportException(e);
             }
             return null;
-        }
-
-        internal static object CallMethod(MonoBehaviour mb, string name, object argument, out bool found)
-        {
-            MethodInfo method = FindMethod(mb.GetType(), name);
-            found = method != null;
-            return found ? Invoke(mb, method, argument) : null;
         }
 
         // Sends a message to every script on the object, disabled ones too, as Unity's SendMessage does.
@@ -693,7 +670,7 @@ namespace UnityEngine
 
         // ---- coroutines ----
 
-        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string methodName = null)
+        internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
             if (routine == null)
             {
@@ -704,7 +681,7 @@ namespace UnityEngine
                 Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
                 return null;
             }
-            var co = new Coroutine(owner, routine, methodName);
+            var co = new Coroutine(owner, routine);
             s_Coroutines.Add(co);
             Advance(co);
             return co;
@@ -763,60 +740,12 @@ namespace UnityEngine
             }
         }
 
-        internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
+        internal static void StopCoroutines(MonoBehaviour owner)
         {
-            foreach (Coroutine co in s_Coroutines.Where(c => c.m_Owner == (object)owner && match(c)).ToArray())
+            foreach (Coroutine co in s_Coroutines.Where(c => c.m_Owner == (object)owner).ToArray())
             {
                 co.m_Done = true;
                 s_Coroutines.Remove(co);
-            }
-        }
-
-        // ---- Invoke ----
-
-        sealed class PendingInvoke
-        {
-            public MonoBehaviour Owner;
-            public string Method;
-            public float Due;
-            public float Repeat;
-        }
-
-        internal static void AddInvoke(MonoBehaviour owner, string method, float delay, float repeat)
-        {
-            s_Invokes.Add(new PendingInvoke { Owner = owner, Method = method, Due = Time.s_Time + delay, Repeat = repeat });
-        }
-
-        internal static void CancelInvokes(MonoBehaviour owner, string method)
-        {
-            s_Invokes.RemoveAll(i => i.Owner == (object)owner && (method == null || i.Method == method));
-        }
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method)
-        {
-            return s_Invokes.Any(i => i.Owner == (object)owner && (method == null || i.Method == method));
-        }
-
-        static void RunInvokes()
-        {
-            foreach (PendingInvoke inv in s_Invokes.ToArray())
-            {
-                if (inv.Due > Time.s_Time || !s_Invokes.Contains(inv))
-                {
-                    continue;
-                }
-                if (inv.Repeat > 0f)
-                {
-                    inv.Due += inv.Repeat;
-                }
-                else
-                {
-                    s_Invokes.Remove(inv);
-                }
-                if (!inv.Owner.m_Destroyed)
-                {
-                    CallMethod(inv.Owner, inv.Method, null, out bool _);
-                }
             }
         }
     }

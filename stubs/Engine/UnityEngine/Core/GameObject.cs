@@ -12,7 +12,6 @@ namespace UnityEngine
         internal bool m_ActiveSelf = true;
         internal bool m_DontDestroyOnLoad;
         internal bool m_IsAsset;
-        internal string m_SceneName;
         Transform m_Transform;
 
         public GameObject() : this("New Game Object")
@@ -24,14 +23,6 @@ namespace UnityEngine
             this.name = name;
             m_Transform = (Transform)AddComponentInternal(typeof(Transform), false);
             EngineHost.RegisterGameObject(this);
-        }
-
-        public GameObject(string name, params Type[] components) : this(name)
-        {
-            foreach (Type t in components)
-            {
-                AddComponent(t);
-            }
         }
 
         public Transform transform
@@ -82,11 +73,6 @@ namespace UnityEngine
             EngineHost.RefreshActivation(this);
         }
 
-        public bool CompareTag(string tag)
-        {
-            return this.tag == tag;
-        }
-
         public T AddComponent<T>() where T : Component
         {
             return (T)AddComponent(typeof(T));
@@ -103,7 +89,7 @@ namespace UnityEngine
             {
                 foreach (RequireComponent req in componentType.GetCustomAttributes(typeof(RequireComponent), true))
                 {
-                    foreach (Type t in new[] { req.m_Type0, req.m_Type1, req.m_Type2 })
+                    foreach (Type t in new[] { req.m_Type0, req.m_Type1 })
                     {
                         if (t != null && GetComponent(t) == null)
                         {
@@ -185,13 +171,6 @@ namespace UnityEngine
             return result.ToArray();
         }
 
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false)
-        {
-            var result = new List<Component>();
-            Collect(this, includeInactive, result);
-            return result.Where(type.IsInstanceOfType).ToArray();
-        }
-
         static void Collect<T>(GameObject go, bool includeInactive, List<T> result)
         {
             if (!includeInactive && !go.activeInHierarchy)
@@ -203,22 +182,6 @@ namespace UnityEngine
             {
                 Collect(child.gameObject, includeInactive, result);
             }
-        }
-
-        public T GetComponentInParent<T>()
-        {
-            for (Transform t = m_Transform; t != null; t = t.parent)
-            {
-                if (t.gameObject.activeInHierarchy)
-                {
-                    T found = t.gameObject.GetComponent<T>();
-                    if (found != null)
-                    {
-                        return found;
-                    }
-                }
-            }
-            return default(T);
         }
 
         public void SendMessage(string methodName)
@@ -245,27 +208,9 @@ namespace UnityEngine
             }
         }
 
-        public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver)
-        {
-            bool received = false;
-            for (Transform t = m_Transform; t != null; t = t.parent)
-            {
-                received |= EngineHost.SendMessageTo(t.gameObject, methodName, value);
-            }
-            if (!received && options == SendMessageOptions.RequireReceiver)
-            {
-                Debug.LogError("SendMessage " + methodName + " has no receiver!");
-            }
-        }
-
         public void BroadcastMessage(string methodName)
         {
             BroadcastMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        }
-
-        public void BroadcastMessage(string methodName, object parameter)
-        {
-            BroadcastMessage(methodName, parameter, SendMessageOptions.RequireReceiver);
         }
 
         public void BroadcastMessage(string methodName, SendMessageOptions options)

@@ -25,8 +25,6 @@ namespace UnityEngine
             set { m_Name = value; }
         }
 
-        public HideFlags hideFlags { get; set; }
-
         public int GetInstanceID()
         {
             return m_InstanceID;
@@ -134,16 +132,6 @@ namespace UnityEngine
             return EngineHost.FindLive(type, false).FirstOrDefault();
         }
 
-        public static Object Instantiate(Object original)
-        {
-            return Cloner.Clone(original, null, null);
-        }
-
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-        {
-            return Cloner.Clone(original, position, rotation);
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Cloner.Clone(original, null, null);
@@ -153,20 +141,6 @@ namespace UnityEngine
         {
             return (T)Cloner.Clone(original, position, rotation);
         }
-    }
-
-    [Flags]
-    public enum HideFlags
-    {
-        None = 0,
-        HideInHierarchy = 1,
-        HideInInspector = 2,
-        DontSaveInEditor = 4,
-        NotEditable = 8,
-        DontSaveInBuild = 16,
-        DontUnloadUnusedAsset = 32,
-        DontSave = 52,
-        HideAndDontSave = 61
     }
 
     // Copies a GameObject hierarchy the way Unity's Instantiate does: new objects built by their constructors,

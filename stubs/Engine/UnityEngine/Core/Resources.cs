@@ -7,11 +7,6 @@ namespace UnityEngine
 {
     public static class Resources
     {
-        public static Object Load(string path)
-        {
-            return EngineHost.LoadResource(path, typeof(Object));
-        }
-
         public static Object Load(string path, Type systemTypeInstance)
         {
             return EngineHost.LoadResource(path, systemTypeInstance);

@@ -28,27 +28,7 @@ namespace UnityEngine
             get { return FrameLength; }
         }
 
-        public static float unscaledTime
-        {
-            get { return s_UnscaledTime; }
-        }
-
-        public static float smoothDeltaTime
-        {
-            get { return deltaTime; }
-        }
-
         public static float fixedDeltaTime { get; set; } = 0.02f;
-
-        public static float fixedTime
-        {
-            get { return s_FixedTime; }
-        }
-
-        public static float timeSinceLevelLoad
-        {
-            get { return s_Time - EngineHost.s_LevelLoadTime; }
-        }
 
         public static float realtimeSinceStartup
         {

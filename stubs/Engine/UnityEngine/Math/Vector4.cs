@@ -21,9 +21,7 @@ namespace UnityEngine
 
         public float sqrMagnitude { get { return x * x + y * y + z * z + w * w; } }
 
-        public static Vector4 operator +(Vector4 a, Vector4 b) { return new Vector4(a.x + b.x, a.y + b.y, a.z + b.z, a.w + b.w); }
         public static Vector4 operator -(Vector4 a, Vector4 b) { return new Vector4(a.x - b.x, a.y - b.y, a.z - b.z, a.w - b.w); }
-        public static Vector4 operator *(Vector4 a, float d) { return new Vector4(a.x * d, a.y * d, a.z * d, a.w * d); }
 
         public static bool operator ==(Vector4 lhs, Vector4 rhs)
         {
@@ -34,9 +32,6 @@ namespace UnityEngine
         {
             return !(lhs == rhs);
         }
-
-        public static implicit operator Vector4(Vector3 v) { return new Vector4(v.x, v.y, v.z, 0f); }
-        public static implicit operator Vector3(Vector4 v) { return new Vector3(v.x, v.y, v.z); }
 
         public bool Equals(Vector4 other)
         {

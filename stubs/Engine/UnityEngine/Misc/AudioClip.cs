@@ -9,8 +9,6 @@ namespace UnityEngine
 
         public int samples { get; private set; }
 
-        public int channels { get; private set; }
-
         public int frequency { get; private set; }
 
         public float length
@@ -20,7 +18,7 @@ namespace UnityEngine
 
         public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
         {
-            return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+            return new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
         }
     }
 }

@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's AudioSource (outside code): nothing is heard. It keeps its settings; Play sets
 // isPlaying, Stop clears it, and a clip that does not loop stops by itself once its length has passed (in real
-// time, as audio ignores the time scale; scaled by pitch). PlayOneShot plays over the clip and changes nothing.
+// time, as audio ignores the time scale; scaled by pitch).
 using System;
 
 namespace UnityEngine
@@ -9,9 +9,7 @@ namespace UnityEngine
     {
         // What is playing now; a copy made by Instantiate starts silent.
         [NonSerialized] bool m_Playing;
-        [NonSerialized] bool m_Paused;
         [NonSerialized] float m_StartedAt;
-        [NonSerialized] float m_PausedAt;
 
         public AudioClip clip { get; set; }
 
@@ -21,8 +19,6 @@ namespace UnityEngine
 
         public bool loop { get; set; }
 
-        public bool mute { get; set; }
-
         public bool playOnAwake { get; set; } = true;
 
         // The clip's position in seconds.
@@ -30,11 +26,11 @@ namespace UnityEngine
         {
             get
             {
-                if (clip == null || (!isPlaying && !m_Paused))
+                if (clip == null || !isPlaying)
                 {
                     return 0f;
                 }
-                float elapsed = ((m_Paused ? m_PausedAt : Time.realtimeSinceStartup) - m_StartedAt) * Math.Abs(pitch);
+                float elapsed = (Time.realtimeSinceStartup - m_StartedAt) * Math.Abs(pitch);
                 return loop && clip.length > 0f ? elapsed % clip.length : Math.Min(elapsed, clip.length);
             }
         }
@@ -43,7 +39,7 @@ namespace UnityEngine
         {
             get
             {
-                if (!m_Playing || m_Paused || clip == null)
+                if (!m_Playing || clip == null)
                 {
                     return false;
                 }
@@ -58,40 +54,12 @@ namespace UnityEngine
         public void Play()
         {
             m_Playing = clip != null;
-            m_Paused = false;
             m_StartedAt = Time.realtimeSinceStartup;
         }
 
         public void Stop()
         {
             m_Playing = false;
-            m_Paused = false;
-        }
-
-        public void Pause()
-        {
-            if (isPlaying)
-            {
-                m_Paused = true;
-                m_PausedAt = Time.realtimeSinceStartup;
-            }
-        }
-
-        public void UnPause()
-        {
-            if (m_Paused)
-            {
-                m_Paused = false;
-                m_StartedAt += Time.realtimeSinceStartup - m_PausedAt;
-            }
-        }
-
-        public void PlayOneShot(AudioClip clip)
-        {
-        }
-
-        public void PlayOneShot(AudioClip clip, float volumeScale)
-        {
         }
     }
 }

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine's BoneWeight (outside code): up to four bone indices and weights of a vertex.
+// Stand-in for the Unity engine's BoneWeight (outside code): a vertex's first two bone indices and weights (the
+// ones the game sets).
 namespace UnityEngine
 {
     public struct BoneWeight
@@ -7,16 +8,8 @@ namespace UnityEngine
 
         public int boneIndex1 { get; set; }
 
-        public int boneIndex2 { get; set; }
-
-        public int boneIndex3 { get; set; }
-
         public float weight0 { get; set; }
 
         public float weight1 { get; set; }
-
-        public float weight2 { get; set; }
-
-        public float weight3 { get; set; }
     }
 }

@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's LineRenderer (outside code), Unity 4 API: keeps its points, widths and colours;
-// nothing is drawn. Its bounds are the box of its points.
+// Stand-in for the Unity engine's LineRenderer (outside code), Unity 4 API: keeps its points; widths and colours are
+// taken, and nothing is drawn. Its bounds are the box of its points.
 using System;
 
 namespace UnityEngine
@@ -9,14 +9,6 @@ namespace UnityEngine
         Vector3[] m_Positions = new Vector3[0];
 
         public bool useWorldSpace { get; set; } = true;
-
-        public float startWidth { get; private set; } = 1f;
-
-        public float endWidth { get; private set; } = 1f;
-
-        public Color startColor { get; private set; } = Color.white;
-
-        public Color endColor { get; private set; } = Color.white;
 
         public int positionCount
         {
@@ -45,14 +37,10 @@ namespace UnityEngine
 
         public void SetWidth(float start, float end)
         {
-            startWidth = start;
-            endWidth = end;
         }
 
         public void SetColors(Color start, Color end)
         {
-            startColor = start;
-            endColor = end;
         }
 
         public override Bounds bounds

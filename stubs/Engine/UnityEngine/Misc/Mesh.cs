@@ -1,5 +1,5 @@
 // Stand-in for the Unity engine's Mesh (outside code): keeps its vertex data and triangles (nothing is drawn).
-// Like Unity, the array properties hand out and take copies. RecalculateBounds and RecalculateNormals are real.
+// Like Unity, the array properties hand out and take copies. RecalculateBounds is real.
 using System;
 
 namespace UnityEngine
@@ -7,9 +7,7 @@ namespace UnityEngine
     public sealed class Mesh : Object
     {
         Vector3[] m_Vertices = new Vector3[0];
-        Vector3[] m_Normals = new Vector3[0];
         Vector2[] m_Uv = new Vector2[0];
-        Vector2[] m_Uv2 = new Vector2[0];
         Color[] m_Colors = new Color[0];
         int[] m_Triangles = new int[0];
         BoneWeight[] m_BoneWeights = new BoneWeight[0];
@@ -23,9 +21,7 @@ namespace UnityEngine
         {
             name = source.name + " Instance";
             m_Vertices = source.m_Vertices;
-            m_Normals = source.m_Normals;
             m_Uv = source.m_Uv;
-            m_Uv2 = source.m_Uv2;
             m_Colors = source.m_Colors;
             m_Triangles = source.m_Triangles;
             m_BoneWeights = source.m_BoneWeights;
@@ -49,22 +45,10 @@ namespace UnityEngine
             get { return m_Vertices.Length; }
         }
 
-        public Vector3[] normals
-        {
-            get { return Copy(m_Normals); }
-            set { m_Normals = Copy(value); }
-        }
-
         public Vector2[] uv
         {
             get { return Copy(m_Uv); }
             set { m_Uv = Copy(value); }
-        }
-
-        public Vector2[] uv2
-        {
-            get { return Copy(m_Uv2); }
-            set { m_Uv2 = Copy(value); }
         }
 
         public Color[] colors
@@ -102,17 +86,11 @@ namespace UnityEngine
         public void Clear()
         {
             m_Vertices = new Vector3[0];
-            m_Normals = new Vector3[0];
             m_Uv = new Vector2[0];
-            m_Uv2 = new Vector2[0];
             m_Colors = new Color[0];
             m_Triangles = new int[0];
             m_BoneWeights = new BoneWeight[0];
             bounds = new Bounds();
-        }
-
-        public void MarkDynamic()
-        {
         }
 
         public void RecalculateBounds()
@@ -130,27 +108,9 @@ namespace UnityEngine
             bounds = b;
         }
 
-        // Each vertex gets the normalised sum of the normals of the triangles that use it.
+        // No normals are kept, so there is nothing to compute.
         public void RecalculateNormals()
         {
-            var normals = new Vector3[m_Vertices.Length];
-            for (int i = 0; i + 2 < m_Triangles.Length; i += 3)
-            {
-                int a = m_Triangles[i], b = m_Triangles[i + 1], c = m_Triangles[i + 2];
-                if (a >= normals.Length || b >= normals.Length || c >= normals.Length)
-                {
-                    continue;
-                }
-                Vector3 n = Vector3.Cross(m_Vertices[b] - m_Vertices[a], m_Vertices[c] - m_Vertices[a]);
-                normals[a] += n;
-                normals[b] += n;
-                normals[c] += n;
-            }
-            for (int i = 0; i < normals.Length; i++)
-            {
-                normals[i] = normals[i].normalized;
-            }
-            m_Normals = normals;
         }
     }
 }

@@ -29,11 +29,6 @@ namespace UnityEngine
             }
         }
 
-        public static int GetInt(string key)
-        {
-            return GetInt(key, 0);
-        }
-
         public static int GetInt(string key, int defaultValue)
         {
             object value;
@@ -41,22 +36,6 @@ namespace UnityEngine
         }
 
         public static void SetInt(string key, int value)
-        {
-            Set(key, value);
-        }
-
-        public static float GetFloat(string key)
-        {
-            return GetFloat(key, 0f);
-        }
-
-        public static float GetFloat(string key, float defaultValue)
-        {
-            object value;
-            return Values.TryGetValue(key, out value) && value is float f ? f : defaultValue;
-        }
-
-        public static void SetFloat(string key, float value)
         {
             Set(key, value);
         }
@@ -75,25 +54,6 @@ namespace UnityEngine
         public static void SetString(string key, string value)
         {
             Set(key, value ?? "");
-        }
-
-        public static bool HasKey(string key)
-        {
-            return Values.ContainsKey(key);
-        }
-
-        public static void DeleteKey(string key)
-        {
-            if (Values.Remove(key))
-            {
-                Save();
-            }
-        }
-
-        public static void DeleteAll()
-        {
-            Values.Clear();
-            Save();
         }
 
         public static void Save()

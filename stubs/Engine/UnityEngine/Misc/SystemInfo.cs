@@ -6,8 +6,6 @@ namespace UnityEngine
     {
         public static string deviceModel { get; set; } = "PC";
 
-        public static string deviceUniqueIdentifier { get; set; } = "00000000000000000000000000000000";
-
         public static string operatingSystem { get; set; } = "Linux";
 
         public static string processorType { get; set; } = "x86_64";

@@ -21,7 +21,7 @@ namespace UnityEngine
             Matrix4x4 m = transform.localToWorldMatrix;
             Vector2 h = m_Size * 0.5f;
             Vector2 c = offset;
-            return Shape2D.Polygon(this, new[]
+            return Shape2D.Polygon(new[]
             {
                 ToWorld(m, c + new Vector2(-h.x, -h.y)),
                 ToWorld(m, c + new Vector2(h.x, -h.y)),

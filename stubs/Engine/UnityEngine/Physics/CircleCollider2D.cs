@@ -18,7 +18,7 @@ namespace UnityEngine
 
         internal override Shape2D BuildWorldShape()
         {
-            return Shape2D.Circle(this, ToWorld(transform.localToWorldMatrix, offset), m_Radius * WorldScale());
+            return Shape2D.Circle(ToWorld(transform.localToWorldMatrix, offset), m_Radius * WorldScale());
         }
     }
 }

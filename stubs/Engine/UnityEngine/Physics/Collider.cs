@@ -1,22 +1,15 @@
 // Stand-in for the Unity engine's Collider (outside code): the base of the 3D colliders (box and sphere). It keeps
-// the enabled and trigger flags; its shape, placed in the world by its Transform, gives the bounds, the raycasts
+// the trigger flag; its shape, placed in the world by its Transform, gives the bounds, the raycasts
 // and the 3D trigger messages.
 namespace UnityEngine
 {
     public abstract class Collider : Component
     {
-        bool m_Enabled = true;
         bool m_IsTrigger;
 
         protected Collider()
         {
             PhysicsWorld.Register(this);
-        }
-
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set { m_Enabled = value; }
         }
 
         public bool isTrigger
@@ -41,13 +34,12 @@ namespace UnityEngine
             hitInfo.m_Point = ray.origin + ray.direction * distance;
             hitInfo.m_Normal = normal;
             hitInfo.m_Distance = distance;
-            hitInfo.m_Collider = this;
             return true;
         }
 
         internal bool IsLive
         {
-            get { return m_Enabled && !m_Destroyed && !ReferenceEquals(m_GameObject, null) && TransformSnapshot.ActiveInHierarchy(m_GameObject); }
+            get { return !m_Destroyed && !ReferenceEquals(m_GameObject, null) && TransformSnapshot.ActiveInHierarchy(m_GameObject); }
         }
 
         internal abstract Shape3D WorldShape();

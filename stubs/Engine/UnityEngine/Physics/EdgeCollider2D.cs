@@ -29,7 +29,7 @@ namespace UnityEngine
             {
                 world[i] = ToWorld(m, m_Points[i] + offset);
             }
-            return Shape2D.Chain(this, world);
+            return Shape2D.Chain(world);
         }
     }
 }

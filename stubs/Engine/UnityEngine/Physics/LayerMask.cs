@@ -1,5 +1,5 @@
-// Stand-in for the Unity engine's LayerMask (outside code): the layer names of the project's tag manager, Unity's
-// built-in layers and the ones the game uses, and a mask value that converts to and from int.
+// Stand-in for the Unity engine's LayerMask (outside code): NameToLayer over the layer names of the project's tag
+// manager, Unity's built-in layers and the ones the game uses.
 using System;
 
 namespace UnityEngine
@@ -7,8 +7,6 @@ namespace UnityEngine
     public struct LayerMask
     {
         static readonly string[] s_Names = BuildNames();
-
-        int m_Mask;
 
         static string[] BuildNames()
         {
@@ -24,30 +22,9 @@ namespace UnityEngine
             return names;
         }
 
-        public int value
-        {
-            get { return m_Mask; }
-            set { m_Mask = value; }
-        }
-
-        public static implicit operator int(LayerMask mask)
-        {
-            return mask.m_Mask;
-        }
-
-        public static implicit operator LayerMask(int intVal)
-        {
-            return new LayerMask { m_Mask = intVal };
-        }
-
         public static int NameToLayer(string layerName)
         {
             return layerName == null ? -1 : Array.IndexOf(s_Names, layerName);
-        }
-
-        public static string LayerToName(int layer)
-        {
-            return layer >= 0 && layer < 32 ? s_Names[layer] ?? "" : "";
         }
     }
 }

@@ -1,7 +1,7 @@
 // Stand-in for the Unity engine's Physics2D (outside code): the world settings, kept as set, and real geometric
 // queries against the enabled Collider2D components of the active objects on the layers of the mask. Like Unity,
 // queries hit triggers too, casts report their hits nearest first, and a cast that starts inside a shape (or, for a
-// circle, touching one) hits it at once with fraction 0 and the normal against the cast.
+// circle, touching one) hits it at once with the normal against the cast.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -104,7 +104,6 @@ namespace UnityEngine
                     hit.m_Point = hit.m_Centroid = start + dir * t;
                     hit.m_Normal = normal;
                     hit.m_Distance = t;
-                    hit.m_Fraction = t / length;
                 }
                 else
                 {
@@ -144,7 +143,6 @@ namespace UnityEngine
                     hit.m_Point = point;
                     hit.m_Normal = normal;
                     hit.m_Distance = t;
-                    hit.m_Fraction = float.IsInfinity(reach) ? 0f : t / reach;
                 }
                 else
                 {

@@ -6,7 +6,6 @@ namespace UnityEngine
         internal Vector3 m_Point;
         internal Vector3 m_Normal;
         internal float m_Distance;
-        internal Collider m_Collider;
 
         public Vector3 point
         {
@@ -16,16 +15,6 @@ namespace UnityEngine
         public Vector3 normal
         {
             get { return m_Normal; }
-        }
-
-        public float distance
-        {
-            get { return m_Distance; }
-        }
-
-        public Collider collider
-        {
-            get { return m_Collider; }
         }
     }
 }

@@ -8,7 +8,6 @@ namespace UnityEngine
         internal Vector2 m_Point;
         internal Vector2 m_Normal;
         internal float m_Distance;
-        internal float m_Fraction;
         internal Collider2D m_Collider;
 
         public Vector2 centroid
@@ -24,16 +23,6 @@ namespace UnityEngine
         public Vector2 normal
         {
             get { return m_Normal; }
-        }
-
-        public float distance
-        {
-            get { return m_Distance; }
-        }
-
-        public float fraction
-        {
-            get { return m_Fraction; }
         }
 
         public Collider2D collider

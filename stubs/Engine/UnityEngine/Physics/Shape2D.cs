@@ -15,17 +15,15 @@ namespace UnityEngine
         }
 
         public readonly Kind kind;
-        public readonly Collider2D collider;
         public readonly Vector2 center;
         public readonly float radius;
         public readonly Vector2[] points;
         public readonly Vector2 min;
         public readonly Vector2 max;
 
-        Shape2D(Kind kind, Collider2D collider, Vector2 center, float radius, Vector2[] points)
+        Shape2D(Kind kind, Vector2 center, float radius, Vector2[] points)
         {
             this.kind = kind;
-            this.collider = collider;
             this.center = center;
             this.radius = radius;
             this.points = points;
@@ -44,19 +42,19 @@ namespace UnityEngine
             }
         }
 
-        public static Shape2D Circle(Collider2D collider, Vector2 center, float radius)
+        public static Shape2D Circle(Vector2 center, float radius)
         {
-            return new Shape2D(Kind.Circle, collider, center, Math.Abs(radius), null);
+            return new Shape2D(Kind.Circle, center, Math.Abs(radius), null);
         }
 
-        public static Shape2D Polygon(Collider2D collider, Vector2[] points)
+        public static Shape2D Polygon(Vector2[] points)
         {
-            return new Shape2D(Kind.Polygon, collider, Vector2.zero, 0f, points);
+            return new Shape2D(Kind.Polygon, Vector2.zero, 0f, points);
         }
 
-        public static Shape2D Chain(Collider2D collider, Vector2[] points)
+        public static Shape2D Chain(Vector2[] points)
         {
-            return new Shape2D(Kind.Chain, collider, Vector2.zero, 0f, points);
+            return new Shape2D(Kind.Chain, Vector2.zero, 0f, points);
         }
 
         int SegmentCount

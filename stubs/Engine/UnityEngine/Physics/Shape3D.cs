@@ -7,7 +7,6 @@ namespace UnityEngine
 {
     internal sealed class Shape3D
     {
-        public readonly Collider collider;
         public readonly bool isSphere;
         public readonly Vector3 center;
         public readonly float radius;
@@ -15,9 +14,8 @@ namespace UnityEngine
         public readonly Vector3[] axes;
         public readonly float[] half;
 
-        Shape3D(Collider collider, bool isSphere, Vector3 center, float radius, Vector3[] axes, float[] half)
+        Shape3D(bool isSphere, Vector3 center, float radius, Vector3[] axes, float[] half)
         {
-            this.collider = collider;
             this.isSphere = isSphere;
             this.center = center;
             this.radius = radius;
@@ -25,17 +23,17 @@ namespace UnityEngine
             this.half = half;
         }
 
-        public static Shape3D Sphere(Collider collider, Vector3 center, float radius)
+        public static Shape3D Sphere(Vector3 center, float radius)
         {
-            return new Shape3D(collider, true, center, radius, null, null);
+            return new Shape3D(true, center, radius, null, null);
         }
 
         // A box from its center and its three half-edge vectors.
-        public static Shape3D Box(Collider collider, Vector3 center, Vector3 hx, Vector3 hy, Vector3 hz)
+        public static Shape3D Box(Vector3 center, Vector3 hx, Vector3 hy, Vector3 hz)
         {
             var axes = new[] { Axis(hx, Vector3.right), Axis(hy, Vector3.up), Axis(hz, Vector3.forward) };
             var half = new[] { hx.magnitude, hy.magnitude, hz.magnitude };
-            return new Shape3D(collider, false, center, 0f, axes, half);
+            return new Shape3D(false, center, 0f, axes, half);
         }
 
         static Vector3 Axis(Vector3 v, Vector3 fallback)

@@ -1,19 +1,12 @@
-// Stand-in for the Unity engine's SphereCollider (outside code): a sphere around its center; like Unity, its radius
-// grows with the largest of the Transform's scales.
+// Stand-in for the Unity engine's SphereCollider (outside code): a sphere centred on its object; like Unity, its
+// radius grows with the largest of the Transform's scales.
 using System;
 
 namespace UnityEngine
 {
     public class SphereCollider : Collider
     {
-        Vector3 m_Center;
         float m_Radius = 0.5f;
-
-        public Vector3 center
-        {
-            get { return m_Center; }
-            set { m_Center = value; }
-        }
 
         public float radius
         {
@@ -25,7 +18,7 @@ namespace UnityEngine
         {
             Vector3 s = transform.lossyScale;
             float scale = Math.Max(Math.Abs(s.x), Math.Max(Math.Abs(s.y), Math.Abs(s.z)));
-            return Shape3D.Sphere(this, transform.TransformPoint(m_Center), Math.Abs(m_Radius) * scale);
+            return Shape3D.Sphere(transform.TransformPoint(Vector3.zero), Math.Abs(m_Radius) * scale);
         }
     }
 }
