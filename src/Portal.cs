@@ -19,6 +19,7 @@ public class Portal : MonoBehaviour
 		if (other.tag != "Spider" || HUDManager.Singleton.IsInLevelCompleteMode())
 			return;
 
+		HUDManager.Singleton.InGameHUD.m_pUILevelCompleteWindow.num_bugs_eaten = Metrics.Singleton.GetNumInsectsEatenInLevel();
 		GameEngine.NotifyLevelComplete();
 
 		if (show_credits_first)

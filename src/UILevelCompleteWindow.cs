@@ -11,6 +11,7 @@ public class UILevelCompleteWindow : MonoBehaviour
 	public GameObject m_ResultsRoot;		// its continue button calls ContinueButtonClicked
 	public tk2dTextMesh m_FinalScoreText;
 	public UIHighScoresListTopScores m_HighScoresList;
+	public int num_bugs_eaten;	// taken by the portal before the level's end resets the level stats
 
 	public void DisplayEndGameCameraPreview()
 	{
@@ -39,7 +40,7 @@ public class UILevelCompleteWindow : MonoBehaviour
 		score.condition_time = conditions.CurrentTime;
 		score.level_id = GameEngine.Singleton.GetComponent<LevelList>().GetDataByFileName(Application.loadedLevelName).id;
 		score.time = level.LevelTime;
-		score.num_bugs_eaten = Metrics.Singleton.GetNumInsectsEatenInLevel();
+		score.num_bugs_eaten = num_bugs_eaten;
 		score.session_id = SaveManager.Singleton.CurrentSession.SessionIndex;
 		return score;
 	}

@@ -169,7 +169,7 @@ public class RulesTests : IDisposable
     }
 
     // Level clear and complete: the last ant devoured clears the level (its banner, its stat); the exit portal completes
-    // it: the window shows the final score, the session keeps the level's high score for the day's conditions and its
+    // it: the window shows the final score, the local board's record counts the ants eaten, the session keeps the level's high score for the day's conditions and its
     // best rank, and the level's end saves them: a new start (without the quit's save) reads them back.
     [Fact]
     public void TheLastInsectClearsTheLevelAndThePortalCompletesItWithItsScoreAndRankSaved()
@@ -181,6 +181,7 @@ public class RulesTests : IDisposable
         WalkRightUntil(() => HUDManager.Singleton.IsInLevelCompleteMode());
         Assert.True(Program.Click("ReviewDoneButton"));
         Assert.True(Shown("FinalScoreText: 1000"));
+        Assert.Equal(4, SaveManager.Singleton.GlobalData.LevelLocalHighScores[LevelRules.Name][0].num_bugs_eaten);
         int condition = GameEngine.Singleton.GetComponent<GameConditions>().ConditionIDIndex;
 
         GameRun.Start(m_DataPath);
