@@ -13,6 +13,7 @@ public class ObjectPoolManager : MonoBehaviour
 	{
 		public GameObject prefab;
 		public int size = 10;
+		public float lifetime = -1f;	// for callers that give none, e.g. an effect that can't put itself back
 	}
 
 	public Pool[] m_Pools = new Pool[0];
@@ -46,11 +47,17 @@ public class ObjectPoolManager : MonoBehaviour
 		return instance;
 	}
 
+	public GameObject GetPoolInstance(GameObject prefab)
+	{
+		Pool pool = System.Array.Find(m_Pools, p => p.prefab == prefab);
+		return GetPoolInstance(prefab, pool != null ? pool.lifetime : -1f);
+	}
+
 	/// <summary>
 	/// A free instance of prefab, activated. With a lifetime above 0 it comes back by itself after
 	/// that many seconds. Null when the prefab has no pool or all of its instances are out.
 	/// </summary>
-	public GameObject GetPoolInstance(GameObject prefab, float lifetime = -1f)
+	public GameObject GetPoolInstance(GameObject prefab, float lifetime)
 	{
 		GameObject[] instances;
 		if (!m_Instances.TryGetValue(prefab, out instances))

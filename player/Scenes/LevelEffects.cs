@@ -88,7 +88,7 @@ public static class LevelEffects
         return others.Concat(new[]
         {
             new ObjectPoolManager.Pool { prefab = WaterDrop, size = 4 },
-            new ObjectPoolManager.Pool { prefab = Splash, size = 4 },
+            new ObjectPoolManager.Pool { prefab = Splash, size = 4, lifetime = 0.5f },
         }).ToArray();
     }
 

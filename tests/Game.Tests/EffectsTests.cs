@@ -25,7 +25,7 @@ public class EffectsTests : IDisposable
     }
 
     // A drop runs from the path's top node down to its end, the first stretch faster; there it splashes and goes back
-    // to the pool.
+    // to the pool, and the splash after it.
     [Fact]
     public void ADropRunsDownItsPathSplashesAtItsEndAndGoesBackToThePool()
     {
@@ -44,6 +44,7 @@ public class EffectsTests : IDisposable
         Assert.Same(ObjectPoolManager.Singleton.transform, drop.transform.parent);
         GameObject splash = drip.transform.Cast<Transform>().Select(t => t.gameObject).First(go => go.name.StartsWith("Splash"));
         Assert.Equal(new Vector2(1240f, 400f), (Vector2)splash.transform.position);
+        Assert.True(GameRun.RunUntil(() => !splash.activeSelf, 60));
     }
 
     // Outside the wide area around the camera no drop is let fall and the drops on the way stop.
