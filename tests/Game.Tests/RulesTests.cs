@@ -169,8 +169,9 @@ public class RulesTests : IDisposable
     }
 
     // Level clear and complete: the last ant devoured clears the level (its banner, its stat); the exit portal completes
-    // it: the window shows the final score, the local board's record counts the ants eaten, the session keeps the level's high score for the day's conditions and its
-    // best rank, and the level's end saves them: a new start (without the quit's save) reads them back.
+    // it: the window shows the final score, the local board's record counts the ants eaten, the session keeps the
+    // level's high score for the day's conditions and its best rank, and the level's end saves them: a new start
+    // (without the quit's save) reads them back.
     [Fact]
     public void TheLastInsectClearsTheLevelAndThePortalCompletesItWithItsScoreAndRankSaved()
     {
