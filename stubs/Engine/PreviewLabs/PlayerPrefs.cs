@@ -85,8 +85,8 @@ namespace PreviewLabs
             StringBuilder text = new StringBuilder();
             foreach (KeyValuePair<string, object> entry in Values)
             {
-                text.Append(TypeName(entry.Value)).Append('\t').Append(Escape(entry.Key)).Append('\t')
-                    .Append(Escape(Format(entry.Value))).Append('\n');
+                text.Append(TypeName(entry.Value)).Append('\t').Append(UnityEngine.PlayerPrefs.Escape(entry.Key))
+                    .Append('\t').Append(UnityEngine.PlayerPrefs.Escape(Format(entry.Value))).Append('\n');
             }
             Directory.CreateDirectory(UnityEngine.Application.persistentDataPath);
             File.WriteAllText(FilePath, text.ToString());
@@ -132,10 +132,10 @@ namespace PreviewLabs
                 {
                     continue;
                 }
-                object value = Parse(parts[0], Unescape(parts[2]));
+                object value = Parse(parts[0], UnityEngine.PlayerPrefs.Unescape(parts[2]));
                 if (value != null)
                 {
-                    values[Unescape(parts[1])] = value;
+                    values[UnityEngine.PlayerPrefs.Unescape(parts[1])] = value;
                 }
             }
             return values;
@@ -184,30 +184,6 @@ namespace PreviewLabs
                     return text;
             }
             return null;
-        }
-
-        static string Escape(string text)
-        {
-            return text.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-        }
-
-        static string Unescape(string text)
-        {
-            StringBuilder result = new StringBuilder(text.Length);
-            for (int i = 0; i < text.Length; i++)
-            {
-                char c = text[i];
-                if (c == '\\' && i + 1 < text.Length)
-                {
-                    char next = text[++i];
-                    result.Append(next == 't' ? '\t' : next == 'n' ? '\n' : next == 'r' ? '\r' : next);
-                }
-                else
-                {
-                    result.Append(c);
-                }
-            }
-            return result.ToString();
         }
     }
 }

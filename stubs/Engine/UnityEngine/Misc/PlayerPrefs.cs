@@ -125,12 +125,13 @@ namespace UnityEngine
             }
         }
 
-        static string Escape(string s)
+        // Also the escaping of the PreviewLabs stand-in's file.
+        internal static string Escape(string s)
         {
             return s.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
         }
 
-        static string Unescape(string s)
+        internal static string Unescape(string s)
         {
             var result = new StringBuilder(s.Length);
             for (int i = 0; i < s.Length; i++)
