@@ -44,4 +44,26 @@ public static class Build
         button.activation_target = activate;
         return button;
     }
+
+    // A node of graph at position, numbered as the editor saves it.
+    public static TSGraphNode GraphNode(TSGraph graph, Vector2 position)
+    {
+        TSGraphNode node = Obj("Node", graph.gameObject).AddComponent<TSGraphNode>();
+        node.transform.position = position;
+        graph.AssignNewNodeIndices(node);
+        return node;
+    }
+
+    // An edge of graph from start to end, numbered and joined to both as the editor saves it, placed at its middle.
+    public static TSGraphEdge GraphEdge(TSGraph graph, TSGraphNode start, TSGraphNode end)
+    {
+        TSGraphEdge edge = Obj("Edge", graph.gameObject).AddComponent<TSGraphEdge>();
+        graph.AssignNewEdgeIndices(edge);
+        edge.StartNodeIndex = start.NodeID;
+        edge.EndNodeIndex = end.NodeID;
+        start.AddConnection(edge);
+        end.AddConnection(edge);
+        edge.transform.position = (start.transform.position + end.transform.position) * 0.5f;
+        return edge;
+    }
 }

@@ -191,9 +191,9 @@ public static class LevelEffects
     static void Drip(GamePlane garage)
     {
         TSGraph path = Obj("DripPath", garage.gameObject).AddComponent<TSGraph>();
-        TSGraphNode top = Node(path, new Vector2(1200f, 900f));
-        TSGraphNode middle = Node(path, new Vector2(1200f, 500f));
-        TSGraphNode bottom = Node(path, new Vector2(1240f, 400f));
+        TSGraphNode top = GraphNode(path, new Vector2(1200f, 900f));
+        TSGraphNode middle = GraphNode(path, new Vector2(1200f, 500f));
+        TSGraphNode bottom = GraphNode(path, new Vector2(1240f, 400f));
         Edge(path, top, middle).m_SpeedModifier = 2f;
         Edge(path, middle, bottom).m_SpeedModifier = 0.5f;
         path.root = top;
@@ -215,27 +215,12 @@ public static class LevelEffects
         wet.AddComponent<SlipperySurfaceEffect>().m_BaseParticlePrefab = Spray;
     }
 
-    static TSGraphNode Node(TSGraph graph, Vector2 position)
-    {
-        TSGraphNode node = Obj("Node", graph.gameObject).AddComponent<TSGraphNode>();
-        node.transform.position = position;
-        graph.AssignNewNodeIndices(node);
-        return node;
-    }
-
     // An FX path edge from start to end, the way the drop runs.
     static FXPathEdge Edge(TSGraph graph, TSGraphNode start, TSGraphNode end)
     {
-        GameObject go = Obj("Edge", graph.gameObject);
-        TSGraphEdge edge = go.AddComponent<TSGraphEdge>();
-        graph.AssignNewEdgeIndices(edge);
-        edge.StartNodeIndex = start.NodeID;
-        edge.EndNodeIndex = end.NodeID;
-        start.AddConnection(edge);
-        end.AddConnection(edge);
+        GameObject go = GraphEdge(graph, start, end).gameObject;
         Vector2 a = start.transform.position;
         Vector2 b = end.transform.position;
-        go.transform.position = (a + b) * 0.5f;
         go.transform.rotation = Quaternion.LookRotation(TSMath.RotateVector((b - a).normalized, 90f), (b - a).normalized);
         return go.AddComponent<FXPathEdge>();
     }

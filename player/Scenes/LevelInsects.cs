@@ -391,7 +391,7 @@ public static class LevelInsects
     }
 
     // A navigation graph for the flyers: a grid of nodes over the area, each joined to its right and upper neighbour.
-    static TSGraph Grid(string name, GamePlane plane, Rect area, int columns, int rows)
+    public static TSGraph Grid(string name, GamePlane plane, Rect area, int columns, int rows)
     {
         var points = new List<Vector2>();
         var links = new List<int[]>();
@@ -438,21 +438,13 @@ public static class LevelInsects
         var nodes = new TSGraphNode[points.Length];
         for (int i = 0; i < points.Length; i++)
         {
-            nodes[i] = Obj("Node", graph.gameObject).AddComponent<TSGraphNode>();
-            nodes[i].transform.position = points[i];
-            graph.AssignNewNodeIndices(nodes[i]);
+            nodes[i] = GraphNode(graph, points[i]);
             nodes[i].FixToPlane = true;
             nodes[i].AssociatedPlane = plane;
         }
         foreach (int[] link in links)
         {
-            TSGraphEdge edge = Obj("Edge", graph.gameObject).AddComponent<TSGraphEdge>();
-            graph.AssignNewEdgeIndices(edge);
-            edge.StartNodeIndex = nodes[link[0]].NodeID;
-            edge.EndNodeIndex = nodes[link[1]].NodeID;
-            nodes[link[0]].AddConnection(edge);
-            nodes[link[1]].AddConnection(edge);
-            edge.transform.position = (points[link[0]] + points[link[1]]) * 0.5f;
+            GraphEdge(graph, nodes[link[0]], nodes[link[1]]);
         }
         graph.root = nodes[0];
         graph.MarkVersionUpdated();

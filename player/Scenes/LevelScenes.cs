@@ -130,9 +130,7 @@ public static class LevelScenes
         var nodes = new TSGraphNode[points.Length];
         for (int i = 0; i < points.Length; i++)
         {
-            nodes[i] = Build.Obj("Node", graph.gameObject).AddComponent<TSGraphNode>();
-            nodes[i].transform.position = points[i];
-            graph.AssignNewNodeIndices(nodes[i]);
+            nodes[i] = Build.GraphNode(graph, points[i]);
             nodes[i].FixToPlane = true;
             nodes[i].AssociatedPlane = plane;
         }
@@ -140,20 +138,13 @@ public static class LevelScenes
         {
             TSGraphNode start = nodes[i];
             TSGraphNode end = nodes[(i + 1) % points.Length];
-            GameObject go = Build.Obj("Edge", graph.gameObject);
+            GameObject go = Build.GraphEdge(graph, start, end).gameObject;
             go.layer = LayerMask.NameToLayer("LevelGeometry");
-            TSGraphEdge edge = go.AddComponent<TSGraphEdge>();
             go.AddComponent<SpiderCollisionGraphEdge>();
-            graph.AssignNewEdgeIndices(edge);
-            edge.StartNodeIndex = start.NodeID;
-            edge.EndNodeIndex = end.NodeID;
-            start.AddConnection(edge);
-            end.AddConnection(edge);
 
             Vector2 a = start.transform.position;
             Vector2 b = end.transform.position;
             Vector2 direction = (b - a).normalized;
-            go.transform.position = (a + b) * 0.5f;
             go.transform.rotation = Quaternion.LookRotation(TSMath.RotateVector(direction, 90f), direction);
             go.AddComponent<EdgeCollider2D>().points = new Vector2[] {
                 go.transform.InverseTransformPoint(a), go.transform.InverseTransformPoint(b) };

@@ -3,7 +3,6 @@
 // from the upper wall on the right. The top-down insects: an ant near the right wall to trap or tackle, a fire ant that
 // bites, an ant that runs from the spider along the room's insect paths, a marsh fly that flies off when touched and an
 // ant slowly pacing along the bottom wall, where the spider can squish it.
-using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using static Build;
@@ -32,7 +31,8 @@ public static class LevelTopDown
         GamePlane room = LevelScenes.Room(Name, Vector2.zero, LevelScenes.RoomHeight);
         room.is_top_down_plane = true;
         room.compass_direction = CompassDirection.NORTH;
-        NavGraph(room);
+        // The insects' paths over the floor: a grid of 5 by 3 nodes, 300 apart.
+        LevelInsects.Grid("InsectPaths", room, new Rect(200f, 150f, 1200f, 600f), 5, 3);
 
         CameraManager camera = LevelScenes.FollowCamera();
         camera.gameObject.AddComponent<CoopCameraManager>();
@@ -167,45 +167,4 @@ public static class LevelTopDown
         return new AudioGroup { m_clipList = new[] { AudioClip.Create(clip, 11025, 1, 44100, false) } };
     }
 
-    // The insects' paths over the floor: a grid of nodes, each joined to its right and upper neighbour, with no surface
-    // to collide with.
-    static void NavGraph(GamePlane room)
-    {
-        TSGraph graph = Obj("InsectPaths", room.gameObject, "InsectNavGraph").AddComponent<TSGraph>();
-        const int columns = 5;
-        const int rows = 3;
-        var nodes = new TSGraphNode[columns * rows];
-        for (int i = 0; i < nodes.Length; i++)
-        {
-            nodes[i] = Obj("Node", graph.gameObject).AddComponent<TSGraphNode>();
-            nodes[i].transform.position = new Vector2(200f + 300f * (i % columns), 150f + 300f * (i / columns));
-            graph.AssignNewNodeIndices(nodes[i]);
-            nodes[i].FixToPlane = true;
-            nodes[i].AssociatedPlane = room;
-        }
-        var links = new List<int[]>();
-        for (int i = 0; i < nodes.Length; i++)
-        {
-            if (i % columns < columns - 1)
-            {
-                links.Add(new[] { i, i + 1 });
-            }
-            if (i + columns < nodes.Length)
-            {
-                links.Add(new[] { i, i + columns });
-            }
-        }
-        foreach (int[] link in links)
-        {
-            TSGraphEdge edge = Obj("Edge", graph.gameObject).AddComponent<TSGraphEdge>();
-            graph.AssignNewEdgeIndices(edge);
-            edge.StartNodeIndex = nodes[link[0]].NodeID;
-            edge.EndNodeIndex = nodes[link[1]].NodeID;
-            nodes[link[0]].AddConnection(edge);
-            nodes[link[1]].AddConnection(edge);
-            edge.transform.position = (nodes[link[0]].transform.position + nodes[link[1]].transform.position) * 0.5f;
-        }
-        graph.root = nodes[0];
-        graph.MarkVersionUpdated();
-    }
 }
