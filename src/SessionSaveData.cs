@@ -347,19 +347,8 @@ public class SessionSaveData
     {
         get
         {
-            int day = 0;
-            int night = 0;
-            foreach (int[] scores in HighScorePerLevel.Values)
-            {
-                for (int i = 0; i < kNumConditions; ++i)
-                {
-                    Condition_Weather weather;
-                    Condition_Time time;
-                    GameConditions.GetConditionsFromIDIndex(i, out weather, out time);
-                    if (scores[i] > 0 && time == Condition_Time.DAY) day++;
-                    if (scores[i] > 0 && time == Condition_Time.NIGHT) night++;
-                }
-            }
+            int day, night, clear, rainy;
+            CountScoredConditions(out day, out night, out clear, out rainy);
             return night > day ? Condition_Time.NIGHT : Condition_Time.DAY;
         }
     }
@@ -371,20 +360,30 @@ public class SessionSaveData
     {
         get
         {
-            int clear = 0;
-            int rainy = 0;
-            foreach (int[] scores in HighScorePerLevel.Values)
-            {
-                for (int i = 0; i < kNumConditions; ++i)
-                {
-                    Condition_Weather weather;
-                    Condition_Time time;
-                    GameConditions.GetConditionsFromIDIndex(i, out weather, out time);
-                    if (scores[i] > 0 && weather == Condition_Weather.CLEAR) clear++;
-                    if (scores[i] > 0 && weather == Condition_Weather.RAINY) rainy++;
-                }
-            }
+            int day, night, clear, rainy;
+            CountScoredConditions(out day, out night, out clear, out rainy);
             return rainy > clear ? Condition_Weather.RAINY : Condition_Weather.CLEAR;
+        }
+    }
+
+    // How many level scores stand under each time of day and under each weather.
+    private void CountScoredConditions(out int day, out int night, out int clear, out int rainy)
+    {
+        day = night = clear = rainy = 0;
+        foreach (int[] scores in HighScorePerLevel.Values)
+        {
+            for (int i = 0; i < kNumConditions; ++i)
+            {
+                if (scores[i] <= 0)
+                    continue;
+                Condition_Weather weather;
+                Condition_Time time;
+                GameConditions.GetConditionsFromIDIndex(i, out weather, out time);
+                if (time == Condition_Time.DAY) day++;
+                if (time == Condition_Time.NIGHT) night++;
+                if (weather == Condition_Weather.CLEAR) clear++;
+                if (weather == Condition_Weather.RAINY) rainy++;
+            }
         }
     }
 
