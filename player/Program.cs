@@ -70,6 +70,9 @@ public static class Program
             case "release":
                 Input.TouchRelease(Finger(words, 1));
                 break;
+            case "mouse":
+                Input.SetMousePosition(new Vector3(float.Parse(words[1]), float.Parse(words[2]), 0f));
+                break;
             case "key":
                 Input.PressKey(Key(words[1]));
                 Input.ReleaseKey(Key(words[1]));

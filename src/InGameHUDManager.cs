@@ -75,6 +75,16 @@ public class InGameHUDManager : MonoBehaviour
 	public AudioGroup SFX_WebMultiplierEnds;
 
 	/// <summary>
+	/// The HUD's menu button: the main menu over the paused level. The level's game mode holds the pause, which
+	/// GameMode.RestartCurrentLevel and the menu's Resume (MainMenuManager.DismissMainMenu) release.
+	/// </summary>
+	public void OpenMainMenu()
+	{
+		HUDManager.Singleton.SetHUDState(HUDState.HUD_MainMenu);
+		GameEngine.Singleton.SetGamePaused(true, GameEngine.Singleton.CurrentLevelData.CurrentGameMode);
+	}
+
+	/// <summary>
 	/// Drops the links into the level (portal) before the HUD is destroyed.
 	/// </summary>
 	public void ReleaseReferences()

@@ -270,7 +270,14 @@ public class MainMenuManager : MonoBehaviour {
         {
             GooglePlayInfoDialog.SetActive(false);
         }
-     
+
+        // Resume: play goes on where the HUD's menu button paused it (InGameHUDManager.OpenMainMenu).
+        if (GameEngine.GetCurrentSceneType() == SceneType.GAME_LEVEL)
+        {
+            GameEngine.Singleton.SetGamePaused(false, GameEngine.Singleton.CurrentLevelData.CurrentGameMode);
+            HUDManager.Singleton.ReturnToPreviousState();
+            HUDManager.Singleton.NotifyMainMenuFinished();
+        }
     }
     public void ShowSettingsDialog()
     {

@@ -107,15 +107,17 @@ public static class HudPrefab
         return go;
     }
 
-    // The menu button opens the main menu of the UI master, which is online before any level loads.
+    // The menu button, in the screen's top left corner, opens the main menu over the paused level.
     static GameObject MainMenuButton(string name, GameObject parent)
     {
         GameObject group = Group(name, parent);
+        group.transform.localPosition = new Vector3(-580f, 320f, 0f);
+        group.AddComponent<BoxCollider>().size = new Vector3(100f, 60f, 1f);
         group.AddComponent<tk2dTextMesh>().text = "Menu";
         group.AddComponent<tk2dUIItem>();
         MenuButton button = group.AddComponent<MenuButton>();
-        button.message_target = GameObject.FindWithTag("UIMaster");
-        button.message_id = "ShowMainMenu";
+        button.message_target = parent;
+        button.message_id = "OpenMainMenu";
         MenuPC.Hover(group);
         return group;
     }

@@ -48,7 +48,8 @@ public static class MasterScenes
         hud.m_Letterbox.bottom_bar = Obj("BottomBar", hud.m_Letterbox.gameObject).AddComponent<tk2dSprite>();
         hud.m_PFadeCardParent = FadeCard("FadeCard", root);
         hud.m_pFadeCardUnderHUDParent = FadeCard("FadeCardUnderHUD", root);
-        hud.m_FadeFromBlack = Off("FadeFromBlack", root);
+        hud.m_FadeFromBlack = FadeCard("FadeFromBlack", root);
+        hud.m_FadeFromBlack.GetComponent<UIAlphaOverTime>().dismiss_after_time = 0.5f;
 
         loading.LoadingScreen_WorldMap = LoadingScreen("LoadingScreen_WorldMap", root);
         loading.LoadingScreen_LevelGameplay = LoadingScreen("LoadingScreen_LevelGameplay", root);

@@ -202,11 +202,12 @@ public class InsectTests : IDisposable
         Assert.True(lamp_orbit.orbit_object.activeSelf);
         Assert.True(GameRun.RunUntil(() => lamp_orbit.enabled, 2));
         tk2dTextMesh banner = GameObject.Find("AchievementTitle").GetComponent<tk2dTextMesh>();
+        tk2dTextMesh name = GameObject.Find("AchievementText").GetComponent<tk2dTextMesh>();
         var shown = new HashSet<string>();
         Assert.True(GameRun.RunUntil(() =>
         {
-            shown.Add(banner.text);
-            return shown.Contains("Achievement unlocked") && shown.Contains("New insect discovered");
+            shown.Add(banner.text + ": " + name.text);
+            return shown.Contains("Achievement unlocked: First Gnat") && shown.Contains("New insect discovered: Marsh Fly");
         }, 900));
         Assert.Equal(0, EngineHost.ExceptionCount);
     }

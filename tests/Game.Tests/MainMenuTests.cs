@@ -58,6 +58,30 @@ public class MainMenuTests : IDisposable
         Assert.True(LoadScreenManager.Singleton.LoadingScreen_MegaSimple.activeSelf);
         Assert.True(GameRun.RunUntil(() => GameEngine.s_bLevelLoading));
         Assert.True(GameRun.RunUntil(() => !GameEngine.s_bLevelLoading && Application.loadedLevelName == "CarriageHouse"));
+        Assert.False(GameEngine.Singleton.IsGamePaused());
+    }
+
+    // The menu opened in a level pauses it and takes the keys: D walks no spider. Resume brings the HUD back, and play
+    // goes on: the held D walks the spider.
+    [Fact]
+    public void TheMenuPausesTheLevelAndResumeGoesOn()
+    {
+        GameRun.Start(m_DataPath);
+        BootTests.UntilBooted();
+        OpenMenuInLevel();
+        Spider spider = UnityEngine.Object.FindObjectOfType<Spider>();
+        Vector3 at = spider.transform.position;
+        Assert.True(GameEngine.Singleton.IsGamePaused());
+        Assert.False(HUDManager.Singleton.IsInAnyPlayMode());
+        Program.Run("keydown D");
+        EngineHost.RunFrames(30);
+        Assert.Equal(at, spider.transform.position);
+
+        Assert.True(Program.Click("ResumeButton"));
+        EngineHost.RunFrames(1);
+        Assert.False(GameEngine.Singleton.IsGamePaused());
+        Assert.True(HUDManager.Singleton.IsInStandardPlayMode());
+        Assert.True(GameRun.RunUntil(() => spider.transform.position.x > at.x + 10f, 60));
     }
 
     [Fact]

@@ -93,12 +93,11 @@ public class PCUITests : IDisposable
         Input.SetMousePosition(new Vector3(700f, 300f, 0f));
         EngineHost.RunFrames(1);
         Assert.True(pcui.jump_indicator.activeSelf);
-        tk2dUIHoverItem menu_button = HUDManager.Singleton.InGameHUD.m_pMainMenuButton.GetComponent<tk2dUIHoverItem>();
-        menu_button.IsOver = true;
+        Program.Run("mouse 60 680");
         EngineHost.RunFrames(1);
         Assert.True(pcui.mouse_pointer.activeSelf);
         Assert.False(pcui.jump_indicator.activeSelf);
-        menu_button.IsOver = false;
+        Program.Run("mouse 700 300");
         EngineHost.RunFrames(1);
         Assert.True(pcui.jump_indicator.activeSelf);
 

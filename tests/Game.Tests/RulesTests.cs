@@ -275,21 +275,25 @@ public class RulesTests : IDisposable
         Assert.Equal(multiplier, Mode().GetCurrentTackleMultiplier(Spider()));
     }
 
-    // The HUD follows the room: in the carriage house the compass shows the garage's face (east); walked through the
-    // teleport into the loft, it turns west and the loft's name banner shows, once.
+    // The level fades in from black before the HUD comes up. The HUD follows the room: in the carriage house the
+    // compass shows the garage's face (east); walked through the teleport into the loft, it turns west and the loft's
+    // name banner shows its name, once.
     [Fact]
-    public void TheCompassAndTheNameBannerFollowTheRoom()
+    public void TheLevelFadesInAndTheCompassAndTheNameBannerFollowTheRoom()
     {
         GameRun.Start(m_DataPath);
         BootTests.UntilBooted();
         Program.Click("PlayButton");
+        Assert.True(GameRun.RunUntil(() => HUDManager.Singleton.m_FadeFromBlack.activeSelf));
         Assert.True(GameRun.RunUntil(() => HUDManager.Singleton.IsInStandardPlayMode()));
+        Assert.False(HUDManager.Singleton.m_FadeFromBlack.activeSelf);
         GameObject[] icons = Hud().m_GamePlaneCompass.direction_icons;
         Assert.Equal(new[] { "CompassEAST" }, icons.Where(icon => icon.activeSelf).Select(icon => icon.name));
 
         GamePlane loft = GameEngine.Singleton.GetComponent<GamePlaneManager>().GamePlanes.First(plane => plane.name == "Loft");
         Input.TouchDown(new Vector2(940f, 83f));
         Assert.True(GameRun.RunUntil(() => Hud().m_pGamePlaneNameDisplayObject.activeSelf && loft.bHasShownNameOnUI, 600));
+        Assert.Equal("Loft", Hud().m_pGamePlaneNameDisplayObject.GetComponent<tk2dTextMesh>().text);
         Input.TouchRelease();
         EngineHost.RunFrames(60);
         Assert.Equal(new[] { "CompassWEST" }, icons.Where(icon => icon.activeSelf).Select(icon => icon.name));

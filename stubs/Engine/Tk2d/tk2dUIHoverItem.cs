@@ -1,6 +1,6 @@
-// Stand-in for 2D Toolkit's tk2dUIHoverItem (outside code): whether the pointer is over its item. Nothing tracks
-// the pointer here: the player or a test sets IsOver, which sends the toggle-hover message with the item to
-// sendMessageTarget, as a change of hover does in the real one.
+// Stand-in for 2D Toolkit's tk2dUIHoverItem (outside code): whether the mouse is over its item. Each frame it looks
+// at the mouse through the UI camera (tk2dCamera): it is over while the mouse is inside the item's collider, and a
+// change sends the toggle-hover message with the item to sendMessageTarget.
 using System;
 using UnityEngine;
 
@@ -14,7 +14,7 @@ public class tk2dUIHoverItem : tk2dUIBaseItemControl
     public bool IsOver
     {
         get { return m_IsOver; }
-        set
+        private set
         {
             if (m_IsOver == value)
             {
@@ -25,6 +25,17 @@ public class tk2dUIHoverItem : tk2dUIBaseItemControl
             {
                 sendMessageTarget.SendMessage(SendMessageOnToggleHoverMethodName, this, SendMessageOptions.RequireReceiver);
             }
+        }
+    }
+
+    void Update()
+    {
+        Collider area = GetComponent<Collider>();
+        tk2dCamera ui = FindObjectOfType<tk2dCamera>();
+        if (area != null && ui != null)
+        {
+            Vector2 mouse = ui.ScreenToCameraSpace(Input.mousePosition);
+            IsOver = area.bounds.Contains(new Vector3(mouse.x, mouse.y, area.bounds.center.z));
         }
     }
 }
