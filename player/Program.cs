@@ -83,6 +83,15 @@ public static class Program
             case "keyup":
                 Input.ReleaseKey(Key(words[1]));
                 break;
+            case "type":
+                tk2dUITextInput field = UnityEngine.Object.FindObjectOfType<tk2dUITextInput>();
+                if (field == null)
+                {
+                    Console.WriteLine("[player] nothing to type into");
+                    break;
+                }
+                field.Text = string.Join(" ", words.Skip(1));
+                break;
             case "click":
                 Click(string.Join(" ", words.Skip(1)));
                 break;

@@ -11,6 +11,8 @@ public class CameraBehavior_InsectBrowserZoomedIn : CameraBehavior
 
 	public tk2dUIItem selected_ui_item;
 
+	public tk2dTextMesh insect_info_text;	// the picked insect's numbers: {I_EATCOUNT}, {I_SILK}, {I_SCORE}
+
 	public Vector3 look_offset = Vector3.zero;
 
 	public float ZoomDistance_SmallScreen = 5f;
@@ -93,6 +95,9 @@ public class CameraBehavior_InsectBrowserZoomedIn : CameraBehavior
 	public void SetSelectedInsectItem(tk2dUIItem item)
 	{
 		this.selected_ui_item = item;
+		// An entry's label key is its insect's id, which becomes the library's current insect.
+		InsectLibrary.Singleton.current_insect_id = item.GetComponent<tk2dTextMesh>().textKey;
+		this.insect_info_text.textKey = "INSECT_BROWSER_INFO";
 		Vector2 old_pos = new Vector2(this.camera_manager.BasePosition.x, this.camera_manager.BasePosition.y);
 		// look_offset is added in world units before the ease is set up from where the camera is
 		// now.

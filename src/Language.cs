@@ -48,6 +48,7 @@ public static class Language
         { "CarriageHouse", "Carriage House" },
         { "MENU_TOTAL_SCORE", "Total Score" },
 
+        { "INSECT_BROWSER_INFO", "Eaten: {I_EATCOUNT}  Silk: {I_SILK}  Score: {I_SCORE}" },
         { "INSECT_ANT", "Ant" },
         { "INSECT_CLUSTERFLY", "Cluster Fly" },
         { "INSECT_CRICKET", "Cricket" },

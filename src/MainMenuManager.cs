@@ -390,6 +390,13 @@ public class MainMenuManager : MonoBehaviour {
     {
         PopDialog();
 
+        // The typed name becomes the current slot's; an empty entry keeps the old one.
+        tk2dUITextInput name_input = NameEntryRoot.GetComponentInChildren<tk2dUITextInput>(true);
+        if (name_input.Text.Length > 0)
+        {
+            SaveManager.Singleton.CurrentSession.PlayerName = name_input.Text;
+        }
+
         // Refresh slot widgets and the player name text from the save after name entry closes.
         SessionSlotUI[] slot_uis = SessionsRoot.GetComponentsInChildren<SessionSlotUI>();
         foreach (SessionSlotUI ui_slot in slot_uis)

@@ -140,7 +140,11 @@ public static class CameraScenes
 
         var buttons = new List<WorldMapManager.ScreenButton>();
         Screen<CameraBehavior_Achievements>("Achievements", new Vector2(200f, 700f), camera, map_ui, manager, buttons);
-        Screen<CameraBehavior_Leaderboards>("Leaderboards", new Vector2(600f, 700f), camera, map_ui, manager, buttons);
+        // The leaderboards screen shows the total game score board, which its button hands to the list.
+        GameObject leaderboards = Screen<CameraBehavior_Leaderboards>("Leaderboards", new Vector2(600f, 700f), camera, map_ui, manager, buttons);
+        HighScoresList.Make(leaderboards).gameObject.AddComponent<GameAction>();
+        map_ui.transform.Find("ShowLeaderboardsButton").GetComponent<MenuButton>().activation_data =
+            new GameActionData { message = "LoadAndShowScores", parameter = LevelList.kTotalGameScoreLevelID };
         Screen<CameraBehavior_SkinSelector>("Skins", new Vector2(1000f, 700f), camera, map_ui, manager, buttons);
         Screen<CameraBehavior_Puzzleboard>("Puzzles", new Vector2(1400f, 700f), camera, map_ui, manager, buttons);
         LevelCoop.LaunchButton(Screen<CameraBehavior_CoopLauncher>("Coop", new Vector2(200f, 200f), camera, map_ui, manager, buttons));
@@ -173,11 +177,14 @@ public static class CameraScenes
         CameraBehavior_InsectBrowserZoomedIn zoomed = camera.gameObject.AddComponent<CameraBehavior_InsectBrowserZoomedIn>();
         zoomed.game_plane = wall;
         zoomed.ZoomDistance_SmallScreen = zoomed.ZoomDistance_MediumScreen = zoomed.ZoomDistance_BigScreen = 0.3f;
+        zoomed.insect_info_text = Text("InsectInfo", screen);
         zoomed.enabled = false;
         string[] insects = { "INSECT_ANT", "INSECT_GNAT", "INSECT_HORNET_ANGRY" };
         for (int i = 0; i < insects.Length; i++)
         {
-            tk2dUIItem item = Text("Entry_" + insects[i], screen, insects[i]).gameObject.AddComponent<tk2dUIItem>();
+            tk2dTextMesh label = Text("Entry_" + insects[i], screen);
+            label.textKey = insects[i];
+            tk2dUIItem item = label.gameObject.AddComponent<tk2dUIItem>();
             item.transform.position = new Vector2(3800f + 200f * i, 4000f);
             item.sendMessageTarget = camera.gameObject;
             item.SendMessageOnClickMethodName = "SetSelectedInsectItem";

@@ -76,6 +76,7 @@ public static class MasterScenes
         Button("SessionInfoBackButton", menu.SessionInfoRoot, "Back", root, "DismissSessionInfoDialog");
 
         menu.NameEntryRoot = Dialog("NameEntry", root, "Your name");
+        Text("NameEntryField", menu.NameEntryRoot).gameObject.AddComponent<tk2dUITextInput>();
         Button("NameEntryDoneButton", menu.NameEntryRoot, "Done", root, "DismissNameEntryDialog");
 
         menu.SlotOptionsRoot = Dialog("SlotOptions", root, "Saved game");
@@ -200,14 +201,14 @@ public static class MasterScenes
         return go;
     }
 
-    // The insect kinds the levels and the code name.
+    // The insect kinds the levels and the code name, each worth the silk and score of the levels' insects.
     static GameObject InsectLibraryPrefab()
     {
         GameObject go = Prefab<InsectLibrary>("InsectLibrary");
         foreach (string id in new[] { "INSECT_ANT", "INSECT_CLUSTERFLY", "INSECT_DRAGONFLY", "INSECT_GNAT", "INSECT_HORNET_ANGRY", "INSECT_MARSHFLY", "INSECT_SNAKEFLY",
             "INSECT_CRICKET", "INSECT_FIREFLY", "INSECT_INCHWORM", "INSECT_LADYBUG", "INSECT_MOSQUITO", "INSECT_MOTH" })
         {
-            go.GetComponent<InsectLibrary>().insect_types.Add(new InsectTypeData { name_string_id = id });
+            go.GetComponent<InsectLibrary>().insect_types.Add(new InsectTypeData { name_string_id = id, silk_value = 2, score_value = 100 });
         }
         return go;
     }

@@ -361,8 +361,8 @@ public class CameraTests : IDisposable
         Near(-distance, CameraAt().z);
     }
 
-    // The insect browser opens on the first insect of the wall; an insect's entry zooms in on it, "All insects" zooms
-    // back out onto it, and a drag pans the wall.
+    // The insect browser opens on the first insect of the wall; an insect's entry zooms in on it and shows its numbers
+    // (eaten from the save's stats, its silk and score), "All insects" zooms back out onto it, and a drag pans the wall.
     [Fact]
     public void TheInsectBrowserZoomsInOnAnEntryAndOutOntoItAndADragPansTheWall()
     {
@@ -372,8 +372,10 @@ public class CameraTests : IDisposable
         float meters = GameEngine.Singleton.MetersToWorldSpace;
         Near(3800f, CameraAt().x);
         Near(-0.7f * meters, CameraAt().z);
+        Metrics.Singleton.TrackStat("INSECT_GNAT_EATEN", 3);
         Assert.True(Program.Click("Entry_INSECT_GNAT"));
         Assert.IsType<CameraBehavior_InsectBrowserZoomedIn>(Manager().current_behavior);
+        Assert.Equal("Eaten: 3  Silk: 2  Score: 100", GameObject.Find("InsectInfo").GetComponent<tk2dTextMesh>().text);
         EngineHost.RunFrames(40);
         Assert.True((new Vector3(4000f, 4000f, -0.3f * meters) - CameraAt()).magnitude < 0.5f);
         Assert.True(Program.Click("ZoomOutButton"));

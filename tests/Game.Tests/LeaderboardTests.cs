@@ -80,6 +80,30 @@ public class LeaderboardTests : IDisposable
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
+    // The world map's leaderboards screen shows the total game score board on the tab last viewed (friends: the
+    // player's row alone); its global tab ranks every player's total, its local tab the save's slots.
+    [Fact]
+    public void TheMapsLeaderboardsScreenShowsTheTotalScoreBoard()
+    {
+        Start();
+        FinishLevel(300);
+        Assert.True(Program.Click("ContinueButton"));
+        Assert.True(GameRun.RunUntil(() => Application.loadedLevelName == "XX_WORLDMAP"));
+        EngineHost.RunFrames(2);
+        Assert.True(Program.Click("ShowLeaderboardsButton"));
+        UIHighScoresListTopScores list = GameObject.Find("LeaderboardsScreen").GetComponentInChildren<UIHighScoresListTopScores>();
+        Assert.True(GameRun.RunUntil(() => list.playerScoresRoot.activeSelf, 120));
+        Assert.Equal("Total Score", list.titleBar.GetComponent<tk2dTextMesh>().text);
+        Assert.Equal(new[] { "1st Ann 300 <- you" }, Rows(list));
+
+        Seed("Bob", 900, 999);
+        Assert.True(Program.Click("GlobalTab"));
+        Assert.True(GameRun.RunUntil(() => list.playerScoresRoot.activeSelf, 120));
+        Assert.Equal(new[] { "1st Bob 900", "2nd Ann 300 <- you" }, Rows(list));
+        Assert.True(Program.Click("LocalTab"));
+        Assert.Equal(new[] { "1st Ann 300" }, Rows(list));
+    }
+
     // The tab last viewed is the one the list opens on at the next level's end, after a restart too.
     [Fact]
     public void TheListOpensOnTheTabLastViewed()
@@ -196,14 +220,14 @@ public class LeaderboardTests : IDisposable
         return rank == "1" ? "1st" : rank == "2" ? "2nd" : rank == "3" ? "3rd" : rank;
     }
 
-    // Another player's best in the carriage house, submitted as the game signs it.
-    void Seed(string name, int score)
+    // Another player's best in a level (the carriage house unless given), submitted as the game signs it.
+    void Seed(string name, int score, int level = 0)
     {
         string id = "DEVICE_" + name;
-        string hash = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(name + id + "PC" + "0" + score + "30.00" + "0" + "0" + LeaderboardServer.SecureSalt)));
+        string hash = Convert.ToHexString(SHA1.HashData(Encoding.UTF8.GetBytes(name + id + "PC" + "0" + score + "30.00" + level + "0" + LeaderboardServer.SecureSalt)));
         Post("insert_score", new Dictionary<string, string> {
             { "platformID", "Steam" }, { "platformSpecificUserID", id }, { "playername", name }, { "score", score.ToString() },
-            { "time", "30.00" }, { "gamemode_id", "0" }, { "level_id", "0" }, { "numBugsEaten", "0" }, { "sessionID", "0" },
+            { "time", "30.00" }, { "gamemode_id", "0" }, { "level_id", level.ToString() }, { "numBugsEaten", "0" }, { "sessionID", "0" },
             { "weather_id", "0" }, { "societyrank", "1" }, { "deviceModel", "PC" }, { "uniqueID", id }, { "hash", hash } });
     }
 

@@ -84,6 +84,31 @@ public class MainMenuTests : IDisposable
         Assert.True(GameRun.RunUntil(() => spider.transform.position.x > at.x + 10f, 60));
     }
 
+    // The name typed into the name entry becomes the current slot's, which its info shows and the save keeps; an
+    // empty entry keeps the old name.
+    [Fact]
+    public void TheNameEntryNamesTheCurrentSlotAndAnEmptyEntryKeepsTheName()
+    {
+        GameRun.Start(m_DataPath);
+        BootTests.UntilBooted();
+        SaveManager.Singleton.CurrentSession.PlayerName = "Bob";
+        OpenMenuInLevel();
+        Assert.True(Program.Click("SessionsButton"));
+        Assert.True(Program.Click("Slot1"));
+        Assert.True(Program.Click("RenameButton"));
+        Assert.True(Program.Click("NameEntryDoneButton"));
+        Assert.Equal("Bob", SaveManager.Singleton.CurrentSession.PlayerName);
+        EngineHost.RunFrames(60);
+
+        Assert.True(Program.Click("RenameButton"));
+        Program.Run("type Ann");
+        Assert.True(Program.Click("NameEntryDoneButton"));
+        Assert.Equal("Ann", GameObject.Find("SessionInfoName").GetComponent<tk2dTextMesh>().text);
+        EngineHost.Quit();
+        PreviewLabs.PlayerPrefs.ForgetLoaded();
+        Assert.Equal("Ann", PreviewLabs.PlayerPrefs.GetString("S0_PlayerName"));
+    }
+
     [Fact]
     public void ASlotThatFinishedTrainingLoadsItsGameOnTheWorldMap()
     {

@@ -259,9 +259,6 @@ public class PuzzleTests : IDisposable
         GameRun.Start(m_DataPath);
         BootTests.UntilBooted();
         GameEngine.Singleton.cost_of_time_change = 7;
-        InsectTypeData ant = InsectLibrary.Singleton.GetInsectTypeByID("INSECT_ANT");
-        ant.silk_value = 2;
-        ant.score_value = 100;
         const string text = "{TIMECOST}/{WEATHERCOST} silk; eaten {I_EATCOUNT}, silk {I_SILK}, score {I_SCORE}";
         InsectLibrary.Singleton.current_insect_id = "INSECT_ANT";
         Assert.Equal("7/5 silk; eaten 0, silk 2, score 100", LocalizationHelper.Lookup(text));
