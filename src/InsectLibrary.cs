@@ -3,14 +3,14 @@ using System.Collections.Generic;
 
 /// <summary>
 /// Every kind of insect in the game, looked up by its INSECT_* id, and the one currently picked on
-/// the insect board whose numbers fill the {I_EATCOUNT}, {I_SILK} and {I_SCORE} text tags.
+/// the insect browser whose numbers fill the {I_EATCOUNT}, {I_SILK} and {I_SCORE} text tags.
 /// </summary>
 public class InsectLibrary : MonoBehaviour
 {
     public List<InsectTypeData> insect_types = new List<InsectTypeData>();
 
     /// <summary>
-    /// Set by the insect board when an insect is picked; empty while none is.
+    /// Set by the insect browser when an insect is picked; empty while none is.
     /// </summary>
     public string current_insect_id = string.Empty;
 
