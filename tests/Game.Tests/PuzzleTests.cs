@@ -251,7 +251,7 @@ public class PuzzleTests : IDisposable
         Assert.Equal(6, QuestFlags.CluesFoundForFoundMystery(QuestFlag.FOUND_MYSTERY_WELL));
     }
 
-    // Text tags take the machines' costs and the numbers of the insect picked on the insect board; with none picked
+    // Text tags take the machines' costs and the numbers of the insect picked in the insect browser; with none picked
     // the insect's tags are left empty.
     [Fact]
     public void LookupFillsInTheCostsAndThePickedInsectsNumbers()
