@@ -29,6 +29,10 @@ public class CameraBehavior_FreeLook : CameraBehavior
     /// Guards against a touch still down from the toggle gesture being read as a pan.
     /// </summary>
     bool bJustEnabled = false;
+    /// <summary>
+    /// The frame free look was turned on: the zoom key's release that turned it on does not turn it off.
+    /// </summary>
+    int enabled_frame;
     private float accumulated_pinch_magnitude = 0.0f;
 
     Spider spider;
@@ -50,6 +54,7 @@ public class CameraBehavior_FreeLook : CameraBehavior
         TotalDeltaSq = 0;
         bCancelling = false;
         bJustEnabled = true;
+        enabled_frame = Time.frameCount;
     }
 
     private void OnDisable()
@@ -125,7 +130,7 @@ public class CameraBehavior_FreeLook : CameraBehavior
             return;
         }
 
-        if (spider.SpiderInput.GetControlForButtonID(ButtonID.TOGGLE_ZOOM).WasReleased)
+        if (spider.SpiderInput.GetControlForButtonID(ButtonID.TOGGLE_ZOOM).WasReleased && Time.frameCount != enabled_frame)
         {
             camera_manager.ToggleCameraFreeLook();
             return;

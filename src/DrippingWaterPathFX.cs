@@ -26,9 +26,11 @@ public class DrippingWaterPathFX : MonoBehaviour
 	// Start
 	//----------------------------------------
 	void Start () {
-		// Removes the whole GameObject before any path or pool work, so no drops ever spawn.
+		// Removes the whole GameObject at the end of the frame and stops Update now, before any path or pool work, so
+		// no drops ever spawn.
 		if(DestroyOnLowPerformanceDevices && PerformanceManager.Singleton.IsLowPerformanceDevice()) {
 			Destroy(this.gameObject);
+			enabled = false;
 			return;
 		}
 		

@@ -1,8 +1,8 @@
 // The carriage house's sounds and effects, and the audio managers and effect pools they use: a creaking board on the
 // garage floor, water dripping down the garage wall onto a wet patch of floor, a snow globe, a tinted beam, a storm
-// (lightning in the loft's window, rain on the screen), a lantern, leaves in the screen's corner that the spider and
-// insects show through, the level's music and ambience; the camera's render settings; the ant's sounds and LOD box;
-// the spider's jump blur and sounds. Art is a blank placeholder, sounds are silent clips of a length.
+// on a rainy day (lightning in the loft's window, rain on the screen), a lantern, leaves in the screen's corner that
+// the spider and insects show through, the level's music and ambience; the camera's render settings; the ant's sounds
+// and LOD box; the spider's jump blur and sounds. Art is a blank placeholder, sounds are silent clips of a length.
 using System.Linq;
 using UnityEngine;
 using static Build;
@@ -254,11 +254,11 @@ public static class LevelEffects
         tint.colors = new[] { Color.white, Color.white, new Color(0.6f, 0.4f, 0.2f), new Color(0.6f, 0.4f, 0.2f) };
     }
 
-    // The level's light, with lightning in the loft's window now and then: the light and the window panes flash,
-    // one pane brighter each flash, and thunder plays.
+    // On a rainy day, the storm: the level's light, with lightning in the loft's window now and then (the light and
+    // the window panes flash, one pane brighter each flash, and thunder plays), and rain on the screen.
     static void Storm(GameObject level, GamePlane loft)
     {
-        GameObject go = Obj("Storm", level);
+        GameObject go = Off("Storm", level);
         SetAmbientLightScript light = go.AddComponent<SetAmbientLightScript>();
         light.ambientLight = new Color(0.35f, 0.35f, 0.45f, 1f);
         LightningEffect lightning = GamePrefabs.Serialized(go.AddComponent<LightningEffect>());
@@ -273,7 +273,7 @@ public static class LevelEffects
         lightning.SFX_Thunder.m_clipList = new[] { Clip("Thunder", 3f), Clip("Thunder2", 4f) };
         go.AddComponent<AudioSource>();
 
-        GameObject rain = Obj("RainOnScreen", level);
+        GameObject rain = Off("RainOnScreen", level);
         // The screen's lower left corner in the UI camera's space, where the drops are placed from.
         rain.transform.position = new Vector3(-Screen.width * 0.5f, -Screen.height * 0.5f, 0f);
         RainScreenEffect effect = rain.AddComponent<RainScreenEffect>();
@@ -283,6 +283,11 @@ public static class LevelEffects
         effect.MAXparticleLifeTime = 4f;
         effect.rate = 0.5f;
         effect.maxOnScreen = 6;
+
+        ActivateByCurrentConditionsRunTime rainy = Obj("StormDressing", level).AddComponent<ActivateByCurrentConditionsRunTime>();
+        rainy.Clear_doAction = false;
+        rainy.deactiveIfConditionsDontMatch = true;
+        rainy.toActivate = new[] { go, rain };
     }
 
     static LightningEffect.LightningEffectTk2DSprite Pane(string name, GameObject window)

@@ -113,17 +113,20 @@ public class CameraTests : IDisposable
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
-    // The zoom key (Z) switches to free look and back.
+    // The zoom key (Z) switches to free look and back, every time.
     [Fact]
-    public void TheZoomKeySwitchesToFreeLookAndBack()
+    public void TheZoomKeySwitchesToFreeLookAndBackEveryTime()
     {
         ToCellar();
-        Program.Run("key Z");
-        EngineHost.RunFrames(2);
-        Assert.IsType<CameraBehavior_FreeLook>(Manager().current_behavior);
-        Program.Run("key Z");
-        EngineHost.RunFrames(2);
-        Assert.IsType<CameraBehavior_FollowSpider>(Manager().current_behavior);
+        for (int i = 0; i < 2; i++)
+        {
+            Program.Run("key Z");
+            EngineHost.RunFrames(2);
+            Assert.IsType<CameraBehavior_FreeLook>(Manager().current_behavior);
+            Program.Run("key Z");
+            EngineHost.RunFrames(2);
+            Assert.IsType<CameraBehavior_FollowSpider>(Manager().current_behavior);
+        }
     }
 
     // Free look ends when the spider walks again: a finger held still walks it once its delay has passed, a walk by

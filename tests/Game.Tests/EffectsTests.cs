@@ -61,12 +61,12 @@ public class EffectsTests : IDisposable
         Assert.Equal(stopped, Drops(drip).Select(d => d.transform.position).ToArray());
     }
 
-    // Now and then lightning flashes: the light and the window's frame brighten, one pane more each flash, and the
-    // thunder starts once; after the strike the light and the panes are as before, the thunder goes on.
+    // On a rainy day lightning flashes now and then: the light and the window's frame brighten, one pane more each
+    // flash, and the thunder starts once; after the strike the light and the panes are as before, the thunder goes on.
     [Fact]
     public void LightningFlashesTheLightAndTheWindowAndThundersOnceAStrike()
     {
-        PCUITests.StartInLevel(m_DataPath);
+        PCUITests.StartInLevel(m_DataPath, true);
         GameObject storm = GameObject.Find("Storm");
         LightningEffect lightning = storm.GetComponent<LightningEffect>();
         Color light = storm.GetComponent<SetAmbientLightScript>().ambientLight;
@@ -87,12 +87,12 @@ public class EffectsTests : IDisposable
         Assert.Equal(struck, Time.realtimeSinceStartup - thunder.time, 2);
     }
 
-    // Drops of rain come on the screen, at most six at a time, each in a band along an edge of the UI camera's view;
-    // each fades in and out over its life, falls faster and faster, and goes at its end.
+    // On a rainy day drops of rain come on the screen, at most six at a time, each in a band along an edge of the UI
+    // camera's view; each fades in and out over its life, falls faster and faster, and goes at its end.
     [Fact]
     public void RainDropsComeNearTheScreensEdgesFadeFallAndGo()
     {
-        PCUITests.StartInLevel(m_DataPath);
+        PCUITests.StartInLevel(m_DataPath, true);
         RainScreenEffect rain = GameObject.Find("RainOnScreen").GetComponent<RainScreenEffect>();
         Transform[] before = rain.transform.Cast<Transform>().ToArray();
         Assert.True(GameRun.RunUntil(() => rain.transform.Cast<Transform>().Except(before).Any(), 600));

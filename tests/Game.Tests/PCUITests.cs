@@ -19,10 +19,14 @@ public class PCUITests : IDisposable
         }
     }
 
-    // Starts the game on a new save and plays the carriage house until its HUD is up.
-    public static Spider StartInLevel(string dataPath)
+    // Starts the game on a new save (on a rainy day if asked) and plays the carriage house until its HUD is up.
+    public static Spider StartInLevel(string dataPath, bool rain = false)
     {
         GameRun.Start(dataPath);
+        if (rain)
+        {
+            ConditionsTests.WeatherRolled(true, DateTime.Now);
+        }
         BootTests.UntilBooted();
         Program.Click("PlayButton");
         Assert.True(GameRun.RunUntil(() => HUDManager.Singleton.IsInStandardPlayMode()));

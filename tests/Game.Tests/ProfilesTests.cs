@@ -75,6 +75,7 @@ public class ProfilesTests : IDisposable
         Assert.True(PerformanceManager.Singleton.IsLowPerformanceDevice());
         Assert.Null(GameObject.Find("Drip"));
         Assert.All(GameObject.Find("ForegroundLeaves").GetComponent<MeshFilter>().sharedMesh.colors32, c => Assert.Equal(255, c.a));
+        Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
     // Above 512 MB the memory is high; a model or graphics chip on the slow list (named in any case, matched whole)
