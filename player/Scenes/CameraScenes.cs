@@ -150,8 +150,18 @@ public static class CameraScenes
         LevelCoop.LaunchButton(Screen<CameraBehavior_CoopLauncher>("Coop", new Vector2(200f, 200f), camera, map_ui, manager, buttons));
 
         GameObject screen = Screen<CameraBehavior_Settings>("Settings", new Vector2(600f, 200f), camera, map_ui, manager, buttons);
-        Text("MusicOption", screen, "Music").transform.localPosition = new Vector2(-100f, 80f);
-        Text("SoundOption", screen, "Sound").transform.localPosition = new Vector2(150f, -40f);
+        // The options are a toggle-button group; the shadow behind them stretches over them and is left out of the
+        // contents' bounds.
+        tk2dUIToggleButton music = Text("MusicOption", screen, "Music").gameObject.AddComponent<tk2dUIToggleButton>();
+        music.transform.localPosition = new Vector2(-100f, 80f);
+        tk2dUIToggleButton sound = Text("SoundOption", screen, "Sound").gameObject.AddComponent<tk2dUIToggleButton>();
+        sound.transform.localPosition = new Vector2(150f, -40f);
+        tk2dUIToggleButtonGroup options = screen.AddComponent<tk2dUIToggleButtonGroup>();
+        SetField(options, "m_ToggleBtns", new[] { music, sound });
+        GameObject shadow = Obj("OptionsShadow", screen);
+        shadow.AddComponent<tk2dSprite>();
+        shadow.AddComponent<AutoSizeShadow>().levelButtonsRoot = options;
+        shadow.AddComponent<UIIgnoreForBoundsCalculations>();
         SetBackgroundUIItemsToMatchContents contents = screen.AddComponent<SetBackgroundUIItemsToMatchContents>();
         contents.contents_root = screen.transform;
         contents.background_items = new tk2dSprite[0];

@@ -64,8 +64,8 @@ public static class MenuPC
         return go.AddComponent<UIJumpArc>();
     }
 
-    // One button a display mode, laid out from a template (a click applies its size); the header has a drop shadow
-    // and is left out of the backdrop's bounds; the picker is listed anew and shown at full alpha each time it opens.
+    // One button a display mode, laid out from a template (a click applies its size); the header has a drop shadow;
+    // the picker is listed anew and shown at full alpha each time it opens.
     static GameObject ResolutionPicker(GameObject root)
     {
         GameObject dialog = Off("ResolutionPicker", root);
@@ -73,7 +73,6 @@ public static class MenuPC
         UIAlphaOverTime fade = dialog.AddComponent<UIAlphaOverTime>();
         ResolutionPicker picker = dialog.AddComponent<ResolutionPicker>();
         picker.HeaderText = Text("ResolutionHeader", dialog, "Resolution");
-        picker.HeaderText.gameObject.AddComponent<UIIgnoreForBoundsCalculations>();
         MakeDropShadow shadow = picker.HeaderText.gameObject.AddComponent<MakeDropShadow>();
         shadow.shadowTextMesh = Text("ResolutionHeaderShadow", dialog);
         shadow.shadowGameObject = shadow.shadowTextMesh.gameObject;

@@ -97,4 +97,18 @@ public class WorldMapTests : IDisposable
         Assert.True(map.chunks[0].gameObject.activeSelf);
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
+
+    // The shadow behind the settings' toggle buttons stretches over them and moves to their row.
+    [Fact]
+    public void TheSettingsShadowStretchesOverItsToggleButtons()
+    {
+        ConditionsTests.MakeTrainedSave(m_DataPath);
+        ConditionsTests.StartOnWorldMap(m_DataPath);
+        Assert.True(Program.Click("ShowSettingsButton"));
+        Vector3 music = GameObject.Find("MusicOption").transform.position;
+        Vector3 sound = GameObject.Find("SoundOption").transform.position;
+        GameObject shadow = GameObject.Find("OptionsShadow");
+        Assert.Equal(new Vector3(music.x, sound.y, 0f), shadow.transform.position);
+        Assert.Equal(new Vector3(1f + sound.x - music.x, 1f + music.y - sound.y, 1f), shadow.GetComponent<tk2dSprite>().scale);
+    }
 }
