@@ -1,5 +1,5 @@
 // The game's prefabs that the levels hold: the spider with its silk-thread and web prefabs, and the insects. Art is a
-// blank placeholder: one skeleton data asset that answers every animation name, no clips, no materials.
+// blank placeholder: one skeleton data asset that answers every animation name, named blank clips, no materials.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -57,6 +57,7 @@ public static class GamePrefabs
         spider.m_SilkThreadPrefab = SilkThreadPrefab;
         spider.m_SpiderWebPrefab = SpiderWebPrefab;
         spider.DeathThemePrefab = DeathThemePrefab;
+        spider.SFX_HighFive.m_clipList = new[] { AudioClip.Create("HighFive", 22050, 1, 44100, false) };
 
         SpiderBehavior_Walking walking = Serialized(go.AddComponent<SpiderBehavior_Walking>());
         walking.IdleAnim = Anim(side, "idle", true);

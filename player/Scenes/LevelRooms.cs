@@ -2,9 +2,10 @@
 // through each teleport, and another room, the attic, through a teleport high on the garage's right wall (a spider back
 // from the loft stands in the corner below it and can walk up the wall; no jump or thread from the floor reaches it).
 // The attic's ceiling slopes down to the right; the spider arrives on a beam (a surface with two dead ends) that lights
-// a lamp at its right end; a low press (a surface graph that can move) crushes a spider that walks under it and sends
-// it to a respawn point, from which it falls through a trigger that slows jumps; the floor's left corner simplifies
-// movement. The way back from the beam leads to the middle of the garage's floor.
+// a lamp at its right end; a peg on the ceiling right of the beam switches the beam off as the spider walks over it,
+// which breaks the threads tied to the beam; a low press (a surface graph that can move) crushes a spider that walks
+// under it and sends it to a respawn point, from which it falls through a trigger that slows jumps; the floor's left
+// corner simplifies movement. The way back from the beam leads to the middle of the garage's floor.
 using UnityEngine;
 
 public static class LevelRooms
@@ -18,6 +19,7 @@ public static class LevelRooms
         Vector2 origin = new Vector2(width * 4.5f, 0f);
         GamePlane attic = LevelScenes.Plane("Attic", origin, new Vector2(width, LevelScenes.RoomHeight));
         attic.compass_direction = CompassDirection.NORTH;
+        attic.trackAnalyticsVisitedPlane = true;
         attic.m_SpiderPaths.Add(LevelScenes.Graph("Spider Path 0", attic, new[] {
             origin, origin + new Vector2(width, 0f), origin + new Vector2(width, 500f),
             origin + new Vector2(0f, LevelScenes.RoomHeight) }));
@@ -38,6 +40,12 @@ public static class LevelRooms
         lamp_switch.ToActivate = new[] { Build.Off("Lamp", attic.gameObject) };
         Build.Text("LampLight", lamp_switch.ToActivate[0], "The lamp lights the attic.");
         lamp_switch.ToActivateUIInterpolators = new GameObject[0];
+
+        SpiderActivateTrigger beam_peg = Box2D("BeamPeg", attic, new Vector2(1000f, 630f), new Vector2(60f, 80f))
+            .gameObject.AddComponent<SpiderActivateTrigger>();
+        beam_peg.ActuallyDeactivate = true;
+        beam_peg.ToActivate = new[] { attic.m_SpiderPaths[1].GetEdgeForIndex(0, null).gameObject };
+        beam_peg.ToActivateUIInterpolators = new GameObject[0];
 
         GameObject corner = Build.Obj("CornerVolume", attic.gameObject);
         corner.transform.localPosition = new Vector2(100f, 60f);

@@ -49,15 +49,18 @@ public static class LevelScenes
     }
 
     // Two rooms joined by a teleport at the right end of the garage's floor and the left end of the loft's; the exit
-    // portal is at the left end of the garage's floor. The spider starts on the garage floor, an ant crawls on it.
+    // portal is at the left end of the garage's floor. The spider starts on the garage floor, an ant crawls on it. The
+    // level tracks its rooms: the spider's first visit of each goes to analytics.
     public static void CarriageHouse()
     {
         GameObject level = GameLevel();
 
         GamePlane garage = Room("Garage", Vector2.zero, RoomHeight);
         garage.compass_direction = CompassDirection.EAST;
+        garage.trackAnalyticsVisitedPlane = true;
         GamePlane loft = Room("Loft", new Vector2(RoomWidth + 800f, 0f), LoftHeight);
         loft.compass_direction = CompassDirection.WEST;
+        loft.trackAnalyticsVisitedPlane = true;
         LevelSilk.Loft(loft);
 
         TeleportSpiderTrigger to_loft = Teleport("ToLoft", garage, new Vector2(RoomWidth - 60f, 60f), TransitionDirection.RIGHT);

@@ -14,6 +14,7 @@ public static class LevelSpider
     {
         GamePlane den = LevelScenes.Plane("Den", DenOrigin, new Vector2(LevelScenes.RoomWidth, LevelScenes.RoomHeight));
         den.compass_direction = CompassDirection.EAST;
+        den.trackAnalyticsVisitedPlane = true;
         TSGraph graph = LevelScenes.Graph("Spider Path 0", den, new[] {
             DenOrigin + new Vector2(300f, 0f), DenOrigin + new Vector2(LevelScenes.RoomWidth, 0f),
             DenOrigin + new Vector2(LevelScenes.RoomWidth, LevelScenes.RoomHeight), DenOrigin + new Vector2(0f, LevelScenes.RoomHeight),

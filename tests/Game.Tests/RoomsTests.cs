@@ -69,7 +69,7 @@ public class RoomsTests : IDisposable
 
     // The spider goes through the garage's teleport to the attic at once (as a crushed spider is sent to its
     // teleporter) and stands on the attic's beam.
-    static GamePlane ToAttic(Spider spider)
+    public static GamePlane ToAttic(Spider spider)
     {
         GameObject.Find("ToAttic").GetComponent<TeleportSpiderTrigger>().TriggerTeleport(false);
         EngineHost.RunFrames(30);

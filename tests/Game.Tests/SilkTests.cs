@@ -376,20 +376,22 @@ public class SilkTests : IDisposable
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
-    // A surface switched off (the loft's floor, where the web's three threads start) breaks the threads tied to it and
-    // the web they hold; a finished thread breaks into a loose, floppy strand that falls.
+    // A surface switched off in play breaks the threads tied to it: a thread spun from the attic's beam to its ceiling
+    // breaks as the spider, walking on along the ceiling, passes the peg that switches the beam off; a finished thread
+    // breaks into a loose, floppy strand that falls.
     [Fact]
     public void SwitchingOffASurfaceBreaksItsThreadsIntoLooseStrands()
     {
-        SpinTheWeb();
-        Play(new[] { "wait 150" });
-        Threads()[0].AnchorInfo.connectedEdge.gameObject.SetActive(false);
+        GameRun.Start();
+        Play(new[] { "wait 10", "click PlayButton", "wait 200" });
+        RoomsTests.ToAttic(TheSpider());
+        Play(new[] { "touch 1200 360", "wait 200", "release", "wait 30", "touch 640 360", "wait 2", "release", "wait 30",
+            "touch 640 360", "wait 1", "move 689 554", "wait 1", "release", "wait 120" });
+        Assert.Single(Threads());
+        Play(new[] { "touch 1000 330", "wait 90", "release" });
 
         Assert.Empty(Threads());
-        Assert.Empty(Webs());
-        SoftBodyThread[] strands = UnityEngine.Object.FindObjectsOfType<SoftBodyThread>();
-        Assert.Equal(3, strands.Length);
-        SoftBodyThread strand = strands[0];
+        SoftBodyThread strand = Assert.Single(UnityEngine.Object.FindObjectsOfType<SoftBodyThread>());
         Assert.Null(strand.m_StartObjectToFollow);
         Assert.All(strand.m_SoftBodyPoints, point => Assert.False(point.FixedPosition));
         Assert.All(strand.GetComponentsInChildren<TSSoftBodyLink>(), link => Assert.Equal(0.2f, link.Stiffness));
