@@ -6,4 +6,30 @@ using UnityEngine;
 /// </summary>
 public class InsectStasisVolume : MonoBehaviour
 {
+    // Where the insects it releases fly to (InsectBehavior_FlyToPointPostStasis), when set.
+    public Transform post_stasis_destination;
+
+    /// <summary>
+    /// Releases its insects, by name from a trigger (CallMethodOnEnable): each insect it holds is
+    /// given the destination, then the volume is disabled.
+    /// </summary>
+    public void ReleaseInsects()
+    {
+        if (post_stasis_destination != null)
+        {
+            foreach (Insect insect in FindObjectsOfType<Insect>())
+            {
+                foreach (Collider2D c in GetComponents<Collider2D>())
+                {
+                    if (insect.IsInStasis() && c.OverlapPoint(insect.Position2))
+                    {
+                        insect.SetPostStasisDestination(post_stasis_destination);
+                        break;
+                    }
+                }
+            }
+        }
+
+        enabled = false;
+    }
 }

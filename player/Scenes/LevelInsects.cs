@@ -2,8 +2,9 @@
 // the insects of some of the insect jobs, the markup they read (landing points, wander zones, stasis volumes, an
 // exit point) and the navigation graphs they fly along. Only the current room runs, so the pens share one; the spider
 // starts in the pantry, a teleport in its left corner leads to the yard, one in the yard's right corner to the lawn, a
-// room seen from above.
+// room seen from above, and one on the lawn's right side to the porch.
 using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 using static Build;
 
@@ -12,6 +13,7 @@ public static class LevelInsects
     public const string Name = "InsectHouse";
     public const float PenHeight = 360f;
     public const float RoomWidth = 3300f;
+    public const int StingSilk = 2;
 
     static List<InsectLandingPoint> s_LandingPoints;
     static List<InsectWanderZone> s_WanderZones;
@@ -47,6 +49,13 @@ public static class LevelInsects
         Shelf(plane, lamp, attractor);
         Cellar(plane);
         Attic(plane);
+        // Lighting the lamp lets the stasis volumes' insects go.
+        foreach (InsectStasisVolume volume in s_StasisVolumes)
+        {
+            CallMethodOnEnable release = lamp.AddComponent<CallMethodOnEnable>();
+            release.callMethodTarget = volume.gameObject;
+            release.callMethodString = "ReleaseInsects";
+        }
 
         markup.landing_points = s_LandingPoints.ToArray();
         markup.wander_zones = s_WanderZones.ToArray();
@@ -55,8 +64,9 @@ public static class LevelInsects
     }
 
     // The spider's pen, 400 wide: three threads close a web around the hovering gnat (a speed power-up; eating it
-    // unlocks an achievement and lights the shelf's lamp) and a cluster fly, which breaks out of a weak web; a marsh
-    // fly hovering in the upper right corner comes to look at what the web caught. The fruit hangs on the right wall.
+    // unlocks an achievement and lights the shelf's lamp, which lets the stasis volumes go) and a cluster fly, which
+    // breaks out of a weak web; a marsh fly hovering in the upper right corner comes to look at what the web caught.
+    // The fruit hangs on the right wall.
     static TeleportSpiderTrigger Pantry(GamePlane plane, GameObject lamp, GameObject attractor)
     {
         Pen(plane, 0f, 400f);
@@ -104,9 +114,9 @@ public static class LevelInsects
     }
 
     // The yard, reached by the teleport, which leaves the spider in its left corner: a dragonfly to tackle (stunned
-    // by its first tackle, eaten on the second), a gnat that dodges the spider, a hornets' nest under the ceiling
-    // and an angry hornet low in the middle, which attacks a spider that has been five seconds in the yard and is
-    // close on its right.
+    // by its first tackle, eaten on the second; tackled into a web, trapped in it), a gnat that dodges the spider, a
+    // hornets' nest under the ceiling and an angry hornet low in the middle, which attacks a spider that has been five
+    // seconds in the yard and is close on its right; its sting costs silk.
     static TeleportSpiderTrigger Yard(GamePlane plane)
     {
         Pen(plane, 500f, 1000f);
@@ -116,6 +126,7 @@ public static class LevelInsects
         InsectBehavior_Tackled tackled = Behaviour<InsectBehavior_Tackled>(dragonfly);
         tackled.priority = 2;
         tackled.num_tackles_to_kill = 2;
+        Trap(dragonfly, 1f);
         InsectBehavior_Stunned stunned = Behaviour<InsectBehavior_Stunned>(dragonfly);
         tackled.post_tackle_behavior = stunned;
         stunned.post_stunned_behavior = Begin<InsectBehavior_Jitter>(dragonfly);
@@ -128,6 +139,7 @@ public static class LevelInsects
         HornetNest(plane, new Vector2(800f, 300f));
 
         Insect hornet = Flyer<Hornet>("INSECT_HORNET_ANGRY", new Vector2(700f, 50f));
+        typeof(Insect).GetField("spider_damage_on_touch", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hornet, StingSilk);
         InsectBehavior_Attack attack = Behaviour<InsectBehavior_Attack>(hornet);
         attack.priority = 1;
         attack.pre_attack_anim_info = Anim(hornet, "wind_up", true);
@@ -170,7 +182,37 @@ public static class LevelInsects
 
         TeleportSpiderTrigger arrival = Teleport("LawnArrival", lawn, new Vector2(4060f, 200f));
         arrival.m_TransitionDirection = TransitionDirection.RIGHT;
+        Teleport("ToPorch", lawn, new Vector2(4470f, 200f)).m_DestinationTrigger = Porch();
         return arrival;
+    }
+
+    // The porch, past the lawn's right side: two planks float in its middle, a step and a shelf above it. A web spun
+    // between them can be closed in by a loop of threads around both planks, which makes a strong web of it. A snakefly
+    // hovers where that first web closes; immune to weak webs, it is caught only by the strong one.
+    static TeleportSpiderTrigger Porch()
+    {
+        GamePlane porch = LevelScenes.Plane("Porch", new Vector2(5000f, 0f), new Vector2(360f, 360f));
+        LevelScenes.Graph("Porch Walls", porch, new[] {
+            new Vector2(5000f, 0f), new Vector2(5360f, 0f), new Vector2(5360f, 360f), new Vector2(5000f, 360f) });
+        Plank("Step", porch, 120f);
+        Plank("Shelf", porch, 240f);
+
+        Insect snakefly = Flyer<Insect>("INSECT_SNAKEFLY", new Vector2(5186f, 195f));
+        snakefly.transform.SetParent(porch.transform, true);
+        snakefly.m_bImmuneToWeakWebs = true;
+        Trap(snakefly, 1f);
+        Begin<InsectBehavior_Hover>(snakefly).hover_distance = 3f;
+
+        TeleportSpiderTrigger arrival = Teleport("PorchArrival", porch, new Vector2(5030f, 30f));
+        arrival.m_TransitionDirection = TransitionDirection.RIGHT;
+        return arrival;
+    }
+
+    // A plank floating across the porch's middle, 30 thick, its underside at y; walked on its outside (clockwise).
+    static void Plank(string name, GamePlane porch, float y)
+    {
+        LevelScenes.Graph(name, porch, new[] {
+            new Vector2(5120f, y), new Vector2(5120f, y + 30f), new Vector2(5240f, y + 30f), new Vector2(5240f, y) });
     }
 
     // A nest under the ceiling: touched, it shows its spawner, which sends three hornets out along a one-way path to
@@ -204,7 +246,7 @@ public static class LevelInsects
 
     // The shelf: landing points on its ceiling and floor, where moths perch. One moth flies from point to point; one
     // orbits the lamp once it is lit; one orbits the fruit's attractor once it is on; one starts frozen in a stasis
-    // volume and looks for a landing spot when the volume lets it go.
+    // volume, flies to the lamp when the volume lets it go, and then looks for a landing spot.
     static void Shelf(GamePlane plane, GameObject lamp, GameObject attractor)
     {
         TSGraph pen = Pen(plane, 1100f, 1700f);
@@ -224,8 +266,12 @@ public static class LevelInsects
         Moth(new Vector2(1450f, 30f)).orbit_object = lamp;
         Moth(new Vector2(1600f, 30f)).orbit_object = attractor;
 
-        s_StasisVolumes.Add(StasisVolume(new Rect(1560f, 200f, 80f, 80f)));
-        Moth(new Vector2(1600f, 240f), false);
+        InsectStasisVolume stasis = StasisVolume(new Rect(1560f, 200f, 80f, 80f));
+        stasis.post_stasis_destination = lamp.transform;
+        s_StasisVolumes.Add(stasis);
+        GameObject held = Moth(new Vector2(1600f, 240f), false).gameObject;
+        held.name = "HeldMoth";
+        GamePrefabs.Behaviour<InsectBehavior_FlyToPointPostStasis>(held);
     }
 
     // A moth that perches on landing points and, after a few seconds, flies to another; with an orbit object it

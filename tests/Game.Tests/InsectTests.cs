@@ -34,6 +34,35 @@ public class InsectTests : IDisposable
     // A touch held left of the spider walks it into the pantry's teleport, which leaves it in the yard's left corner.
     static readonly string[] ToYard = { "touch 10 83", "wait 45", "release", "wait 30" };
 
+    // From the yard's left corner, a touch held right walks the spider into the lawn and to its lower right corner,
+    // one held up into the teleport to the porch.
+    static readonly string[] ToPorch =
+    {
+        "touch 1270 83", "wait 300", "release", "wait 30", "touch 1270 600", "wait 36", "release", "wait 60",
+    };
+
+    // The porch's first web, as player/examples/insects.txt spins it: three threads between the step and the shelf.
+    static readonly string[] PorchWeb =
+    {
+        "touch 502 661", "wait 3", "release", "wait 60", "touch 1270 360", "wait 23", "release", "wait 30",
+        "touch 470 360", "wait 3", "release", "wait 20", "touch 710 590", "wait 3", "release", "wait 60",
+        "touch 10 360", "wait 46", "release", "wait 30", "touch 483 360", "wait 3", "release", "wait 20",
+        "touch 814 130", "wait 3", "release", "wait 60", "touch 362 360", "wait 28", "release", "wait 30",
+        "touch 693 360", "wait 3", "release", "wait 20", "touch 692 590", "wait 3", "release", "wait 60",
+    };
+
+    // Then four threads around both planks, the last across the bottom.
+    static readonly string[] PorchLoop =
+    {
+        "touch 883 444", "wait 40", "release", "wait 30", "touch 983 10", "wait 3", "release", "wait 60",
+        "touch 1040 83", "wait 3", "release", "wait 20", "touch 1040 710", "wait 3", "release", "wait 60",
+        "touch 1266 582", "wait 3", "release", "wait 40", "touch 1183 566", "wait 3", "release", "wait 20",
+        "touch 292 710", "wait 3", "release", "wait 60", "touch 279 710", "wait 3", "release", "wait 40",
+        "touch 319 637", "wait 3", "release", "wait 20", "touch 305 10", "wait 3", "release", "wait 60",
+        "touch 1266 451", "wait 3", "release", "wait 60", "touch 1183 310", "wait 3", "release", "wait 20",
+        "touch 14 470", "wait 3", "release", "wait 90",
+    };
+
     // A returning, trained player: the map's button loads the insect house; with bPlay, until the HUD is up.
     void EnterHouse(bool bPlay = true, Action beforeLoad = null)
     {
@@ -71,7 +100,8 @@ public class InsectTests : IDisposable
     }
 
     // The insect of that kind in the pen that starts at x: the pantry at 0, the yard at 500, the shelf at 1100, the
-    // cellar at 1800 (their insects lie within 500 of it), the attic at 2500 (within 800), the lawn at 4000.
+    // cellar at 1800 (their insects lie within 500 of it), the attic at 2500 (within 800), the lawn at 4000, the porch
+    // at 5000.
     static Insect Find(string type_id, float x)
     {
         float width = x < 2500f ? 500f : 800f;
@@ -300,26 +330,27 @@ public class InsectTests : IDisposable
     }
 
     // Attack: five seconds after the spider came into the yard, the hornet on its left winds up under its warning
-    // sign, lunges at it, lingers with its vulnerable sign, flies back and hovers again; both signs are dismissed.
+    // sign, lunges at it and stings it, which costs silk, then flies straight back and hovers again, never vulnerable.
     [Fact]
-    public void TheHornetWindsUpLungesAtTheSpiderAndFliesBack()
+    public void TheHornetWindsUpStingsTheSpiderForSilkAndFliesBack()
     {
         EnterHouse();
         Play(ToYard);
         Insect hornet = Find("INSECT_HORNET_ANGRY", 500f);
         InsectBehavior_Attack attack = hornet.GetComponent<InsectBehavior_Attack>();
         Vector2 home = hornet.Position2;
+        int silk = Spider().RemainingSilkThreads;
         TapToward(new Vector2(1000f, 40f));
 
         Assert.True(GameRun.RunUntil(() => attack.enabled, 400));
         Assert.True(Spider().GetTimeOnCurrentGamePlane() >= 5f);
         Assert.True(attack.pre_attack_feedback.activeSelf);
-        Assert.True(GameRun.RunUntil(() => attack.vulnerable_feedback.activeSelf, 120));
+        Assert.True(GameRun.RunUntil(() => Spider().RemainingSilkThreads < silk, 120));
+        Assert.Equal(silk - LevelInsects.StingSilk, Spider().RemainingSilkThreads);
         Assert.True((hornet.Position2 - home).magnitude > 30f);
         Assert.False(attack.pre_attack_feedback.activeSelf);
         Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Hover>(hornet), 400));
         Assert.True((hornet.Position2 - home).magnitude < 20f);
-        EngineHost.RunFrames(60);
         Assert.False(attack.vulnerable_feedback.activeSelf);
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
@@ -451,29 +482,29 @@ public class InsectTests : IDisposable
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 
-    // Stasis: the moth and the dragonfly inside stasis volumes stay frozen, with no behaviour, until the volumes are
-    // switched off; then the moth looks for a landing spot and perches, and the dragonfly flies to its first patrol
-    // point, speeding up at its flight acceleration.
+    // Stasis: the moth and the dragonfly inside stasis volumes stay frozen, with no behaviour, until the spider eats
+    // the gnat, which lights the lamp, which lets the volumes go: the moth flies to the lamp, then looks for a landing
+    // spot and perches; the dragonfly flies to its first patrol point, speeding up at its flight acceleration.
     [Fact]
-    public void StasisVolumesHoldTheirInsectsUntilSwitchedOff()
+    public void EatingTheGnatLightsTheLampWhichLetsTheStasisVolumesGo()
     {
         EnterHouse();
         Insect moth = Nearest("INSECT_MOTH", new Vector2(1600f, 240f));
         Insect dragonfly = Nearest("INSECT_DRAGONFLY", new Vector2(3200f, 250f));
         Vector2 moth_at = moth.Position2;
         Vector2 dragonfly_at = dragonfly.Position2;
-        EngineHost.RunFrames(120);
+        Play(SpinWeb);
+        Assert.True(GameRun.RunUntil(() => GameEngine.Singleton.CurrentLevelData.GetAllEdibleInsects().Any(i => i.insect_type_id == "INSECT_GNAT"), 240));
         Assert.True(moth.IsInStasis() && dragonfly.IsInStasis());
         Assert.Null(moth.GetCurrentBehavior());
         Assert.Equal(moth_at, moth.Position2);
         Assert.Equal(dragonfly_at, dragonfly.Position2);
 
-        foreach (InsectStasisVolume volume in UnityEngine.Object.FindObjectsOfType<InsectStasisVolume>())
-        {
-            volume.enabled = false;
-        }
-        EngineHost.RunFrames(61);
-        Assert.True(Is<InsectBehavior_FindLandingSpot>(moth));
+        Play(CrawlToGnat);
+        Assert.False(moth.IsInStasis() || dragonfly.IsInStasis());
+        Assert.True(Is<InsectBehavior_FlyToPointPostStasis>(moth));
+        Vector2 lamp = GameObject.Find("Lamp").transform.position;
+        Assert.True(GameRun.RunUntil(() => (moth.Position2 - lamp).magnitude < 30f, 600));
         Assert.True(Is<InsectBehavior_FollowPath>(dragonfly));
         Assert.True((dragonfly.Position2 - dragonfly_at).magnitude > 120f);
         Assert.True(GameRun.RunUntil(() => Is<InsectBehavior_Perch>(moth), 900));
@@ -538,6 +569,41 @@ public class InsectTests : IDisposable
         // A frame with no physics step (they run at 50 a second) has no stay message: the ant speeds up by a step or
         // two of its acceleration, then is held back again.
         Assert.All(steps, speed => Assert.True(speed <= crawl.stuck_movespeed + 2f * crawl.crawl_acceleration * Time.deltaTime + 0.01f));
+        Assert.Equal(0, EngineHost.ExceptionCount);
+    }
+
+    // Strong web: in the porch, a loop of threads closed around the first web replaces it with a strong one, which
+    // the HUD announces; the snakefly, immune to weak webs, flies on in the first web and is caught by the strong one.
+    [Fact]
+    public void ALoopAroundAWebMakesAStrongWebThatCatchesAnInsectImmuneToWeakWebs()
+    {
+        var shown = new List<string>();
+        Action<tk2dTextMesh> show = mesh => shown.Add(mesh.text);
+        tk2dTextMesh.TextChanged += show;
+        try
+        {
+            EnterHouse();
+            Play(ToYard);
+            Play(ToPorch);
+            Play(PorchWeb);
+            Insect snakefly = Find("INSECT_SNAKEFLY", 5000f);
+            SpiderWeb first = SpiderWebContainer.Singleton.GetAllSpiderWebs().Single();
+            Assert.True(first.Poly.Contains(snakefly.Position2));
+            Assert.False(first.StrongWeb);
+            Assert.True(Is<InsectBehavior_Hover>(snakefly));
+
+            Play(PorchLoop);
+            SpiderWeb strong = SpiderWebContainer.Singleton.GetAllSpiderWebs().Single();
+            Assert.True(strong.StrongWeb);
+            Assert.NotSame(first, strong);
+            Assert.True(Is<InsectBehavior_Trapped>(snakefly));
+            Assert.Same(strong, snakefly.CurrentSpiderWeb);
+            Assert.Contains("Strong web!", shown);
+        }
+        finally
+        {
+            tk2dTextMesh.TextChanged -= show;
+        }
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
 

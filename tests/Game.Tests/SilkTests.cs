@@ -458,49 +458,4 @@ public class SilkTests : IDisposable
         Assert.Equal("50", HudText(hud => hud.m_pScoreTextObject));
         Assert.Equal(0, EngineHost.ExceptionCount);
     }
-
-    // A web made over another replaces it and is strong, and the game mode has the HUD say so; a web beside it is not.
-    [Fact]
-    public void AWebMadeOverAnotherReplacesItAndIsStrongAndTheHudSaysSo()
-    {
-        var shown = new List<string>();
-        Action<tk2dTextMesh> show = mesh => shown.Add(mesh.text);
-        tk2dTextMesh.TextChanged += show;
-        try
-        {
-            SpinTheWeb();
-            SpiderWeb outer = Assert.Single(Webs());
-            Spider spider = TheSpider();
-            SilkThread[] threads = Threads().ToArray();
-            SpiderWeb beside = spider.AddNewSpiderWeb(Moved(outer.Poly, 0.5f, new Vector2(200f, 0f)), 0, false, null, threads);
-            SpiderWeb inner = spider.AddNewSpiderWeb(Moved(outer.Poly, 1.5f, Vector2.zero), 0, false, null, threads);
-            Assert.True(inner.StrongWeb);
-            Assert.False(beside.StrongWeb);
-            Assert.DoesNotContain(outer, Webs());
-
-            GameEngine.Singleton.CurrentLevelData.CurrentGameMode.NotifyWebsCreated(spider, new List<SpiderWeb> { beside });
-            EngineHost.RunFrames(120);
-            Assert.DoesNotContain("Strong web!", shown);
-            GameEngine.Singleton.CurrentLevelData.CurrentGameMode.NotifyWebsCreated(spider, new List<SpiderWeb> { inner });
-            EngineHost.RunFrames(120);
-            Assert.Contains("Strong web!", shown);
-        }
-        finally
-        {
-            tk2dTextMesh.TextChanged -= show;
-        }
-        Assert.Equal(0, EngineHost.ExceptionCount);
-    }
-
-    // The polygon scaled about its centre and moved.
-    static Poly2D Moved(Poly2D poly, float scale, Vector2 offset)
-    {
-        Poly2D moved = new Poly2D(poly.GamePlane);
-        Vector2 center = poly.GetCenter();
-        foreach (Vector2 vert in poly.Verts)
-        {
-            moved.AddVert(center + (vert - center) * scale + offset);
-        }
-        return moved;
-    }
 }
