@@ -199,6 +199,12 @@ public static class GamePrefabs
         return new AnimInfo { Skeleton = skeleton, AnimName = name, bLooping = looping };
     }
 
+    // The silk an insect takes from a spider it touches: Insect's private inspector value spider_damage_on_touch.
+    public static void DamageOnTouch(Insect insect, int silk)
+    {
+        typeof(Insect).GetField("spider_damage_on_touch", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(insect, silk);
+    }
+
     // As Unity's serializer does for a component of a scene or prefab, the fields of a [Serializable] class type
     // (sound groups, animation infos...) hold an instance, never null.
     public static T Serialized<T>(T component) where T : Component

@@ -4,7 +4,6 @@
 // starts in the pantry, a teleport in its left corner leads to the yard, one in the yard's right corner to the lawn, a
 // room seen from above, and one on the lawn's right side to the porch.
 using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using static Build;
 
@@ -139,7 +138,7 @@ public static class LevelInsects
         HornetNest(plane, new Vector2(800f, 300f));
 
         Insect hornet = Flyer<Hornet>("INSECT_HORNET_ANGRY", new Vector2(700f, 50f));
-        typeof(Insect).GetField("spider_damage_on_touch", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(hornet, StingSilk);
+        GamePrefabs.DamageOnTouch(hornet, StingSilk);
         InsectBehavior_Attack attack = Behaviour<InsectBehavior_Attack>(hornet);
         attack.priority = 1;
         attack.pre_attack_anim_info = Anim(hornet, "wind_up", true);

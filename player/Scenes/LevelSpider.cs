@@ -1,7 +1,6 @@
 // The spider's den in the carriage house: a third room, reached one way by a teleport at the right end of the loft's
 // floor. From where the spider arrives, a slippery slope rises at the left; at the right a trigger plays the spider's
 // cinematic, and a biting ant crawls beyond it. The skin selector's buttons stand in the level.
-using System.Reflection;
 using UnityEngine;
 
 public static class LevelSpider
@@ -46,7 +45,7 @@ public static class LevelSpider
         Insect ant = GamePrefabs.CrawlingInsect("INSECT_ANT", DenOrigin + new Vector2(1400f, 100f), den.gameObject);
         ant.name = "BitingAnt";
         ant.can_be_tackled = false;
-        typeof(Insect).GetField("spider_damage_on_touch", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(ant, BiteSilk);
+        GamePrefabs.DamageOnTouch(ant, BiteSilk);
         InsectBehavior_Crawl crawl = ant.GetComponent<InsectBehavior_Crawl>();
         crawl.CanDamageSpider = true;
         crawl.crawl_distance_min = 50f;

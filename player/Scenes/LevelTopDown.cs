@@ -3,7 +3,6 @@
 // from the upper wall on the right. The top-down insects: an ant near the right wall to trap or tackle, a fire ant that
 // bites, an ant that runs from the spider along the room's insect paths, a marsh fly that flies off when touched and an
 // ant slowly pacing along the bottom wall, where the spider can squish it.
-using System.Reflection;
 using UnityEngine;
 using static Build;
 
@@ -63,7 +62,7 @@ public static class LevelTopDown
         Disabled<InsectBehavior_TopDownTrapped>(ant, 2);
 
         Insect fire_ant = TopDownInsect<FireAnt_TopDown>("FireAnt", new Vector2(400f, 800f));
-        typeof(Insect).GetField("spider_damage_on_touch", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(fire_ant, FireAntBite);
+        GamePrefabs.DamageOnTouch(fire_ant, FireAntBite);
         Crawl(fire_ant, 20f).CanDamageSpider = true;
 
         Insect runner = TopDownInsect<Ant_TopDown>("Runner", new Vector2(1100f, 750f));
