@@ -10,6 +10,7 @@ public class tk2dUIHoverItem : tk2dUIBaseItemControl
     public string SendMessageOnToggleHoverMethodName = "";
 
     [NonSerialized] bool m_IsOver;
+    [NonSerialized] tk2dCamera m_UICamera;
 
     public bool IsOver
     {
@@ -30,11 +31,14 @@ public class tk2dUIHoverItem : tk2dUIBaseItemControl
 
     void Update()
     {
-        Collider area = GetComponent<Collider>();
-        tk2dCamera ui = FindObjectOfType<tk2dCamera>();
-        if (area != null && ui != null)
+        if (m_UICamera == null)
         {
-            Vector2 mouse = ui.ScreenToCameraSpace(Input.mousePosition);
+            m_UICamera = FindObjectOfType<tk2dCamera>();
+        }
+        Collider area = GetComponent<Collider>();
+        if (area != null && m_UICamera != null)
+        {
+            Vector2 mouse = m_UICamera.ScreenToCameraSpace(Input.mousePosition);
             IsOver = area.bounds.Contains(new Vector3(mouse.x, mouse.y, area.bounds.center.z));
         }
     }
