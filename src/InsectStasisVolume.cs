@@ -17,9 +17,10 @@ public class InsectStasisVolume : MonoBehaviour
     {
         if (post_stasis_destination != null)
         {
+            Collider2D[] colliders = GetComponents<Collider2D>();
             foreach (Insect insect in FindObjectsOfType<Insect>())
             {
-                foreach (Collider2D c in GetComponents<Collider2D>())
+                foreach (Collider2D c in colliders)
                 {
                     if (insect.IsInStasis() && c.OverlapPoint(insect.Position2))
                     {
