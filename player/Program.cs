@@ -96,7 +96,12 @@ public static class Program
                 Click(string.Join(" ", words.Skip(1)));
                 break;
             case "camera":
-                CameraManager camera = Camera.main.GetComponent<CameraManager>();
+                CameraManager camera = Camera.main ? Camera.main.GetComponent<CameraManager>() : null;
+                if (camera == null || camera.current_behavior == null)
+                {
+                    Console.WriteLine("[player] no camera");
+                    break;
+                }
                 Console.WriteLine("[camera] " + camera.current_behavior.GetType().Name + " at " + camera.transform.position);
                 break;
             case "location":

@@ -492,13 +492,13 @@ public class HUDManager : MonoBehaviour
 			if (bIsTrainingActive)
 				return false;
 
-			InGameHUD.m_pGamePlaneNameDisplayObject.SetActive(true);
 			// mark it as shown, so we don't display it again this level
 			if (current_game_plane)
 			{
 				InGameHUD.m_pGamePlaneNameDisplayObject.GetComponent<tk2dTextMesh>().textKey = current_game_plane.name;
 				current_game_plane.bHasShownNameOnUI = true;
 			}
+			InGameHUD.m_pGamePlaneNameDisplayObject.SetActive(true);
 			break;
 
 		case StatusMessageType.TEXT_MESSAGE_SMALL:

@@ -80,6 +80,9 @@ public class InGameHUDManager : MonoBehaviour
 	/// </summary>
 	public void OpenMainMenu()
 	{
+		// Clicks while the menu comes up would add the game mode to the pausers again.
+		if (GameEngine.Singleton.IsGamePaused())
+			return;
 		HUDManager.Singleton.SetHUDState(HUDState.HUD_MainMenu);
 		GameEngine.Singleton.SetGamePaused(true, GameEngine.Singleton.CurrentLevelData.CurrentGameMode);
 	}

@@ -111,6 +111,9 @@ public class InsectBehavior_Tackled : InsectBehavior
 		// Hands the final frame's displacement to the insect so whatever runs next can continue in
 		// that direction.
 		this.GetInsect().TackleFinishDirection = this.m_TackleDirection;
+		// The spider's last move of the insect came after this behavior's last update: the insect stays where the
+		// tackle left it.
+		this.GetInsect().BaseLocation = this.GetInsect().Position2;
 		
 		this.GetInsect().ImmuneToWeb = false;
 	}

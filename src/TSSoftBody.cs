@@ -39,7 +39,7 @@ public static class TSSoftBody
 
 	/// <summary>
 	/// One Verlet step: the damped velocity since the last step plus gravity and the gathered
-	/// acceleration. With collisions on, a point stops where its move hits the plane.
+	/// acceleration. With collisions on, a point stops where its move hits the plane (StopAtPlane).
 	/// </summary>
 	public static void UpdateVerletPosition( ITSSoftBodyPointMass point, float deltaTime, Vector2 gravity, GamePlane plane, bool checkCollisions )
 	{
@@ -57,13 +57,19 @@ public static class TSSoftBody
 		point.Acceleration = Vector3.zero;
 
 		if( checkCollisions && plane != null )
-		{
-			TSPlaneEdgeHitInfo hitInfo;
-			if( plane.LineCheck( out hitInfo, position, next ) != 0 )
-			{
-				next = new Vector3( hitInfo.point.x, hitInfo.point.y, next.z );
-			}
-		}
+			next = StopAtPlane( plane, position, next );
 		point.Position = next;
+	}
+
+	/// <summary>
+	/// Where a point moving from start to end stops: just off the first surface of the plane that it runs into from
+	/// the surface's open side (its normal's), else at end. A point leaving a surface it lies on is not stopped by it.
+	/// </summary>
+	public static Vector3 StopAtPlane( GamePlane plane, Vector3 start, Vector3 end )
+	{
+		TSPlaneEdgeHitInfo hitInfo;
+		if( plane.LineCheck( out hitInfo, start, end ) == 0 || Vector3.Dot( hitInfo.edge.Normal, end - start ) >= 0f )
+			return end;
+		return new Vector3( hitInfo.point.x + hitInfo.edge.Normal.x, hitInfo.point.y + hitInfo.edge.Normal.y, end.z );
 	}
 }

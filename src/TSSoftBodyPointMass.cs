@@ -16,6 +16,7 @@ public class TSSoftBodyPointMass : MonoBehaviour, ITSSoftBodyPointMass
 	[SerializeField] bool m_FixedPosition;
 	[SerializeField] float m_Damping = 1f;
 	Vector3 m_Acceleration;
+	Vector3 m_SteppedPosition;
 	List<ITSSoftBodyLink> m_Links = new List<ITSSoftBodyLink>();
 
 	public Vector3 Position
@@ -65,6 +66,7 @@ public class TSSoftBodyPointMass : MonoBehaviour, ITSSoftBodyPointMass
 	public void Reset()
 	{
 		m_LastPosition = Position;
+		m_SteppedPosition = Position;
 		m_Acceleration = Vector3.zero;
 	}
 
@@ -75,6 +77,10 @@ public class TSSoftBodyPointMass : MonoBehaviour, ITSSoftBodyPointMass
 		m_Links.AddRange( GetComponents<TSSoftBodyLink>() );
 
 		TSSoftBody.UpdateVerletConstraints( this, Time.deltaTime, m_Links );
+		// The links may have pulled the point through a surface since its last step.
+		if( CheckCollisions && CurrentGamePlane != null )
+			Position = TSSoftBody.StopAtPlane( CurrentGamePlane, m_SteppedPosition, Position );
 		TSSoftBody.UpdateVerletPosition( this, Time.deltaTime, GameEngine.Singleton.Gravity * GravityScalar, CurrentGamePlane, CheckCollisions );
+		m_SteppedPosition = Position;
 	}
 }

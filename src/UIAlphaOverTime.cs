@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Fades the tk2d sprites and text meshes of this object and its children in when it is switched on,
+/// Fades the tk2d sprites and text meshes of this object and its children in from start_alpha when it is switched on,
 /// and out on "Dismiss" (or by itself once shown for dismiss_after_time, when set), after which it
 /// switches the object off. Runs on UI time, so it also fades while the game is paused.
 /// </summary>
@@ -10,6 +10,7 @@ public class UIAlphaOverTime : UIInterpolator
     public float interpolation_time = 0.5f;
     public float max_alpha = 1.0f;
     public float dismiss_after_time = 0.0f;
+    public float start_alpha = 0.0f;
 
     private float m_Alpha;
     private float m_TargetAlpha;
@@ -17,7 +18,7 @@ public class UIAlphaOverTime : UIInterpolator
 
     void OnEnable()
     {
-        SetAlpha(0.0f);
+        SetAlpha(start_alpha);
         m_TargetAlpha = max_alpha;
         m_ShownTime = 0.0f;
     }

@@ -50,6 +50,7 @@ public static class MasterScenes
         hud.m_pFadeCardUnderHUDParent = FadeCard("FadeCardUnderHUD", root);
         hud.m_FadeFromBlack = FadeCard("FadeFromBlack", root);
         hud.m_FadeFromBlack.GetComponent<UIAlphaOverTime>().dismiss_after_time = 0.5f;
+        hud.m_FadeFromBlack.GetComponent<UIAlphaOverTime>().start_alpha = 1.0f;
 
         loading.LoadingScreen_WorldMap = LoadingScreen("LoadingScreen_WorldMap", root);
         loading.LoadingScreen_LevelGameplay = LoadingScreen("LoadingScreen_LevelGameplay", root);

@@ -15,11 +15,13 @@ public class MainMenuTests : IDisposable
         }
     }
 
-    // From the boot screen, plays into the carriage house and opens the main menu from the in-game HUD.
+    // From the boot screen, plays into the carriage house and opens the main menu from the in-game HUD, once it has
+    // faded in.
     static MainMenuManager OpenMenuInLevel()
     {
         Assert.True(Program.Click("PlayButton"));
         Assert.True(GameRun.RunUntil(() => HUDManager.Singleton.IsInStandardPlayMode()));
+        EngineHost.RunFrames(30);
         Assert.True(Program.Click("MainMenuButton"));
         EngineHost.RunFrames(2);
         return MainMenuManager.Singleton;
@@ -62,13 +64,15 @@ public class MainMenuTests : IDisposable
     }
 
     // The menu opened in a level pauses it and takes the keys: D walks no spider. Resume brings the HUD back, and play
-    // goes on: the held D walks the spider.
+    // goes on: the held D walks the spider. A second click while the menu comes up needs no second Resume.
     [Fact]
     public void TheMenuPausesTheLevelAndResumeGoesOn()
     {
         GameRun.Start(m_DataPath);
         BootTests.UntilBooted();
         OpenMenuInLevel();
+        EngineHost.RunFrames(10);
+        Assert.True(Program.Click("MainMenuButton"));
         Spider spider = UnityEngine.Object.FindObjectOfType<Spider>();
         Vector3 at = spider.transform.position;
         Assert.True(GameEngine.Singleton.IsGamePaused());
