@@ -29,8 +29,9 @@ public class CameraBehavior_FollowMultipleSpiders : CameraBehavior_FollowTarget
             absoluteAveragePos += S.transform.position;
         }
 
-        // With no spiders the count is zero and the average divides by zero.
-        absoluteAveragePos /= level_data.AllSpiders.Count;
+        // With no spiders the sum is left at zero rather than divided by a zero count.
+        if (level_data.AllSpiders.Count > 0)
+            absoluteAveragePos /= level_data.AllSpiders.Count;
 
         CameraProperties props = camera_manager.GetMergedCameraProperties();
 
