@@ -124,7 +124,7 @@ public class CameraBehavior_FollowSpider : CameraBehavior_FollowTarget
         }
         else
         {
-            if (bUseGroundNormalForOffset)
+            if (bUseGroundNormalForOffset && S)
             {
                 Vector3 norm_off = Vector3.zero;
                 norm_off = GetAveragedOffset(S);
