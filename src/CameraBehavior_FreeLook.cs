@@ -103,6 +103,7 @@ public class CameraBehavior_FreeLook : CameraBehavior
 
 
         bool bOnMover = false;
+        mover_offset = Vector2.zero;
         if( spider.CurrentGraphEdge != null && spider.CurrentGraphEdge.Graph != null )
         {
             DynamicSpiderPath mover = spider.CurrentGraphEdge.Graph.GetComponent<DynamicSpiderPath>();
