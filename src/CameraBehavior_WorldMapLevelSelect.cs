@@ -55,7 +55,11 @@ public class CameraBehavior_WorldMapLevelSelect : CameraBehavior
 	private new void LateUpdate()
 	{
 		CameraProperties gameplayCameraProperties = this.game_plane.camera_properties;
-		// m_SelectedChunk must be set before the first LateUpdate; a null chunk is stored as is.
+		// Nothing is followed while no chunk is selected; a null chunk is stored as is.
+		if (this.m_SelectedChunk == null)
+		{
+			return;
+		}
 		float target_dist = this.m_SelectedChunk.GetZoomDistance() * GameEngine.Singleton.MetersToWorldSpace;
 		// As with the windowsill, the width seen at 16:9 is kept the same on every aspect.
 		float target_width = this.camera_manager.GetCameraWidthForTargetDistance(target_dist, 1.7777778f);
