@@ -201,7 +201,7 @@ public class CameraManager : MonoBehaviour
         // place until ResetMergedCameraProperties.
         CameraProperties props = m_DefaultProps;
 
-        if (coop_camera_manager.enabled == true)
+        if (coop_camera_manager != null && coop_camera_manager.enabled == true)
         {
             // The default case.
             // For each camera properties override, adjust the default or current properties by that amount so both are visible at all times.
