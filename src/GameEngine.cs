@@ -529,7 +529,7 @@ public class GameEngine : MonoBehaviour
             }
 
             // if the tag is set, then we can compare against the tag of the main object
-            if (gop_to_check.tag != null && GameObject.FindGameObjectWithTag(gop_to_check.tag) != null)
+            if (gop_to_check.tag != null && gop_to_check.tag != "Untagged" && GameObject.FindGameObjectWithTag(gop_to_check.tag) != null)
             {
                 // A prefab whose tag matches an object already in the scene counts as present and
                 // is not spawned again.
