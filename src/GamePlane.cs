@@ -593,9 +593,10 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
     /// </summary>
     public byte CircleCheckAlignedOnly(out TSPlaneEdgeHitInfo hitInfo, Vector2 start, Vector2 direction, float distance, float radius, Vector2 align_normal_with, bool fallback_on_unaligned_edges, TSCollisionLayers collision_layers = TSCollisionLayers.LevelGeometry)
     {
-        // raycast_hit_results holds one entry, so hitCount is at most 1 and only the nearest hit
-        // is examined.
-        int hitCount = Physics2D.CircleCastNonAlloc(start, radius, direction, raycast_hit_results, distance, CollisionLayersToMask(collision_layers));
+        // raycast_hit_results holds every hit along the cast, nearest first, so all of them are
+        // examined.
+        raycast_hit_results = Physics2D.CircleCastAll(start, radius, direction, distance, CollisionLayersToMask(collision_layers));
+        int hitCount = raycast_hit_results.Length;
         for (int i = 0; i < hitCount; i++)
         {
             RaycastHit2D hit = raycast_hit_results[i];

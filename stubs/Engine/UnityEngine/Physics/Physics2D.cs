@@ -34,12 +34,9 @@ namespace UnityEngine
             return hits.Count > 0 ? hits[0] : new RaycastHit2D();
         }
 
-        public static int CircleCastNonAlloc(Vector2 origin, float radius, Vector2 direction, RaycastHit2D[] results, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
+        public static RaycastHit2D[] CircleCastAll(Vector2 origin, float radius, Vector2 direction, float distance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
         {
-            List<RaycastHit2D> hits = CircleHits(origin, radius, direction, distance, layerMask);
-            int count = Math.Min(hits.Count, results.Length);
-            hits.CopyTo(0, results, 0, count);
-            return count;
+            return CircleHits(origin, radius, direction, distance, layerMask).ToArray();
         }
 
         public static Collider2D OverlapPoint(Vector2 point, int layerMask = DefaultRaycastLayers)
