@@ -25,6 +25,7 @@ public class GooglePlayInfoDialogUI : MonoBehaviour {
 
     void OnDisable() {
         AchievementsRoot.SetActive(false);
+        dialogState = DialogState.UNDEFINED;
     }
 
 
