@@ -73,10 +73,10 @@ public class Inchworm : Insect
 
 		if(m_SoftBodyThread != null)
 		{
-			if(!m_SoftBodyThread.IsCut)
+			if(!m_SoftBodyThread.IsCut && m_ThreadCeilingAnchorPoint != null && m_TailAnchorPoint != null)
 			{
 				// The worm stays active while either end of an uncut thread is inside the LOD
-				// area. Both anchor points must have been created.
+				// area. This only applies once both anchor points have been created.
 				if(level_data.IsOutsideLODArea(m_ThreadCeilingAnchorPoint.transform.position) == false ||
 				   level_data.IsOutsideLODArea(m_TailAnchorPoint.transform.position) == false)
 				{
