@@ -58,9 +58,9 @@ public class InsectBehavior_Crawl : InsectBehavior
     // better not to have a LOD system - this one has critical dependencies that will result in the insect occasionally walking off into space!
     public override bool LOD_MustStayActive()
     {
-        // When burrow checking is on, this is kept out of LOD deactivation so the crawl update
+        // This is always kept out of LOD deactivation so the crawl update
         // keeps running.
-        return check_for_burrow;
+        return true;
     }
 
     protected override void Awake()
