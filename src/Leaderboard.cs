@@ -265,23 +265,26 @@ public class Leaderboard {
 			Debug.LogWarning("Parse fetch data invalid " + data);
 			return new LeaderboardScoreData[0];
 		}
-		LeaderboardScoreData[] parsed_data = new LeaderboardScoreData[lines.Length];
+		var parsed_data = new List<LeaderboardScoreData>(lines.Length);
 		for(int i = 0; i < lines.Length; i++) {
 			string[] sd = lines[i].Split('|');
+			if(sd.Length < 7) {
+				continue;
+			}
 			LeaderboardScoreData tScoreData = new LeaderboardScoreData();
 			tScoreData.player_name = sd[0];
 			tScoreData.uniqueID = sd[1];
 			tScoreData.rank = int.Parse(sd[2]);
 			tScoreData.score = int.Parse(sd[3]);
-			tScoreData.time = float.Parse(sd[4]);
+			tScoreData.time = float.Parse(sd[4], System.Globalization.CultureInfo.InvariantCulture);
 			tScoreData.society_rank = (SocietyRank) int.Parse(sd[6]);
 
 			int condition_id = System.Array.IndexOf(RETURNED_WEATHER_CONDITIONS, sd[5]);
 			GameConditions.GetConditionsFromIDIndex(condition_id, out tScoreData.condition_weather, out tScoreData.condition_time);
-			parsed_data[i] = tScoreData;
+			parsed_data.Add(tScoreData);
 		}
 		
-		return parsed_data;
+		return parsed_data.ToArray();
 	}
 
 	private static string Hash(string input) {
