@@ -92,20 +92,22 @@ public class LineMesh : MonoBehaviour {
 			m_MeshDirty = true;
 			m_Points[idx].localPosition = localPosition;
 
-			// Only this point's own pair is recomputed. Neighbours whose corner offsets depend on
-			// it keep their old vertices.
-			Vector3 offset = GetOffset(idx, m_Points[idx].width);
-			int vertIdx = idx*2;
-			int vert2Idx = vertIdx + 1;
-			if (m_CachedVertices == null)
+			// This point's pair is recomputed, along with the pairs of its neighbours, whose corner
+			// offsets depend on it.
+			if (m_CachedVertices == null || m_CachedVertices.Length != m_Points.Count * 2)
 			{
-				// Before the first build there is no cache. The new position is picked up when the
-				// mesh is first built.
+				// Before the first build, or before points added since are built, the cache does not
+				// match. The new position is picked up when the mesh is next built.
 				return;
 			}
 
-			m_CachedVertices[vertIdx] = m_Points[idx].localPosition + offset * m_Points[idx].width * 0.5f;
-			m_CachedVertices[vert2Idx]= m_Points[idx].localPosition - offset * m_Points[idx].width * 0.5f;
+			for (int j = Mathf.Max(0, idx - 1); j <= Mathf.Min(m_Points.Count - 1, idx + 1); j++) {
+				Vector3 offset = GetOffset(j, m_Points[j].width);
+				int vertIdx = j*2;
+				int vert2Idx = vertIdx + 1;
+				m_CachedVertices[vertIdx] = m_Points[j].localPosition + offset * m_Points[j].width * 0.5f;
+				m_CachedVertices[vert2Idx]= m_Points[j].localPosition - offset * m_Points[j].width * 0.5f;
+			}
 		}
 	}
 
@@ -150,9 +152,9 @@ public class LineMesh : MonoBehaviour {
 	/// <param name="width">The new width to apply</param>
 	public void SetWidth(int idx, float width) {
 		m_Points[idx].width = width;
-		// Width changes don't set the points flag, so the stored vertices are not rebuilt for
-		// them.
+		// Width changes set the points flag, so the stored vertices are rebuilt for them.
 		m_MeshDirty = true;
+		m_PointsDirty = true;
 	}
 
 	/// <summary>
@@ -165,6 +167,7 @@ public class LineMesh : MonoBehaviour {
 			m_Points[i].width = Mathf.Lerp(startWidth, endWidth, ((float)i/(float)(m_Points.Count-1)));
 		}
 		m_MeshDirty = true;
+		m_PointsDirty = true;
 	}
 
 	/// <summary>
