@@ -44,10 +44,9 @@ public class SetVertexColorSeeThroughGameObjects : MonoBehaviour
             
             Vector2 worldPos = gameObject.transform.TransformPoint(mesh.vertices[i]);
             
-            // The cast truncates toward zero, whereas lookups use RoundToInt. Cells near zero or
-            // at negative coordinates may therefore not line up.
-            int x = (int)(worldPos.x/DICING_SIZE);
-            int y = (int)(worldPos.y/DICING_SIZE);
+            // Cells are keyed with RoundToInt, matching the lookups in LateUpdate.
+            int x = Mathf.RoundToInt(worldPos.x * DICING_SIZE_INV);
+            int y = Mathf.RoundToInt(worldPos.y * DICING_SIZE_INV);
             
             if (!meshPointsToMeshIndex.ContainsKey(x))
                 meshPointsToMeshIndex.Add(x, new Dictionary<int, List<int>>());
