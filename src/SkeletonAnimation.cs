@@ -91,9 +91,9 @@ public class SkeletonAnimation : SkeletonComponent {
 		}
 
 		TrackEntry entry = state.GetCurrent(0);
-		if (entry != null && animationName != entry.Animation.Name)
+		if (entry != null && _animationName != entry.Animation.Name)
 		{
-			animationName = entry.Animation.Name;
+			_animationName = entry.Animation.Name;
 			bIsComplete = false;
 		}
 		
