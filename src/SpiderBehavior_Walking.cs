@@ -95,6 +95,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		GetSpider().FallingVelocity = Vector2.zero;
 		GetSpider().ResetBugsEatenThisCrawl();
 		GetSpider().SetAnchored(false, false);
+		m_bAnchorWasToggled = false;
 		if ((bool)GetSpider().jump_blur)
 		{
 			GetSpider().jump_blur.TurnOffBlur();
@@ -745,8 +746,8 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		{
 			if (!spider.IsAnchored && spider.RemainingSilkThreads > 0)
 			{
-				m_bAnchorWasToggled = true;
 				Anchor();
+				m_bAnchorWasToggled = spider.IsAnchored;
 			}
 			else
 			{
@@ -1386,6 +1387,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 	public void WalkToPoint(Vector2 point, Action onCompleted = null, float distanceToComplete = 10f, float overrideWalkSpeedScalar = 1f)
 	{
 		GetSpider().SetAnchored(false, false);
+		m_bAnchorWasToggled = false;
 		m_PointToWalkTo = point;
 		m_OverrideWalkToPoint = true;
 		m_OverrideWalkDistance = distanceToComplete;

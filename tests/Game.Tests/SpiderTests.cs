@@ -90,6 +90,25 @@ public class SpiderTests : IDisposable
         Assert.False(spider.IsAnchored);
     }
 
+    // A tapped anchor ends with the jump from it; an anchor held later lets go when the key is released.
+    [Fact]
+    public void AfterAJumpFromATappedAnchorAHeldAnchorLetsGoOnRelease()
+    {
+        Spider spider = StartInLevel();
+        Tap(OnScreen(spider));
+        Assert.True(spider.IsAnchored);
+        Swipe(OnScreen(spider), new Vector2(20f, 70f));
+        Assert.True(GameRun.RunUntil(() => Behavior(spider) == typeof(SpiderBehavior_Walking), 300));
+        EngineHost.RunFrames(30);
+
+        Program.Run("keydown LeftControl");
+        EngineHost.RunFrames(2);
+        Assert.True(spider.IsAnchored);
+        Program.Run("keyup LeftControl");
+        EngineHost.RunFrames(2);
+        Assert.False(spider.IsAnchored);
+    }
+
     [Fact]
     public void AHeldTouchWalksTheSpiderTowardTheFingerAndItSlidesOffTheDensSlipperySlope()
     {
