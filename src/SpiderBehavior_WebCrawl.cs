@@ -882,6 +882,7 @@ public class SpiderBehavior_WebCrawl : SpiderBehavior {
   /////////////////////////////////////////////////////////////////////////
   private void CheckForAnchor() {
     if (WantsAnchor()) {
+      m_bAnchorWasToggled = false;
       Anchor();
     }
     else if (WantsDeAnchor()) {
