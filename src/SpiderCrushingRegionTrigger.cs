@@ -212,7 +212,7 @@ public class SpiderCrushingRegionTrigger : MonoBehaviour
                 {
                     var teleporter = dynamicPath.m_TeleportSpiderWhenNotDead;
                     var two_way_crush_teleport = tsEdge.GetComponent<OverrideTeleporterOnCrushTrigger>();
-                    var other_edge_teleport = spider.CurrentGraphEdge.GetComponent<OverrideTeleporterOnCrushTrigger>();
+                    var other_edge_teleport = otherEdge.GetComponent<OverrideTeleporterOnCrushTrigger>();
 
                     // Override priority: this edge's override, then the other edge's, then the
                     // other graph's teleporter if it has a lower priority value.
@@ -226,7 +226,7 @@ public class SpiderCrushingRegionTrigger : MonoBehaviour
                     }
                     else
                     {
-                        var otherGraph = spider.CurrentGraphEdge.Graph.GetComponent<DynamicSpiderPath>();
+                        var otherGraph = otherEdge.Graph.GetComponent<DynamicSpiderPath>();
                         if (otherGraph && otherGraph.m_TeleportSpiderWhenNotDead)
                         {
                             if (teleporter == null || otherGraph.m_TeleporterPriority < dynamicPath.m_TeleporterPriority)
