@@ -68,8 +68,21 @@ public class SpiderInputManager : MonoBehaviour
 
 	void OnDisable()
 	{
-		// Runs for every instance, including ones that returned early in OnEnable.
+		// Only the singleton owns the shared input setup, so only it resets it.
+		if(s_pSingleton != this)
+		{
+			return;
+		}
+
+		InputManager.OnDeviceAttached -= NotifyDeviceAttached;
+		InputManager.OnDeviceDetached -= NotifyDeviceDetached;
+		InputManager.OnActiveDeviceChanged -= NotifyActiveDeviceChanged;
+		InControl.Logger.OnLogMessage -= LogMessage;
+
 		InputManager.Reset();
+
+		m_bTouchDeviceAttached = false;
+		s_pSingleton = null;
 	}
 
 
