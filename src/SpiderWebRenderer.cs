@@ -638,7 +638,7 @@ public class SpiderWebRenderer : MonoBehaviour
 				UpdateWebSoftBodySimulation( Time.deltaTime, gravity );
 			}
 		}
-		else if( m_ForceUpdateSoftBody ) 
+		else if( m_ForceUpdateSoftBody && (webState == SpiderWebState.Simulating || webState == SpiderWebState.Breaking) ) 
 		{
 			m_ForceUpdateSoftBody = false;
 			
