@@ -3,27 +3,27 @@
 /// </summary>
 public static class TSExtensions
 {
-	public static void SetX(this UnityEngine.Vector2 V, float x)
+	public static void SetX(this ref UnityEngine.Vector2 V, float x)
 	{
 		V = new UnityEngine.Vector2(x, V.y);
 	}
 
-	public static void SetY(this UnityEngine.Vector2 V, float y)
+	public static void SetY(this ref UnityEngine.Vector2 V, float y)
 	{
 		V = new UnityEngine.Vector2(V.x, y);
 	}
 
-	public static void SetX(this UnityEngine.Vector3 V, float x)
+	public static void SetX(this ref UnityEngine.Vector3 V, float x)
 	{
 		V = new UnityEngine.Vector3(x, V.y, V.z);
 	}
 
-	public static void SetY(this UnityEngine.Vector3 V, float y)
+	public static void SetY(this ref UnityEngine.Vector3 V, float y)
 	{
 		V = new UnityEngine.Vector3(V.x, y, V.z);
 	}
 
-	public static void SetZ(this UnityEngine.Vector3 V, float z)
+	public static void SetZ(this ref UnityEngine.Vector3 V, float z)
 	{
 		V = new UnityEngine.Vector3(V.x, V.y, z);
 	}
