@@ -151,6 +151,7 @@ public class TSGraphEdge : MonoBehaviour
         }
 
         gizmosRotation = this.transform.rotation;
+        gizmosPosition = this.transform.position;
 
         SpiderCollisionGraphEdge spiderCGE = this.GetComponent<SpiderCollisionGraphEdge>();
         box2d_collider = this.GetComponent<EdgeCollider2D>();
@@ -272,8 +273,8 @@ public class TSGraphEdge : MonoBehaviour
         if (box2d_collider != null)
         {
             // In the editor the points are refreshed every frame. At runtime they are set at most
-            // once, and only on a frame when the edge moved or rotated.
-            if (!Application.isPlaying || (bDidUpdate && !colliderPointsSet))
+            // once.
+            if (!Application.isPlaying || !colliderPointsSet)
             {
                 colliderPointsSet = true;
 
