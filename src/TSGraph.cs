@@ -360,8 +360,8 @@ public class TSGraph : MonoBehaviour
 
                 TSGraphEdge edge = connection_graph.GetEdgeForIndex(connection_index, current);
                 TSGraphNode next;
-                // Edges that cannot be crossed from this side are skipped.
-                if (!edge.Traverse(current, out next, false)) continue;
+                // Missing edges and edges that cannot be crossed from this side are skipped.
+                if (edge == null || !edge.Traverse(current, out next, false)) continue;
 
                 if (!explored.Contains(next))
                 {
@@ -614,7 +614,7 @@ public class TSGraph : MonoBehaviour
                 TSGraph connection_graph = currentNode.ConnectionGraphs[node_id];
                 TSGraphEdge edge = connection_graph.GetEdgeForIndex(connection_index, currentNode);
 
-                if (dirStartToEnd && edge.GetStartNode() != currentNode || !dirStartToEnd && edge.GetEndNode() != currentNode)
+                if (edge == null || dirStartToEnd && edge.GetStartNode() != currentNode || !dirStartToEnd && edge.GetEndNode() != currentNode)
                 {
                     continue;
                 }
@@ -730,7 +730,7 @@ public class TSGraph : MonoBehaviour
                 TSGraph connection_graph = currentNode.ConnectionGraphs[node_id];
                 TSGraphEdge edge = connection_graph.GetEdgeForIndex(connection_index, currentNode);
 
-                if (dirStartToEnd && edge.GetStartNode() != currentNode || !dirStartToEnd && edge.GetEndNode() != currentNode)
+                if (edge == null || dirStartToEnd && edge.GetStartNode() != currentNode || !dirStartToEnd && edge.GetEndNode() != currentNode)
                 {
                     continue;
                 }

@@ -271,6 +271,8 @@ public class TSGraphNode : MonoBehaviour
         for (int i = 0; i < ConnectionIDs.Count; i++)
         {
             TSGraphEdge edge = this.ConnectionGraphs[i].GetEdgeForIndex(this.ConnectionIDs[i], this);
+            if (edge == null)
+                continue;
             // The shared list deduplicates nodes across all depths. Only newly found nodes are
             // expanded further, which prevents cycling.
             if (edge.GetStartNode() != this && !nodes.Contains(edge.GetStartNode()))
