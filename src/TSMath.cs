@@ -124,9 +124,9 @@ public class Poly2D
                 float sideC = (startVert - next).magnitude;
                 float s = (sideA + sideB + sideC) * 0.5f; // s == semiperimeter noting /2 used to get half
                 // Rounding can push this product slightly below zero for a degenerate triangle,
-                // making Sqrt return NaN and poisoning the total.
+                // so it is clamped at zero before Sqrt.
                 float inner = s * (s - sideA) * (s - sideB) * (s - sideC);
-                float area = Mathf.Sqrt(inner);
+                float area = Mathf.Sqrt(Mathf.Max(0f, inner));
                 totalArea += area; 
             }
             // Cache away the calculations.
