@@ -20,9 +20,9 @@ public static class TSUtils
 			if(col)
 			{
 				// Casting with as gives null for any collider that is not an EdgeCollider2D, so
-				// the GetComponent call below would throw on one of those.
+				// those are skipped and the next ring is tried.
 				EdgeCollider2D edge_coll = (col as EdgeCollider2D);
-				TSGraphEdge tsge = edge_coll.gameObject.GetComponent<TSGraphEdge>();
+				TSGraphEdge tsge = edge_coll != null ? edge_coll.gameObject.GetComponent<TSGraphEdge>() : null;
 				
 				if(tsge != null)
 				{
