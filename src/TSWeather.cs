@@ -87,8 +87,8 @@ public class TSWeather{
 		String lastDateString = PlayerPrefs.GetString("LastRandomWeatherTime", String.Empty);
 		
 		// the date string is empty, meaning that this is the first-ever game launch
-		if(!String.IsNullOrEmpty(lastDateString))
-			lastDate = Convert.ToDateTime(lastDateString);
+		if(!String.IsNullOrEmpty(lastDateString) && !DateTime.TryParse(lastDateString, out lastDate))
+			lastDate = new DateTime(1900, 1, 1);
 		
 		// check to see if we passed the designated time for randomizing weather, and randomize it if we have
 		TimeSpan timeSinceLastWeatherChange = DateTime.Now.Subtract(lastDate);
@@ -104,7 +104,7 @@ public class TSWeather{
 		// set the playerprefs
 		lastDateString = lastDate.ToString();
 		// The date is saved even when it did not change. It is written with the current culture's
-		// format and read back with Convert.ToDateTime.
+		// format and read back with DateTime.TryParse; one that no longer parses counts as 1900.
 		PlayerPrefs.SetString("LastRandomWeatherTime", lastDateString);
 		PlayerPrefs.SetInt("RandomWeatherIsRaining", rainValue);
 

@@ -107,6 +107,15 @@ public class ConditionsTests : IDisposable
         BootTests.UntilBooted();
         DateTime rolled = Convert.ToDateTime(UnityEngine.PlayerPrefs.GetString("LastRandomWeatherTime"));
         Assert.True((DateTime.Now - rolled).TotalMinutes < 1);
+        EngineHost.Quit();
+
+        // A date kept in a form this locale doesn't read (saved under another) is rolled anew too.
+        GameRun.Start(m_DataPath);
+        UnityEngine.PlayerPrefs.SetString("LastRandomWeatherTime", "14.12.2026 16:47:41");
+        BootTests.UntilBooted();
+        Assert.Equal(0, EngineHost.ExceptionCount);
+        rolled = Convert.ToDateTime(UnityEngine.PlayerPrefs.GetString("LastRandomWeatherTime"));
+        Assert.True((DateTime.Now - rolled).TotalMinutes < 1);
     }
 
     // On the map the time machine asks first, at its price, then turns day into night and holds it for the slot,
