@@ -46,6 +46,8 @@ public class UIHighScoresListTopScores : MonoBehaviour
 
     private List< LocalPlayerScore > scoresToSubmit = new List< LocalPlayerScore >();
 
+    private LocalPlayerScore pendingScoreAttempt;
+
 
     //
 
@@ -166,7 +168,7 @@ public class UIHighScoresListTopScores : MonoBehaviour
 
     /// <summary>
     /// Rebuilds the queue from scratch on every tab load, dropping anything left over from earlier
-    /// loads. Zero and negative scores are marked as submitted without being sent, so they are
+    /// loads except an unsent attempt that missed the local table. Zero and negative scores are marked as submitted without being sent, so they are
     /// never queued again.
     /// </summary>
     void QueueUnsubmittedScores( int level_id )
@@ -194,7 +196,9 @@ public class UIHighScoresListTopScores : MonoBehaviour
                 scoresToSubmit.Add( score );
             }
         }
-        
+
+        if( pendingScoreAttempt != null && !pendingScoreAttempt.successfullySubmittedToServers )
+            scoresToSubmit.Add( pendingScoreAttempt );
     }
 
     public void SubmitScoreAndDisplayHighScores( UIHighScoreData localScore )
@@ -242,6 +246,7 @@ public class UIHighScoresListTopScores : MonoBehaviour
                 localPlayerHighScoreData.num_bugs_eaten, //num_bugs_eaten
                 localPlayerHighScoreData.session_id,
                 false);      
+            pendingScoreAttempt = score_attempt;
             scoresToSubmit.Add( score_attempt );
         }
     }
@@ -384,9 +389,9 @@ public class UIHighScoresListTopScores : MonoBehaviour
         if( localPlayerHighScoreData != null )
         {
             localPlayerScoreData = localPlayerHighScoreData.ToLeaderboardScoreData();
-            // A score outside the local table gets int.MaxValue, so it never equals a row rank.
+            // A score outside the local table gets 0, so it never equals a row rank.
             // Otherwise the rank is the save index plus one.
-            localPlayerScoreData.rank = localPlayerHighScoreData_LocalScoreIndex == -1 ? int.MaxValue :  localPlayerHighScoreData_LocalScoreIndex+1; //this is the way we calculate if it's been a high score since it was effectively submitted to the "server" - this mean is going to exactly evaulate to local score bounds
+            localPlayerScoreData.rank = localPlayerHighScoreData_LocalScoreIndex == -1 ? 0 :  localPlayerHighScoreData_LocalScoreIndex+1; //this is the way we calculate if it's been a high score since it was effectively submitted to the "server" - this mean is going to exactly evaulate to local score bounds
         }
 
 

@@ -134,6 +134,10 @@ public class LeaderboardTests : IDisposable
 
         Assert.DoesNotContain(SaveManager.Singleton.GlobalData.LevelLocalHighScores["CarriageHouse"], s => s.score == 50);
         Assert.Equal(new[] { "1st Ann 50" }, Fetch(0));
+
+        // The local tab's row of the player has no rank, as the score is not in the table.
+        Assert.True(Program.Click("LocalTab"));
+        Assert.Equal("---", list.localPlayerScoreListEntry.playerRank.text);
     }
 
     // Rows of equal score keep their order, a better score pushes the rest down and the tenth out, and a score below
