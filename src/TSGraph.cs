@@ -680,19 +680,19 @@ public class TSGraph : MonoBehaviour
 
     public RelativeMove GetBestDirectionToTargetEdge( Vector2 startPoint, TSGraphEdge startEdge, Vector2 targetPoint, TSGraphEdge targetEdge, float moveAmount, TSPlane plane)
     {
-        // Walking start to end is treated as Left; walking end to start as Right.
-        float leftPathDistance = GetPathDistanceToEdge(true, startPoint, startEdge, targetPoint, targetEdge, moveAmount, plane);
-        float rightPathDistance = GetPathDistanceToEdge(false, startPoint, startEdge, targetPoint, targetEdge, moveAmount, plane);
+        // Walking start to end is Right, as in MoveInDirectionAlongPlane; walking end to start is Left.
+        float rightPathDistance = GetPathDistanceToEdge(true, startPoint, startEdge, targetPoint, targetEdge, moveAmount, plane);
+        float leftPathDistance = GetPathDistanceToEdge(false, startPoint, startEdge, targetPoint, targetEdge, moveAmount, plane);
 
         float maxDist = 1000000f;
 
         // Both sides exceed the cap when neither reached the target, since unreachable sides
         // report infinity.
-        if( rightPathDistance > maxDist && leftPathDistance > maxDist )
+        if( leftPathDistance > maxDist && rightPathDistance > maxDist )
             return RelativeMove.None;
 
         // Equal distances return Left.
-        if (rightPathDistance > leftPathDistance)
+        if (leftPathDistance > rightPathDistance)
         {
             return RelativeMove.Right;
         }
