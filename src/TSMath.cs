@@ -196,7 +196,7 @@ public class Poly2D
     }
 
     // Using the half plane algorithm seen here: http://gamedev.stackexchange.com/questions/53696/2d-convex-polygon-in-point-intersection
-    // The poly being tested must be CCW in winding order, that is required. We could add an auto fix, but we won't, because that's a little slow and we don't need it.
+    // The poly being tested must be clockwise in winding order (as the web search builds them), that is required. We could add an auto fix, but we won't, because that's a little slow and we don't need it.
     public bool Contains(Vector2 pt)
     {
         // A cheap bounding-box reject before the per-edge tests.
@@ -210,10 +210,9 @@ public class Poly2D
         int numVerts = NumVerts;
         for (int i = 0; i < numVerts; i++)
         {
-            // lineEdge is the edge direction turned a quarter turn clockwise, (dy, -dx). For a CCW
-            // polygon that normal points outward... wait, the test rejects negative dot, so this
-            // keeps points on the side the normal points to; the result depends on the stated
-            // winding.
+            // lineEdge is the edge direction turned a quarter turn clockwise, (dy, -dx), which
+            // points inward for a clockwise polygon; the test rejects negative dot, so this keeps
+            // points on the side the normal points to.
             lineEdge.x = m_Verts[(i + 1) % numVerts].y - m_Verts[i].y;
             lineEdge.y = m_Verts[i].x - m_Verts[(i + 1) % numVerts].x;
             point.x = pt.x - m_Verts[i].x;
