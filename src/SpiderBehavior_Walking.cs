@@ -96,7 +96,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		GetSpider().ResetBugsEatenThisCrawl();
 		GetSpider().SetAnchored(false, false);
 		m_bAnchorWasToggled = false;
-		if ((bool)GetSpider().jump_blur)
+		if (GetSpider().jump_blur)
 		{
 			GetSpider().jump_blur.TurnOffBlur();
 		}
@@ -117,13 +117,13 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		m_bTouchActiveOnInit = GetSpider().SpiderInput.m_bTouchActive;
 		m_bJumpButtonActiveOnInit = GetSpider().SpiderInput.GetControlForButtonID(ButtonID.JUMP).IsPressed || GetSpider().SpiderInput.GetControlForButtonID(ButtonID.THREAD).IsPressed;
 		m_CameraManager = Camera.main.GetComponent<CameraManager>();
-		CameraBehavior_FollowSpider component = m_CameraManager.gameObject.GetComponent<CameraBehavior_FollowSpider>();
-		component.NotifySpiderLanded(GetSpider());
+		CameraBehavior_FollowSpider followCamera = m_CameraManager.gameObject.GetComponent<CameraBehavior_FollowSpider>();
+		followCamera.NotifySpiderLanded(GetSpider());
 		TSPlaneEdgeHitInfo hitInfo;
 		// FindFloor bit 2 is tested here to see whether the spider landed on a surface it must
 		// slide off.
-		byte b = GetSpider().FindFloor(out hitInfo, GetSpider().Position2);
-		if ((b & 2) != 0)
+		byte floor = GetSpider().FindFloor(out hitInfo, GetSpider().Position2);
+		if ((floor & 2) != 0)
 		{
 			CheckForSliding(GetSpider().CurrentGraphEdge.Normal);
 		}
@@ -146,14 +146,14 @@ public class SpiderBehavior_Walking : SpiderBehavior
 				// the new state.
 				if (!(GetOwner().GetCurrentBehavior().GetBehaviorType() != typeof(SpiderBehavior_Walking)))
 				{
-					bool flag = m_ActualMoveState == RelativeMove.Left || m_ActualMoveState == RelativeMove.Right;
+					bool bAccelerate = m_ActualMoveState == RelativeMove.Left || m_ActualMoveState == RelativeMove.Right;
 					// While the camera blocks movement, the spider only decelerates, unless a
 					// scripted walk-to-point is running.
 					if (m_CameraManager.DoesCameraBlockSpiderMovement() && !m_OverrideWalkToPoint)
 					{
-						flag = false;
+						bAccelerate = false;
 					}
-					m_CurrentMoveSpeed = CalculateMoveSpeed(deltaTime, m_CurrentMoveSpeed, m_CurrentMoveDirection, flag);
+					m_CurrentMoveSpeed = CalculateMoveSpeed(deltaTime, m_CurrentMoveSpeed, m_CurrentMoveDirection, bAccelerate);
 					UpdatePositionOnGraphEdge();
 					// Below this speed the spider counts as standing still for animation and for
 					// finishing a direction reversal.
@@ -190,29 +190,29 @@ public class SpiderBehavior_Walking : SpiderBehavior
 	{
 		Spider spider = GetSpider();
 		TSGraphEdge currentGraphEdge = spider.CurrentGraphEdge;
-		Vector2 vector = Vector2.zero;
+		Vector2 pointOnEdge = Vector2.zero;
 		if (bFindLocationOnEdge)
 		{
-			vector = currentGraphEdge.GetClosestPointAlongPlane(spider.Position2, spider.CurrentGamePlane);
+			pointOnEdge = currentGraphEdge.GetClosestPointAlongPlane(spider.Position2, spider.CurrentGamePlane);
 			// The parameter is the distance from the start node over the edge length. A point 5
 			// along a 20-long edge gives 0.25.
-			m_LocationOnEdge = (vector - currentGraphEdge.GetStartNode().GetPosition2D()).magnitude / currentGraphEdge.Magnitude;
+			m_LocationOnEdge = (pointOnEdge - currentGraphEdge.GetStartNode().GetPosition2D()).magnitude / currentGraphEdge.Magnitude;
 		}
 		else
 		{
-			vector = currentGraphEdge.GetPointOnEdge(m_LocationOnEdge);
+			pointOnEdge = currentGraphEdge.GetPointOnEdge(m_LocationOnEdge);
 		}
-		TSPlaneEdgeHitInfo hitInfo = new TSPlaneEdgeHitInfo(null, currentGraphEdge, vector, TSMath.Vector3_To_Vector2(currentGraphEdge.Normal), 0f, default(Vector2));
+		TSPlaneEdgeHitInfo hitInfo = new TSPlaneEdgeHitInfo(null, currentGraphEdge, pointOnEdge, TSMath.Vector3_To_Vector2(currentGraphEdge.Normal), 0f, default(Vector2));
 		bool approaching_slippery_surface = false;
 		Vector2 interpolatedWalkPositionOffset = GetInterpolatedWalkPositionOffset(currentGraphEdge, m_LocationOnEdge, hitInfo, ref approaching_slippery_surface);
 		spider.SetOrientationByNormal(interpolatedWalkPositionOffset);
-		spider.transform.position = vector + interpolatedWalkPositionOffset * spider.WalkOffset;
-		// The last safe ground is recorded only on non-dynamic paths whose edge lacks collision
-		// bit 2 and when no slippery neighbour is near. This gives respawn logic a stable spot.
-		if (!approaching_slippery_surface && (bool)hitInfo.edge && (bool)(UnityEngine.Object)hitInfo.edge.Graph && (UnityEngine.Object)hitInfo.edge.Graph.GetComponent<DynamicSpiderPath>() == (UnityEngine.Object)null)
+		spider.transform.position = pointOnEdge + interpolatedWalkPositionOffset * spider.WalkOffset;
+		// The last safe ground is recorded only on non-dynamic paths whose edge is not
+		// slippery and when no slippery neighbour is near. This gives respawn logic a stable spot.
+		if (!approaching_slippery_surface && hitInfo.edge && hitInfo.edge.Graph && hitInfo.edge.Graph.GetComponent<DynamicSpiderPath>() == null)
 		{
-			SpiderCollisionGraphEdge component = hitInfo.edge.GetComponent<SpiderCollisionGraphEdge>();
-			if ((bool)component && ((uint)component.m_CollisionType & 2u) == 0)
+			SpiderCollisionGraphEdge collisionEdge = hitInfo.edge.GetComponent<SpiderCollisionGraphEdge>();
+			if (collisionEdge && (collisionEdge.m_CollisionType & CollisionType.Slippery) == 0)
 			{
 				spider.LastKnownSafeGroundPosition = spider.Position2;
 				spider.LastKnownSafeNormal = currentGraphEdge.Normal;
@@ -227,7 +227,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 
 	/// <summary>
 	/// Advances the spider along the graph by move_distance and may carry it onto another edge. It
-	/// returns false only when the new edge has bit 2 set and the spider starts sliding; in that
+	/// returns false only when the new edge is slippery and the spider starts sliding; in that
 	/// case the position and edge are left unchanged.
 	/// </summary>
 	private bool MoveAlongGraphEdge(RelativeMove move_direction, float move_distance)
@@ -243,10 +243,10 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		Vector2 point = currentGraphEdge.GetPointOnEdge(m_LocationOnEdge);
 		bool preferRight = move_direction == RelativeMove.Right || move_direction == RelativeMove.RightStopping;
 		TSPlaneEdgeHitInfo newEdgeInfo = graph.MoveInDirectionAlongPlane(currentGraphEdge, point, preferRight, move_distance, GetGamePlane());
-		SpiderCollisionGraphEdge component = newEdgeInfo.edge.GetComponent<SpiderCollisionGraphEdge>();
+		SpiderCollisionGraphEdge collisionEdge = newEdgeInfo.edge.GetComponent<SpiderCollisionGraphEdge>();
 		// The slide check runs before m_LocationOnEdge and CurrentGraphEdge are updated, so a
 		// slide leaves the spider on its old edge.
-		if (((uint)component.m_CollisionType & 2u) != 0 && CheckForSliding(spider.NormalVector))
+		if ((collisionEdge.m_CollisionType & CollisionType.Slippery) != 0 && CheckForSliding(spider.NormalVector))
 		{
 			return false;
 		}
@@ -273,11 +273,10 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		{
 			Vector2 fallingVelocity = GetSpider().FallingVelocity;
 			fallingVelocity.Normalize();
-			// 57.29578 converts radians to degrees.
-			float num = 57.29578f * TSMath.GetSignedAngleBetween(fallingVelocity, edgeNormal);
-			if (Mathf.Abs(num) < 150f)
+			float landingAngle = Mathf.Rad2Deg * TSMath.GetSignedAngleBetween(fallingVelocity, edgeNormal);
+			if (Mathf.Abs(landingAngle) < 150f)
 			{
-				if (num < 0f)
+				if (landingAngle < 0f)
 				{
 					GetSpider().SetFacing(false);
 				}
@@ -299,94 +298,94 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		// The blend radius is 12 world units, scaled by WorldScalar but never longer than the
 		// edge. With a scalar of 1 and an edge of 30, the radius is 12 and its square, 144, is
 		// what the squared distances are compared against.
-		float num = Mathf.Min(12f * GameEngine.Singleton.WorldScalar, hitInfo.edge.Magnitude);
-		float num2 = num * num;
-		bool flag = false;
-		bool flag2 = false;
-		Vector2 zero = Vector2.zero;
-		Vector2 zero2 = Vector2.zero;
-		float num3 = -1f;
-		float num4 = -1f;
+		float blendRadius = Mathf.Min(12f * GameEngine.Singleton.WorldScalar, hitInfo.edge.Magnitude);
+		float blendRadiusSq = blendRadius * blendRadius;
+		bool bStartNeighbourFound = false;
+		bool bEndNeighbourFound = false;
+		Vector2 startNeighbourNormal = Vector2.zero;
+		Vector2 endNeighbourNormal = Vector2.zero;
+		float startNodeDistSq = -1f;
+		float endNodeDistSq = -1f;
 		// Only the first priority-sorted connection that leaves the node in a traversable
-		// direction is used. If any such connection has collision bit 2 set, the slippery flag is
+		// direction is used. If any such connection is slippery, the slippery flag is
 		// raised, and the caller then leaves the safe-ground position unchanged.
-		if (hitInfo.edge.Traverse(hitInfo.edge.GetStartNode(), out var nextNode, exclude_convex_corners: false))
+		if (hitInfo.edge.Traverse(hitInfo.edge.GetStartNode(), out var startNeighbour, exclude_convex_corners: false))
 		{
-			Vector2 vector = (startEdge.GetEndNode().GetPosition2D() - startEdge.GetStartNode().GetPosition2D()) * edgeLocation + startEdge.GetStartNode().GetPosition2D();
-			Vector2 vector2 = vector - nextNode.GetPosition2D();
-			num3 = vector2.sqrMagnitude;
-			if (num3 < num2)
+			Vector2 positionOnEdge = (startEdge.GetEndNode().GetPosition2D() - startEdge.GetStartNode().GetPosition2D()) * edgeLocation + startEdge.GetStartNode().GetPosition2D();
+			Vector2 fromNode = positionOnEdge - startNeighbour.GetPosition2D();
+			startNodeDistSq = fromNode.sqrMagnitude;
+			if (startNodeDistSq < blendRadiusSq)
 			{
-				foreach (TSGraphEdge prioritySortedConnection in nextNode.PrioritySortedConnections)
+				foreach (TSGraphEdge connection in startNeighbour.PrioritySortedConnections)
 				{
-					if (!(prioritySortedConnection.GetStartNode() == nextNode) || !prioritySortedConnection.CanTraverseFromStartToEnd())
+					if (!(connection.GetStartNode() == startNeighbour) || !connection.CanTraverseFromStartToEnd())
 					{
 						continue;
 					}
-					if (((uint)prioritySortedConnection.GetComponent<SpiderCollisionGraphEdge>().m_CollisionType & 2u) != 0)
+					if ((connection.GetComponent<SpiderCollisionGraphEdge>().m_CollisionType & CollisionType.Slippery) != 0)
 					{
 						approaching_slippery_surface = true;
 					}
-					zero = TSMath.Vector3_To_Vector2(prioritySortedConnection.Normal);
-					flag = true;
+					startNeighbourNormal = TSMath.Vector3_To_Vector2(connection.Normal);
+					bStartNeighbourFound = true;
 					break;
 				}
 			}
 		}
-		if (hitInfo.edge.Traverse(hitInfo.edge.GetEndNode(), out var nextNode2, exclude_convex_corners: false))
+		if (hitInfo.edge.Traverse(hitInfo.edge.GetEndNode(), out var endNeighbour, exclude_convex_corners: false))
 		{
-			Vector2 vector3 = (startEdge.GetEndNode().GetPosition2D() - startEdge.GetStartNode().GetPosition2D()) * edgeLocation + startEdge.GetStartNode().GetPosition2D();
-			Vector2 vector4 = vector3 - nextNode2.GetPosition2D();
-			num4 = vector4.sqrMagnitude;
-			if (num4 < num2)
+			Vector2 positionOnEdge = (startEdge.GetEndNode().GetPosition2D() - startEdge.GetStartNode().GetPosition2D()) * edgeLocation + startEdge.GetStartNode().GetPosition2D();
+			Vector2 fromNode = positionOnEdge - endNeighbour.GetPosition2D();
+			endNodeDistSq = fromNode.sqrMagnitude;
+			if (endNodeDistSq < blendRadiusSq)
 			{
-				foreach (TSGraphEdge prioritySortedConnection2 in nextNode2.PrioritySortedConnections)
+				foreach (TSGraphEdge connection in endNeighbour.PrioritySortedConnections)
 				{
-					if (!(prioritySortedConnection2.GetEndNode() == nextNode2) || !prioritySortedConnection2.CanTraverseFromEndToStart())
+					if (!(connection.GetEndNode() == endNeighbour) || !connection.CanTraverseFromEndToStart())
 					{
 						continue;
 					}
-					if (((uint)prioritySortedConnection2.GetComponent<SpiderCollisionGraphEdge>().m_CollisionType & 2u) != 0)
+					if ((connection.GetComponent<SpiderCollisionGraphEdge>().m_CollisionType & CollisionType.Slippery) != 0)
 					{
 						approaching_slippery_surface = true;
 					}
-					zero2 = TSMath.Vector3_To_Vector2(prioritySortedConnection2.Normal);
-					flag2 = true;
+					endNeighbourNormal = TSMath.Vector3_To_Vector2(connection.Normal);
+					bEndNeighbourFound = true;
 					break;
 				}
 			}
 		}
-		Vector2 vector5;
-		if (flag && flag2)
+		Vector2 blendedNormal;
+		if (bStartNeighbourFound && bEndNeighbourFound)
 		{
 			// Weight = 1 - dist²/radius². For example, 6 units from a node with a radius of 12
 			// gives 1 - 36/144 = 0.75.
-			float num5 = 1f - num3 / num2;
-			float num6 = 1f - num4 / num2;
-			vector5 = (hitInfo.edgeNormal + num5 * zero + num6 * zero2).normalized;
+			float startWeight = 1f - startNodeDistSq / blendRadiusSq;
+			float endWeight = 1f - endNodeDistSq / blendRadiusSq;
+			blendedNormal = (hitInfo.edgeNormal + startWeight * startNeighbourNormal + endWeight * endNeighbourNormal).normalized;
 		}
-		else if (flag)
+		else if (bStartNeighbourFound)
 		{
-			float num7 = 1f - num3 / num2;
-			vector5 = (hitInfo.edgeNormal + num7 * zero).normalized;
+			float startWeight = 1f - startNodeDistSq / blendRadiusSq;
+			blendedNormal = (hitInfo.edgeNormal + startWeight * startNeighbourNormal).normalized;
 		}
 		else
 		{
-			if (!flag2)
+			if (!bEndNeighbourFound)
 			{
 				// With no neighbour inside the radius, the plain edge normal is returned unscaled.
 				return hitInfo.edgeNormal;
 			}
-			float num8 = 1f - num4 / num2;
-			vector5 = (hitInfo.edgeNormal + num8 * zero2).normalized;
+			float endWeight = 1f - endNodeDistSq / blendRadiusSq;
+			blendedNormal = (hitInfo.edgeNormal + endWeight * endNeighbourNormal).normalized;
 		}
 		// |cross| is the sine of the angle between the edge normal and the blended normal. The
 		// result is stretched by up to 10% so the spider stands a bit further out on corners. At
 		// 90 degrees the factor is 1.1.
-		float num9 = Mathf.Abs(hitInfo.edgeNormal.x * vector5.y - hitInfo.edgeNormal.y * vector5.x);
+		float cornerSine = Mathf.Abs(hitInfo.edgeNormal.x * blendedNormal.y - hitInfo.edgeNormal.y * blendedNormal.x);
 		// The returned vector is not unit length; callers multiply it by WalkOffset to place the
 		// spider off the surface.
-		return vector5 * (num9 * 0.1f + 1f);
+		return blendedNormal * (cornerSine * 0.1f + 1f);
 	}
 
 	/// <summary>
@@ -396,19 +395,19 @@ public class SpiderBehavior_Walking : SpiderBehavior
 	/// </summary>
 	private float CalculateMoveSpeed(float deltaTime, float current_speed, Vector2 move_dir, bool bAccelerate)
 	{
-		float num = 0f;
+		float newSpeed = 0f;
 		if (bAccelerate)
 		{
 			float maxWalkSpeed = GetMaxWalkSpeed();
-			num = current_speed + deltaTime * GameEngine.Singleton.SpiderWalkAccelRate;
-			num = Mathf.Min(num, maxWalkSpeed);
+			newSpeed = current_speed + deltaTime * GameEngine.Singleton.SpiderWalkAccelRate;
+			newSpeed = Mathf.Min(newSpeed, maxWalkSpeed);
 		}
 		else
 		{
-			num = current_speed + deltaTime * GameEngine.Singleton.SpiderDecelRate;
-			num = Mathf.Max(0f, num);
+			newSpeed = current_speed + deltaTime * GameEngine.Singleton.SpiderDecelRate;
+			newSpeed = Mathf.Max(0f, newSpeed);
 		}
-		return num;
+		return newSpeed;
 	}
 
 	/// <summary>
@@ -521,13 +520,13 @@ public class SpiderBehavior_Walking : SpiderBehavior
 	{
 		if (SpiderInputManager.Singleton.GetCurrentHUDInputDeviceType() != HUDInputDeviceType.TOUCH_SCREEN)
 		{
-			if (spider.IsAnchored && Vector2.Dot(jump_dir, spider.NormalVector) < Mathf.Cos(GameEngine.Singleton.SwipeForThreadAngle * ((float)Math.PI / 180f)))
+			if (spider.IsAnchored && Vector2.Dot(jump_dir, spider.NormalVector) < Mathf.Cos(GameEngine.Singleton.SwipeForThreadAngle * Mathf.Deg2Rad))
 			{
 				return false;
 			}
 			return true;
 		}
-		if (Vector2.Dot(jump_dir, spider.NormalVector) > Mathf.Cos(GameEngine.Singleton.SwipeForThreadAngle * ((float)Math.PI / 180f)))
+		if (Vector2.Dot(jump_dir, spider.NormalVector) > Mathf.Cos(GameEngine.Singleton.SwipeForThreadAngle * Mathf.Deg2Rad))
 		{
 			return true;
 		}
@@ -536,7 +535,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 
 	public bool IsThreadDirectionValid(Vector2 thread_dir)
 	{
-		if (Vector2.Dot(thread_dir, GetSpider().NormalVector) > Mathf.Cos(GameEngine.Singleton.SwipeForThreadAngle * ((float)Math.PI / 180f)))
+		if (Vector2.Dot(thread_dir, GetSpider().NormalVector) > Mathf.Cos(GameEngine.Singleton.SwipeForThreadAngle * Mathf.Deg2Rad))
 		{
 			return true;
 		}
@@ -583,8 +582,8 @@ public class SpiderBehavior_Walking : SpiderBehavior
 			GetSpider().InitJump(JumpType.NO_THREAD, Vector2.zero);
 			return true;
 		}
-		float num = Vector2.Dot(jumpInputDirection, GetSpider().NormalVector);
-		if (num > Mathf.Cos(GameEngine.Singleton.SwipeForThreadAngle * ((float)Math.PI / 180f)))
+		float normalDot = Vector2.Dot(jumpInputDirection, GetSpider().NormalVector);
+		if (normalDot > Mathf.Cos(GameEngine.Singleton.SwipeForThreadAngle * Mathf.Deg2Rad))
 		{
 			GetSpider().InitJump(JumpType.WITH_THREAD, Vector2.zero);
 			return true;
@@ -626,29 +625,29 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		{
 			return false;
 		}
-		float num = GameEngine.CurrentSimTime - spiderInput.m_TouchStartTime;
-		if (num < 0.0001f)
+		float touchDuration = GameEngine.CurrentSimTime - spiderInput.m_TouchStartTime;
+		if (touchDuration < 0.0001f)
 		{
 			return false;
 		}
 		float sqrMagnitude = spiderInput.m_TotalTouchDeltaScreen.sqrMagnitude;
 		// The swipe threshold is compared squared to avoid a square root. A threshold of 40 screen
 		// units means a squared length of 1600.
-		float num2 = GameEngine.Singleton.MinSwipeMagnitudeToJump * Spider.CameraScaleFactor;
-		if (sqrMagnitude > Mathf.Pow(num2, 2f))
+		float minSwipeLength = GameEngine.Singleton.MinSwipeMagnitudeToJump * Spider.CameraScaleFactor;
+		if (sqrMagnitude > Mathf.Pow(minSwipeLength, 2f))
 		{
-			Vector2 vector = GetGamePlane().ScreenPointToGameLocation(spiderInput.m_FirstTouchLocationScreen);
-			Vector2 vector2 = GetGamePlane().ScreenPointToGameLocation(spiderInput.m_CurrentTouchLocationScreen);
+			Vector2 swipeStart = GetGamePlane().ScreenPointToGameLocation(spiderInput.m_FirstTouchLocationScreen);
+			Vector2 swipeEnd = GetGamePlane().ScreenPointToGameLocation(spiderInput.m_CurrentTouchLocationScreen);
 			Vector2 position = GetSpider().Position2;
-			LineSegment lineSegment = new LineSegment(vector, vector2);
+			LineSegment lineSegment = new LineSegment(swipeStart, swipeEnd);
 			Vector2 closestPoint = lineSegment.GetClosestPoint(position);
 			// Unless swipe-anywhere is enabled, the swipe line must pass within
 			// SwipeForThreadNearDist of the spider.
-			bool flag = (closestPoint - position).sqrMagnitude < Mathf.Pow(GameEngine.Singleton.SwipeForThreadNearDist, 2f);
+			bool bSwipePassesSpider = (closestPoint - position).sqrMagnitude < Mathf.Pow(GameEngine.Singleton.SwipeForThreadNearDist, 2f);
 			bool canSwipeAnywhereToJump = GetSpider().CanSwipeAnywhereToJump;
-			if (canSwipeAnywhereToJump || flag)
+			if (canSwipeAnywhereToJump || bSwipePassesSpider)
 			{
-				m_TryJumpDirection = (vector2 - vector).normalized;
+				m_TryJumpDirection = (swipeEnd - swipeStart).normalized;
 				return true;
 			}
 		}
@@ -760,16 +759,16 @@ public class SpiderBehavior_Walking : SpiderBehavior
 	{
 		Spider spider = GetSpider();
 		Vector2 position = spider.Position2;
-		// Anchoring on a bit-2 surface only plays a slip sound. Anchoring while on a web does
+		// Anchoring on a slippery surface only plays a slip sound. Anchoring while on a web does
 		// nothing.
-		SpiderCollisionGraphEdge component = GetSpider().CurrentGraphEdge.GetComponent<SpiderCollisionGraphEdge>();
-		CollisionType collisionType = component.m_CollisionType;
-		if (((uint)collisionType & 2u) != 0)
+		SpiderCollisionGraphEdge collisionEdge = GetSpider().CurrentGraphEdge.GetComponent<SpiderCollisionGraphEdge>();
+		CollisionType collisionType = collisionEdge.m_CollisionType;
+		if ((collisionType & CollisionType.Slippery) != 0)
 		{
 			GetSpider().SFX_AnchorSlip.Play(GetSpider().m_AudioSource);
 			return;
 		}
-		if ((bool)SpiderWebContainer.Singleton.CheckForSpiderWeb(position, GetGamePlane(), 0f))
+		if (SpiderWebContainer.Singleton.CheckForSpiderWeb(position, GetGamePlane(), 0f))
 		{
 			return;
 		}
@@ -800,9 +799,9 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		{
 			Vector2 input_location = GetGamePlane().GameLocationToScreen(m_PointToWalkTo);
 			CalculateDesiredMoveDirection_LocationBased(deltaTime, input_location, bVerifyInputLocation: true);
-			float num = (GetSpider().Position2 - m_PointToWalkTo).magnitude;
-			num = Mathf.Max(0f, num - GetSpider().Radius);
-			if (num < m_OverrideWalkDistance)
+			float distanceToPoint = (GetSpider().Position2 - m_PointToWalkTo).magnitude;
+			distanceToPoint = Mathf.Max(0f, distanceToPoint - GetSpider().Radius);
+			if (distanceToPoint < m_OverrideWalkDistance)
 			{
 				m_OverrideWalkToPoint = false;
 				if (m_OverrideWalkToPointCompletedCallback != null)
@@ -839,9 +838,9 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		if (hitInfo.WasHit)
 		{
 			Vector2 position = GetSpider().Position2;
-			Vector2 normalized = (position - touchLocation).normalized;
-			float num = Vector2.Dot(normalized, hitInfo.edgeNormal);
-			if (num < 0f)
+			Vector2 touchToSpider = (position - touchLocation).normalized;
+			float normalDot = Vector2.Dot(touchToSpider, hitInfo.edgeNormal);
+			if (normalDot < 0f)
 			{
 				return;
 			}
@@ -857,13 +856,13 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		GamePlane gamePlane = GetGamePlane();
 		// The normal rotated by -90 degrees is taken as the "right" tangent, and the angle to the
 		// touch direction picks the side. Under 90 degrees means right.
-		Vector2 vector = TSMath.RotateVector(GetSpider().NormalVector, -90f);
-		vector.Normalize();
-		float num = Vector2.Dot(vector, dir_to_touch);
-		float num2 = Mathf.Acos(num) * 57.29578f;
+		Vector2 rightTangent = TSMath.RotateVector(GetSpider().NormalVector, -90f);
+		rightTangent.Normalize();
+		float tangentDot = Vector2.Dot(rightTangent, dir_to_touch);
+		float touchAngle = Mathf.Acos(tangentDot) * Mathf.Rad2Deg;
 		if (GetSpider().SimplifyMovement)
 		{
-			if (num2 < 90f)
+			if (touchAngle < 90f)
 			{
 				return RelativeMove.Right;
 			}
@@ -873,9 +872,9 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		GetGamePlane().LineCheck(out var hit, touchLocation, position, 0f, CollisionType.Blocking);
 		// Touches nearly along the surface, within m_MoveInDirIfTouchWithinAngle of either
 		// tangent, go straight that way. Whether an obstruction counts depends on the two flags.
-		if (m_bBestDirectionMustRespectAlignedTouches && (!hit.WasHit || m_MoveInDirIfTouchAlignedWhenObstructed) && ((180f - num2 < m_MoveInDirIfTouchWithinAngle) || (num2 < m_MoveInDirIfTouchWithinAngle)))
+		if (m_bBestDirectionMustRespectAlignedTouches && (!hit.WasHit || m_MoveInDirIfTouchAlignedWhenObstructed) && ((180f - touchAngle < m_MoveInDirIfTouchWithinAngle) || (touchAngle < m_MoveInDirIfTouchWithinAngle)))
 		{
-			if (num2 < 90f)
+			if (touchAngle < 90f)
 			{
 				return RelativeMove.Right;
 			}
@@ -885,7 +884,7 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		// The target is pushed 10 units off the surface along its normal before searching the path
 		// by distance.
 		Vector2 point = hit.point + hit.edgeNormal * 10f;
-		if ((UnityEngine.Object)hit.edge != (UnityEngine.Object)null && (UnityEngine.Object)hit.edge != (UnityEngine.Object)currentGraphEdge && (UnityEngine.Object)hit.edge.Graph == (UnityEngine.Object)currentGraphEdge.Graph)
+		if (hit.edge != null && hit.edge != currentGraphEdge && hit.edge.Graph == currentGraphEdge.Graph)
 		{
 			float best_score = 2500f;
 			RelativeMove bestDirectionToTargetEdge = graph.GetBestDirectionToTargetEdge(GetSpider().Position2, currentGraphEdge, hit.point, hit.edge, best_score, gamePlane);
@@ -938,13 +937,13 @@ public class SpiderBehavior_Walking : SpiderBehavior
 
 	private void CalculateDesiredMoveDirection_LocationBased(float deltaTime, Vector2 input_location, bool bVerifyInputLocation = true)
 	{
-		Vector2 vector = GetOwner().Position2;
-		Vector2 vector2 = GetGamePlane().GameLocationToScreen(vector);
-		dir_to_touch = input_location - vector2;
+		Vector2 ownerPosition = GetOwner().Position2;
+		Vector2 ownerScreenPosition = GetGamePlane().GameLocationToScreen(ownerPosition);
+		dir_to_touch = input_location - ownerScreenPosition;
 		float sqrMagnitude = dir_to_touch.sqrMagnitude;
 		dir_to_touch.Normalize();
-		Vector2 vector3 = TSMath.RotateVector(GetSpider().NormalVector, -90f);
-		float num = Vector2.Dot(vector3, dir_to_touch);
+		Vector2 rightTangent = TSMath.RotateVector(GetSpider().NormalVector, -90f);
+		float tangentDot = Vector2.Dot(rightTangent, dir_to_touch);
 		// The direction is only chosen fresh when none is set. Afterwards it is re-evaluated only
 		// when the input moves more than 50 screen units, scaled, which stops jitter from flipping
 		// the direction.
@@ -953,13 +952,13 @@ public class SpiderBehavior_Walking : SpiderBehavior
 			m_PreviousTouchLocationScreen = input_location;
 			if (bVerifyInputLocation)
 			{
-				float num2 = GameEngine.Singleton.TouchTooCloseToWalk * Spider.CameraScaleFactor;
-				if (sqrMagnitude < Mathf.Pow(num2, 2f))
+				float tooCloseToWalk = GameEngine.Singleton.TouchTooCloseToWalk * Spider.CameraScaleFactor;
+				if (sqrMagnitude < Mathf.Pow(tooCloseToWalk, 2f))
 				{
 					m_DesiredMoveDir = RelativeMove.None;
 					return;
 				}
-				if (Mathf.Abs(num) < GameEngine.Singleton.TouchDotThresh)
+				if (Mathf.Abs(tangentDot) < GameEngine.Singleton.TouchDotThresh)
 				{
 					m_DesiredMoveDir = RelativeMove.None;
 					return;
@@ -978,13 +977,13 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		}
 		if (m_DesiredMoveDir != RelativeMove.None)
 		{
-			float sqrMagnitude2 = (input_location - m_PreviousTouchLocationScreen).sqrMagnitude;
-			float num3 = 50f * Spider.CameraScaleFactor;
-			if (sqrMagnitude2 > Mathf.Pow(num3, 2f))
+			float inputMovedSqr = (input_location - m_PreviousTouchLocationScreen).sqrMagnitude;
+			float retargetDistance = 50f * Spider.CameraScaleFactor;
+			if (inputMovedSqr > Mathf.Pow(retargetDistance, 2f))
 			{
 				m_PreviousTouchLocationScreen = input_location;
-				Vector2 touchLocation2 = GetGamePlane().ScreenPointToGameLocation(m_PreviousTouchLocationScreen);
-				m_DesiredMoveDir = GetBestDirectionToLocation(touchLocation2);
+				Vector2 touchLocation = GetGamePlane().ScreenPointToGameLocation(m_PreviousTouchLocationScreen);
+				m_DesiredMoveDir = GetBestDirectionToLocation(touchLocation);
 			}
 		}
 		m_UnblockMovementTimer = 0f;
@@ -1030,14 +1029,14 @@ public class SpiderBehavior_Walking : SpiderBehavior
 			}
 			if (m_DesiredMoveDir != RelativeMove.None)
 			{
-				bool flag = false;
+				bool bTurnedEnough = false;
 				// Stick or key input re-targets only when it turns more than 30 degrees (dot below
 				// about 0.866) from the direction that set the current target.
-				float num = 30f;
-				float num2 = Vector2.Dot(m_PreviousMoveInputDirection, spiderInput.m_MoveInputDirection);
-				float num3 = Mathf.Cos(num * ((float)Math.PI / 180f));
-				flag = num2 < num3;
-				if (flag)
+				float retargetAngle = 30f;
+				float turnDot = Vector2.Dot(m_PreviousMoveInputDirection, spiderInput.m_MoveInputDirection);
+				float retargetDot = Mathf.Cos(retargetAngle * Mathf.Deg2Rad);
+				bTurnedEnough = turnDot < retargetDot;
+				if (bTurnedEnough)
 				{
 					CalculateDesiredMoveDirection_Directional(deltaTime, spiderInput.m_MoveInputDirection);
 					m_PreviousMoveInputDirection = spiderInput.m_MoveInputDirection;
@@ -1049,11 +1048,11 @@ public class SpiderBehavior_Walking : SpiderBehavior
 	private void CalculateDesiredMoveDirection_Directional(float deltaTime, Vector2 move_direction)
 	{
 		Vector2 position = GetSpider().Position2;
-		Vector2 vector = GetGamePlane().GameLocationToScreen(position);
+		Vector2 screenPosition = GetGamePlane().GameLocationToScreen(position);
 		// The direction is turned into a virtual touch 100 screen units away, so the touch path
 		// logic can be reused. Distance and dead-zone checks are skipped for it.
-		float num = 100f;
-		Vector2 input_location = vector + move_direction * num;
+		float virtualTouchDistance = 100f;
+		Vector2 input_location = screenPosition + move_direction * virtualTouchDistance;
 		CalculateDesiredMoveDirection_LocationBased(deltaTime, input_location, bVerifyInputLocation: false);
 	}
 
@@ -1063,9 +1062,9 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		if (spiderInput.m_bTouchActive)
 		{
 			Vector2 position = GetSpider().Position2;
-			Vector2 vector = GetGamePlane().GameLocationToScreen(position);
-			Vector2 normalized = (spiderInput.m_CurrentTouchLocationScreen - vector).normalized;
-			if (m_DesiredMoveDir == RelativeMove.None && !TSMath.IsNearlyZero(normalized) && CheckForWebTransition(normalized))
+			Vector2 screenPosition = GetGamePlane().GameLocationToScreen(position);
+			Vector2 dirToTouch = (spiderInput.m_CurrentTouchLocationScreen - screenPosition).normalized;
+			if (m_DesiredMoveDir == RelativeMove.None && !TSMath.IsNearlyZero(dirToTouch) && CheckForWebTransition(dirToTouch))
 			{
 				return true;
 			}
@@ -1081,15 +1080,15 @@ public class SpiderBehavior_Walking : SpiderBehavior
 		{
 			float closeEnoughToWalkOntoWeb = GameEngine.Singleton.CloseEnoughToWalkOntoWeb;
 			Vector2 position = GetSpider().Position2;
-			Vector2 vector = position + GetSpider().NormalVector * closeEnoughToWalkOntoWeb;
+			Vector2 webProbeEnd = position + GetSpider().NormalVector * closeEnoughToWalkOntoWeb;
 			Vector2 hit_location;
-			SpiderWeb spiderWeb = SpiderWebContainer.Singleton.CheckForSpiderWeb(position, vector, GetGamePlane(), out hit_location);
+			SpiderWeb spiderWeb = SpiderWebContainer.Singleton.CheckForSpiderWeb(position, webProbeEnd, GetGamePlane(), out hit_location);
 			if (spiderWeb != null)
 			{
-				Vector2 normalized = (vector - position).normalized;
+				Vector2 probeDir = (webProbeEnd - position).normalized;
 				// The hit point is nudged 2 units past the web edge, and entry goes ahead only if
 				// that point is still inside a web.
-				hit_location += normalized * 2f;
+				hit_location += probeDir * 2f;
 				if (SpiderWebContainer.Singleton.CheckForSpiderWeb(hit_location, GetGamePlane(), 0f) == null)
 				{
 					return false;
@@ -1435,9 +1434,9 @@ public class SpiderBehavior_Walking : SpiderBehavior
 			return false;
 		}
 		Vector2 position = GetSpider().Position2;
-		Vector2 vector = GetSpider().CurrentGamePlane.GameLocationToScreen(position);
-		Vector2 normalized = (screen_location - vector).normalized;
-		TryJump(normalized);
+		Vector2 screenPosition = GetSpider().CurrentGamePlane.GameLocationToScreen(position);
+		Vector2 jumpDir = (screen_location - screenPosition).normalized;
+		TryJump(jumpDir);
 		return true;
 	}
 }
