@@ -186,9 +186,9 @@ public class InsectBehavior_TopDownFlee : InsectBehavior
 		if (TSMath.IsNearlyZero(velocity) == false)
 		{
 			velocity.Normalize();
-			// 57.29578 converts radians to degrees. Insects drawn facing left get an extra 180 so
+			// Insects drawn facing left get an extra 180 so
 			// the sprite's front leads.
-			float new_rot = 57.29578f * TSMath.GetSignedAngleBetween(Vector2.right, velocity);
+			float new_rot = Mathf.Rad2Deg * TSMath.GetSignedAngleBetween(Vector2.right, velocity);
 
 			// rotate with the movement
 			if (face_move_direction)

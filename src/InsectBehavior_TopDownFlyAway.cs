@@ -195,7 +195,7 @@ public class InsectBehavior_TopDownFlyAway : InsectBehavior
 			else if (rotate_with_flight_direction)
 			{
 				Vector2 flight_dir = GetInsect().ActualVelocity.normalized;
-				float new_rot = 57.29578f * TSMath.GetSignedAngleBetween(Vector2.right, flight_dir);
+				float new_rot = Mathf.Rad2Deg * TSMath.GetSignedAngleBetween(Vector2.right, flight_dir);
 	
 				if (GetInsect().FacingRight)
 				{

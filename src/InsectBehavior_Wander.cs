@@ -134,7 +134,7 @@ public class InsectBehavior_Wander : InsectBehavior
 		if (rotate_with_flight_direction)
 		{
 			Vector2 velocity = GetInsect().ActualVelocity.normalized;
-			float new_rot = 57.29578f * TSMath.GetSignedAngleBetween(Vector2.right, velocity);
+			float new_rot = Mathf.Rad2Deg * TSMath.GetSignedAngleBetween(Vector2.right, velocity);
 
 			// rotate with the movement
 			if (GetInsect().FacingRight)

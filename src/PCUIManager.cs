@@ -210,7 +210,7 @@ public class PCUIManager : MonoBehaviour {
                 walk_arrow.SetActive(false);
 
                 // Converts the radians from GetSignedAngleBetween to degrees for the Z rotation.
-                float angle = 57.2957795f * TSMath.GetSignedAngleBetween(Vector2.right, spider_dir_to_mouse);
+                float angle = Mathf.Rad2Deg * TSMath.GetSignedAngleBetween(Vector2.right, spider_dir_to_mouse);
                 jump_indicator.transform.rotation = Quaternion.Euler(0, 0, angle);
             }break;
             case MouseUIState.SHOW_CANCEL_INDICATOR:
@@ -245,7 +245,7 @@ public class PCUIManager : MonoBehaviour {
                                 
                 // Angle from straight up to the ground normal, so the arrow stands perpendicular
                 // to the surface.
-                float angle = 57.2957795f * TSMath.GetSignedAngleBetween(Vector2.up, target_ground_normal);
+                float angle = Mathf.Rad2Deg * TSMath.GetSignedAngleBetween(Vector2.up, target_ground_normal);
                 walk_arrow.transform.rotation = Quaternion.Euler(0, 0, angle);
                 walk_arrow.transform.position = ui_camera.WorldToCameraSpace(target_ground_dest);
             } break;

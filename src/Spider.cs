@@ -387,7 +387,7 @@ public class Spider : GameObject2D
 		m_bFacingRight = true;
 		m_bShouldSlip = false;
 		m_bSlipping = false;
-		m_SlipperySurfaceDot = Mathf.Cos( 0.0174532924F *  (180 - GameEngine.Singleton.SlipperySlideAngle) );
+		m_SlipperySurfaceDot = Mathf.Cos( Mathf.Deg2Rad *  (180 - GameEngine.Singleton.SlipperySlideAngle) );
 		m_bFindFloor = true;
 
 		if(level_data.CurrentGameMode != null)

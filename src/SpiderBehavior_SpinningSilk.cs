@@ -27,7 +27,7 @@ public class SpiderBehavior_SpinningSilk : SpiderBehavior
         base.Awake();
         // Degrees to radians, stored as a cosine so that TryFinishThread can compare dot products
         // instead of angles.
-        m_ThreadConnectMinDot = Mathf.Cos(0.0174532924f * GameEngine.Singleton.ThreadConnectMinAngle);
+        m_ThreadConnectMinDot = Mathf.Cos(Mathf.Deg2Rad * GameEngine.Singleton.ThreadConnectMinAngle);
     }
 
     public override void Init()

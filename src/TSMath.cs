@@ -593,7 +593,7 @@ public static class TSMath
     
     public static Vector2 RotateVector(Vector2 vec_to_rotate, float angle_degrees)
     {
-        var angle_rad = 0.017453292f * angle_degrees;  // M_PI / 180 * angle  
+        var angle_rad = Mathf.Deg2Rad * angle_degrees;
         float cos = Mathf.Cos(angle_rad);
         float sin = Mathf.Sin(angle_rad);
         Vector2 result; 
