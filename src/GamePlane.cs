@@ -243,7 +243,7 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
     {
         m_AllAssociatedObjects.Add(objectToAdd);
         GameObject2D go2D = objectToAdd.GetComponent<GameObject2D>();
-        if ((bool)go2D)
+        if (go2D)
         {
             if (go2D is Insect) { m_Insects.Add(go2D); }
             m_GameObject2DList.Add(go2D);
@@ -253,7 +253,7 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
     {
         m_AllAssociatedObjects.Remove(objectToRemove);
         GameObject2D go2D = objectToRemove.GetComponent<GameObject2D>();
-        if ((bool)go2D)
+        if (go2D)
         {
             if (go2D is Insect) { m_Insects.Remove(go2D); }
             m_GameObject2DList.Remove(go2D);
@@ -391,7 +391,7 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
                     if (sqr_dist < closest)
                     {
                         SpiderCollisionGraphEdge collisionEdgeComp = edge.GetComponent<SpiderCollisionGraphEdge>();
-                        if ((bool)collisionEdgeComp)
+                        if (collisionEdgeComp)
                         {
                             closest = sqr_dist;
 
@@ -655,7 +655,7 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
         bool isResultOk = false;
         byte edgeHitType = 0;
 
-        if ((bool)hit2D && (bool)hit2D.collider)
+        if (hit2D && hit2D.collider)
         {
             hitEdge = hit2D.collider.GetComponent<TSGraphEdge>();
             intersectionPoint = hit2D.point;
@@ -668,7 +668,7 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
         {
 
             SpiderCollisionGraphEdge collisionEdgeComp = hitEdge.GetComponent<SpiderCollisionGraphEdge>();
-            if ((bool)collisionEdgeComp)
+            if (collisionEdgeComp)
             {
                 // Any collision type other than Normal sets bit 0, so such a hit always returns
                 // nonzero. The type's own bits are then ORed in.
@@ -679,7 +679,7 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
             }
 
             float sqr_dist = (intersectionPoint - start).sqrMagnitude;
-            hitInfo = new TSPlaneEdgeHitInfo((bool)hitEdge ? hitEdge.GetStartNode().Graph : null, hitEdge, intersectionPoint, intersectionNormal, sqr_dist, colliderCenter);
+            hitInfo = new TSPlaneEdgeHitInfo(hitEdge ? hitEdge.GetStartNode().Graph : null, hitEdge, intersectionPoint, intersectionNormal, sqr_dist, colliderCenter);
             return edgeHitType;
         }
 

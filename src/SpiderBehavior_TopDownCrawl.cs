@@ -34,7 +34,7 @@ public class SpiderBehavior_TopDownCrawl : SpiderBehavior
 		GetSpider().MarkNotJumping();
 		GetSpider().ClearGraphEdge();
 		GetSpider().FallingVelocity = Vector2.zero;
-		if ((bool)GetSpider().jump_blur)
+		if (GetSpider().jump_blur)
 		{
 			GetSpider().jump_blur.TurnOffBlur();
 		}

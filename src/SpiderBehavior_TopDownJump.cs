@@ -20,7 +20,7 @@ public class SpiderBehavior_TopDownJump : SpiderBehavior
 		Spider spider = GetSpider();
 		m_bTackleFinished = false;
 		spider.StartAnim(JumpAnim);
-		if ((bool)spider.jump_blur)
+		if (spider.jump_blur)
 		{
 			spider.jump_blur.TurnOnBlur();
 		}
@@ -60,7 +60,7 @@ public class SpiderBehavior_TopDownJump : SpiderBehavior
 	{
 		// Insects still carried when the jump ends are let go without an edge.
 		GetSpider().FinishTopDownTackle(null);
-		if ((bool)GetSpider().jump_blur)
+		if (GetSpider().jump_blur)
 		{
 			GetSpider().jump_blur.TurnOffBlur();
 		}
