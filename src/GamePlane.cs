@@ -58,7 +58,6 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
     public bool ForceMemoryCleanupWhenActive = false;
     public Vector2 m_PlaneBoxMin;
     public Vector2 m_PlaneBoxMax;
-    private RaycastHit2D[] raycast_hit_results = new RaycastHit2D[1];
 
 
 
@@ -595,7 +594,7 @@ public class GamePlane : TSPlane, IEqualityComparer<Vector2>
     {
         // raycast_hit_results holds every hit along the cast, nearest first, so all of them are
         // examined.
-        raycast_hit_results = Physics2D.CircleCastAll(start, radius, direction, distance, CollisionLayersToMask(collision_layers));
+        RaycastHit2D[] raycast_hit_results = Physics2D.CircleCastAll(start, radius, direction, distance, CollisionLayersToMask(collision_layers));
         int hitCount = raycast_hit_results.Length;
         for (int i = 0; i < hitCount; i++)
         {
