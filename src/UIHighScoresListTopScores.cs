@@ -168,8 +168,8 @@ public class UIHighScoresListTopScores : MonoBehaviour
 
     /// <summary>
     /// Rebuilds the queue from scratch on every tab load, dropping anything left over from earlier
-    /// loads except an unsent attempt that missed the local table. Zero and negative scores are marked as submitted without being sent, so they are
-    /// never queued again.
+    /// loads except an unsent attempt that missed the local table. Zero and negative scores are
+    /// marked as submitted without being sent, so they are never queued again.
     /// </summary>
     void QueueUnsubmittedScores( int level_id )
     {
