@@ -105,8 +105,8 @@ public class LineMesh : MonoBehaviour {
 				Vector3 offset = GetOffset(j, m_Points[j].width);
 				int vertIdx = j*2;
 				int vert2Idx = vertIdx + 1;
-				m_CachedVertices[vertIdx] = m_Points[j].localPosition + offset * m_Points[j].width * 0.5f;
-				m_CachedVertices[vert2Idx]= m_Points[j].localPosition - offset * m_Points[j].width * 0.5f;
+				m_CachedVertices[vertIdx] = m_Points[j].localPosition + offset * 0.5f;
+				m_CachedVertices[vert2Idx]= m_Points[j].localPosition - offset * 0.5f;
 			}
 		}
 	}
@@ -221,8 +221,8 @@ public class LineMesh : MonoBehaviour {
 				int vertIdx = i*2;
 				int vert2Idx = i*2 + 1;
 				Vector3 curPos = m_Points[i].localPosition;
-				m_CachedVertices[vertIdx] = curPos + offset * m_Points[i].width * 0.5f;
-				m_CachedVertices[vert2Idx]= curPos - offset * m_Points[i].width * 0.5f;
+				m_CachedVertices[vertIdx] = curPos + offset * 0.5f;
+				m_CachedVertices[vert2Idx]= curPos - offset * 0.5f;
 			}
 		}
 		
@@ -289,8 +289,8 @@ public class LineMesh : MonoBehaviour {
 		if (idx == 0) // if we are the first point
 		{
 			Vector3 dirToB = (m_Points[idx + 1].localPosition - m_Points[idx].localPosition).normalized;
-			// Perpendicular to the segment in the XY plane, already scaled by width. The caller
-			// scales by width again, so the half-extent is width²/2. Width 2 gives 2 on each side.
+			// Perpendicular to the segment in the XY plane, scaled by width. The caller halves it for
+			// each side.
 			forward = Vector3.Cross(dirToB, forward) * width;
 			return forward;
 		}

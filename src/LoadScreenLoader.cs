@@ -148,7 +148,7 @@ public class LoadScreenLoader : MonoBehaviour
 				ActivateWhenDone_FirstTime.SetActive( true );
 			}
 		}
-		else if( SaveManager.Singleton.CurrentSession.HasFinishedTraining() == false && ActivateWhenDone_TrainingNotYetCompleted != null )
+		else if( SaveManager.Singleton != null && SaveManager.Singleton.CurrentSession != null && SaveManager.Singleton.CurrentSession.HasFinishedTraining() == false && ActivateWhenDone_TrainingNotYetCompleted != null )
 		{
 			Debug.Log( "TRAINING NOT YET COMPLETED" );
 			

@@ -295,7 +295,7 @@ public class SoftBodyThread : MonoBehaviour {
 
                 TSSoftBodyLink lk = tempObj.gameObject.AddComponent<TSSoftBodyLink>();
                 lk.otherPointMass = otherLink;
-                lk.Stiffness = 1f;
+                lk.Stiffness = linkStiffness;
                 lk.Reset();
                 m_Links.Add(lk);
             }

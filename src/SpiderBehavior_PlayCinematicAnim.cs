@@ -46,10 +46,13 @@ public class SpiderBehavior_PlayCinematicAnim : SpiderBehavior
 
     public override void UpdateBehavior(float deltaTime)
     {
-        // Without a timer the destination is never interpolated; movement toward AnimDestination
-        // happens only in timed mode.
         if(!bOnTimer)
         {
+            if(bHasDestination)
+            {
+                PositionInterpolator.Interpolate(deltaTime);
+                GetSpider().transform.position = PositionInterpolator.GetValue();
+            }
             if(GetSpider().IsCurrentAnimFinished())
             {
                 ExitBehavior();

@@ -209,18 +209,17 @@ public class EffectsTests : IDisposable
     }
 
     // A web's threads are line meshes: a pair of vertices a point, either side of it across the line (half a width
-    // squared away, as the mesh builds its corners), a quad between two points; the meshes follow their points as the
-    // spider lands on the web and it gives.
+    // away), a quad between two points; the meshes follow their points as the spider lands on the web and it gives.
     [Fact]
     public void AWebsThreadsAreLineMeshesThatFollowTheirPoints()
     {
         SilkTests.SpinTheWeb();
         LineMesh spiral = GameObject.Find("Spiral").GetComponent<LineMesh>();
-        Vector3[] before = AssertFollowsItsPoints(spiral, 1.5f * 1.5f);
+        Vector3[] before = AssertFollowsItsPoints(spiral, 1.5f);
         AssertFollowsItsPoints(GameObject.Find("RadialThread_0").GetComponent<LineMesh>(), 1f);
 
         SilkTests.Play(SilkTests.DropOntoTheWeb, new[] { "wait 10" });
-        Assert.NotEqual(before, AssertFollowsItsPoints(spiral, 1.5f * 1.5f));
+        Assert.NotEqual(before, AssertFollowsItsPoints(spiral, 1.5f));
     }
 
     static Vector3[] AssertFollowsItsPoints(LineMesh line, float width)

@@ -180,10 +180,14 @@ public class SpiderTests : IDisposable
         Assert.Equal(1f, Time.timeScale);
     }
 
-    [Fact]
-    public void TheDensTriggerPlaysTheSpidersCinematicWhichCarriesItToItsMarkThenItWalksAgain()
+    // With no behaviour time the clip's end decides when the cinematic exits; it carries the spider all the same.
+    [Theory]
+    [InlineData(1f)]
+    [InlineData(0f)]
+    public void TheDensTriggerPlaysTheSpidersCinematicWhichCarriesItToItsMarkThenItWalksAgain(float behavior_time)
     {
         Spider spider = StartInDen();
+        spider.GetComponent<SpiderBehavior_PlayCinematicAnim>().BehaviorTime = behavior_time;
         Program.Run("touch 940 83");
         Assert.True(GameRun.RunUntil(() => Behavior(spider) == typeof(SpiderBehavior_PlayCinematicAnim), 300));
         Program.Run("release");
